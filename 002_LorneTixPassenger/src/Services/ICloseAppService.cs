@@ -1,0 +1,10 @@
+namespace LorneTix.Passenger.Services
+{
+    /// <summary>
+    /// Platform hook that terminates the app.
+    /// </summary>
+    public interface ICloseAppService
+    {
+        void CloseApp();
+    }
+}

@@ -1,0 +1,12 @@
+namespace LorneTix.Passenger.ViewModels
+{
+    /// <summary>
+    /// Booking flow selected on the main page.
+    /// </summary>
+    public enum BookMode
+    {
+        BookNow,
+        BookLater,
+        AegeanFood
+    }
+}
