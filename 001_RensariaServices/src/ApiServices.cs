@@ -161,7 +161,7 @@ namespace Rensaria.Services
             var refitSettings = new RefitSettings()
             {
                 UrlParameterFormatter = new UrlParameterFormatter(),
-                ContentSerializer = new JsonContentSerializer(
+                ContentSerializer = new NewtonsoftJsonContentSerializer(
                 new JsonSerializerSettings()
                 {
                     Culture = CultureInfo.InvariantCulture,
@@ -185,7 +185,7 @@ namespace Rensaria.Services
             var refitSettings = new RefitSettings()
             {
                 UrlParameterFormatter = new UrlParameterFormatter(),
-                ContentSerializer = new JsonContentSerializer(
+                ContentSerializer = new NewtonsoftJsonContentSerializer(
                         new JsonSerializerSettings()
                         {
                             Culture = CultureInfo.InvariantCulture,
@@ -193,7 +193,7 @@ namespace Rensaria.Services
                             DateFormatString = "yyyy-MM-ddTHH:mm:ss.fffZ",
                             Converters = { new StringEnumConverter() }
                         }),
-                AuthorizationHeaderValueGetter = () => Task.FromResult(UserAccessToken)
+                AuthorizationHeaderValueGetter = (request, cancellationToken) => new ValueTask<string>(UserAccessToken)
             };
 
             return RestService.For<T>(url ?? GetServiceUrl(Environment), refitSettings);

@@ -40,7 +40,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<string> Rensaria.Services.IDriverApi.GetDriverAppVersion()
+        Task<string> Rensaria.Services.Internals.IDriverApi.GetDriverAppVersion()
         {
             
             // Methods without parameters still pass an empty array, because the built delegate
@@ -53,7 +53,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<TimeSpan?> Rensaria.Services.IDriverApi.GetHoursOnline(long taskId)
+        Task<TimeSpan?> Rensaria.Services.Internals.IDriverApi.GetHoursOnline(long taskId)
         {
             
             var arguments = new object[] { taskId };
@@ -64,7 +64,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<TorrizoDriverTaskViewModel>> Rensaria.Services.IDriverApi.GetAvailableShiftCars()
+        Task<List<TorrizoDriverTaskViewModel>> Rensaria.Services.Internals.IDriverApi.GetAvailableShiftCars()
         {
             
             var arguments = new object[] {  };
@@ -73,7 +73,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<int> Rensaria.Services.IDriverApi.BeginShift(int torrizoTaskId)
+        Task<int> Rensaria.Services.Internals.IDriverApi.BeginShift(int torrizoTaskId)
         {
             
             var arguments = new object[] { torrizoTaskId };
@@ -85,7 +85,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<EndShiftResponse> Rensaria.Services.IDriverApi.EndShift(long torrizoTaskId)
+        Task<EndShiftResponse> Rensaria.Services.Internals.IDriverApi.EndShift(long torrizoTaskId)
         {
             
             var arguments = new object[] { torrizoTaskId };
@@ -94,7 +94,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<CarInspectionViewModel> Rensaria.Services.IDriverApi.UpdateInspection(CarInspectionBindingModel model)
+        Task<CarInspectionViewModel> Rensaria.Services.Internals.IDriverApi.UpdateInspection(CarInspectionBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -105,7 +105,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<CarInspectionViewModel> Rensaria.Services.IDriverApi.UploadInspectionImage(StreamPart data, long carInspectionId, string imageTag)
+        Task<CarInspectionViewModel> Rensaria.Services.Internals.IDriverApi.UploadInspectionImage(StreamPart data, long carInspectionId, string imageTag)
         {
             
             // The argument order must match the type array and the interface parameter order; the
@@ -116,7 +116,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<EndShiftResponse> Rensaria.Services.IDriverApi.UpdateAvailability(UpdateAvailabilityBindingModel model)
+        Task<EndShiftResponse> Rensaria.Services.Internals.IDriverApi.UpdateAvailability(UpdateAvailabilityBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -127,7 +127,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<string> Rensaria.Services.IDriverApi.AcceptBookingRequest(AcceptBooking data)
+        Task<string> Rensaria.Services.Internals.IDriverApi.AcceptBookingRequest(AcceptBooking data)
         {
             
             var arguments = new object[] { data };
@@ -138,7 +138,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.DeclineBookingRequest(long assignedBookingRequestId)
+        Task Rensaria.Services.Internals.IDriverApi.DeclineBookingRequest(long assignedBookingRequestId)
         {
             
             var arguments = new object[] { assignedBookingRequestId };
@@ -149,7 +149,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<ClientBookingViewModel> Rensaria.Services.IDriverApi.GetAcceptedTorrizoDriverBooking(long assignedBookingRequestId)
+        Task<ClientBookingViewModel> Rensaria.Services.Internals.IDriverApi.GetAcceptedTorrizoDriverBooking(long assignedBookingRequestId)
         {
             
             var arguments = new object[] { assignedBookingRequestId };
@@ -158,7 +158,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.UpdateLastKnownLocation(UpdateLastKnownLocationBindingModel data)
+        Task Rensaria.Services.Internals.IDriverApi.UpdateLastKnownLocation(UpdateLastKnownLocationBindingModel data)
         {
             
             var arguments = new object[] { data };
@@ -167,7 +167,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<ClientBookingViewModel> Rensaria.Services.IDriverApi.ClientPickup(PickupBindingModel model)
+        Task<ClientBookingViewModel> Rensaria.Services.Internals.IDriverApi.ClientPickup(PickupBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -176,7 +176,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<TorrizoDriverBookingSummaryViewModel> Rensaria.Services.IDriverApi.ClientDropoff(ClientDropoffBindingModel model)
+        Task<TorrizoDriverBookingSummaryViewModel> Rensaria.Services.Internals.IDriverApi.ClientDropoff(ClientDropoffBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -186,7 +186,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.CancelTorrizoBooking(CancellationBindingModel model)
+        Task Rensaria.Services.Internals.IDriverApi.CancelTorrizoBooking(CancellationBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -195,7 +195,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.CancelTorrizoBookingClientNoShow(CancellationBindingModel model)
+        Task Rensaria.Services.Internals.IDriverApi.CancelTorrizoBookingClientNoShow(CancellationBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -206,7 +206,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.InformClientArriving(ArrivingRideBindingModel model)
+        Task Rensaria.Services.Internals.IDriverApi.InformClientArriving(ArrivingRideBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -215,7 +215,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.InformClientArrived(ArrivedBindingModel model)
+        Task Rensaria.Services.Internals.IDriverApi.InformClientArrived(ArrivedBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -224,7 +224,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<ClientBookingViewModel>> Rensaria.Services.IDriverApi.GetPendingTorrizoDriverBooking()
+        Task<List<ClientBookingViewModel>> Rensaria.Services.Internals.IDriverApi.GetPendingTorrizoDriverBooking()
         {
             
             var arguments = new object[] {  };
@@ -233,7 +233,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.RateTorrizoBooking(TorrizoRatingModel rating)
+        Task Rensaria.Services.Internals.IDriverApi.RateTorrizoBooking(TorrizoRatingModel rating)
         {
             
             var arguments = new object[] { rating };
@@ -242,7 +242,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<ClientBookingViewModel>> Rensaria.Services.IDriverApi.GetUpcomingTorrizoDriverBooking()
+        Task<List<ClientBookingViewModel>> Rensaria.Services.Internals.IDriverApi.GetUpcomingTorrizoDriverBooking()
         {
             
             var arguments = new object[] {  };
@@ -251,7 +251,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<HistoryViewModel>> Rensaria.Services.IDriverApi.GetJobsHistory(int skipCount, int takeCount)
+        Task<List<HistoryViewModel>> Rensaria.Services.Internals.IDriverApi.GetJobsHistory(int skipCount, int takeCount)
         {
             
             // Skip and take go in this order, so swapping them in the interface would silently
@@ -262,7 +262,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<HistoryViewModel> Rensaria.Services.IDriverApi.GetJobHistotyDetails(string uid)
+        Task<HistoryViewModel> Rensaria.Services.Internals.IDriverApi.GetJobHistotyDetails(string uid)
         {
             
             var arguments = new object[] { uid };
@@ -273,7 +273,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.StartBookLaterRide(StartBookLaterRideBindingModel booking)
+        Task Rensaria.Services.Internals.IDriverApi.StartBookLaterRide(StartBookLaterRideBindingModel booking)
         {
             
             var arguments = new object[] { booking };
@@ -282,7 +282,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<PricingDataViewModel> Rensaria.Services.IDriverApi.GetPricingData(LatLng currentPosition)
+        Task<PricingDataViewModel> Rensaria.Services.Internals.IDriverApi.GetPricingData(LatLng currentPosition)
         {
             
             var arguments = new object[] { currentPosition };
@@ -291,7 +291,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<JobHistoryViewModel>> Rensaria.Services.IDriverApi.GetJobsSchedule(DateTime fromDateUtc, DateTime toDateUtc)
+        Task<List<JobHistoryViewModel>> Rensaria.Services.Internals.IDriverApi.GetJobsSchedule(DateTime fromDateUtc, DateTime toDateUtc)
         {
             
             // Both dates are passed as they are, with no conversion here; the names say UTC, so
@@ -302,7 +302,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<StatisticsViewModel> Rensaria.Services.IDriverApi.GetStatistics(string weekId)
+        Task<StatisticsViewModel> Rensaria.Services.Internals.IDriverApi.GetStatistics(string weekId)
         {
             
             var arguments = new object[] { weekId };
@@ -311,7 +311,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<StatisticsViewModel> Rensaria.Services.IDriverApi.GetTodayStatistics()
+        Task<StatisticsViewModel> Rensaria.Services.Internals.IDriverApi.GetTodayStatistics()
         {
             
             var arguments = new object[] {  };
@@ -320,7 +320,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<TorrizoBookingStatus> Rensaria.Services.IDriverApi.UpdateTorrizoBookingTracking(UpdateTorrizoBookingTrackingBindingModel model)
+        Task<TorrizoBookingStatus> Rensaria.Services.Internals.IDriverApi.UpdateTorrizoBookingTracking(UpdateTorrizoBookingTrackingBindingModel model)
         {
             
             // The status returned reflects the server's view after this tracking update.
@@ -330,7 +330,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.UploadRideData(UpdateRideDataBindingModel model)
+        Task Rensaria.Services.Internals.IDriverApi.UploadRideData(UpdateRideDataBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -339,7 +339,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<IssuesViewModel>> Rensaria.Services.IDriverApi.GetAvailableJobIssues()
+        Task<List<IssuesViewModel>> Rensaria.Services.Internals.IDriverApi.GetAvailableJobIssues()
         {
             
             var arguments = new object[] {  };
@@ -348,7 +348,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.ReportJobIssue(ReportIssueViewModel issue)
+        Task Rensaria.Services.Internals.IDriverApi.ReportJobIssue(ReportIssueViewModel issue)
         {
             
             var arguments = new object[] { issue };
@@ -357,7 +357,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<ClientDataViewModel> Rensaria.Services.IDriverApi.GetClientData(long torrizoBookingId)
+        Task<ClientDataViewModel> Rensaria.Services.Internals.IDriverApi.GetClientData(long torrizoBookingId)
         {
             
             var arguments = new object[] { torrizoBookingId };
@@ -366,7 +366,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.UpdateClientData(ClientDataViewModel clientData)
+        Task Rensaria.Services.Internals.IDriverApi.UpdateClientData(ClientDataViewModel clientData)
         {
             
             var arguments = new object[] { clientData };
@@ -375,7 +375,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.UploadTripData(UploadTripDataBindingModel model)
+        Task Rensaria.Services.Internals.IDriverApi.UploadTripData(UploadTripDataBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -384,7 +384,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<DriverLocation>> Rensaria.Services.IDriverApi.GetDriverStatus()
+        Task<List<DriverLocation>> Rensaria.Services.Internals.IDriverApi.GetDriverStatus()
         {
             
             var arguments = new object[] {  };
@@ -393,7 +393,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<List<UndecidedBookingViewModel>> Rensaria.Services.IDriverApi.GetUndecidedUpcomingTorrizoDriverBookingRequest()
+        Task<List<UndecidedBookingViewModel>> Rensaria.Services.Internals.IDriverApi.GetUndecidedUpcomingTorrizoDriverBookingRequest()
         {
             
             var arguments = new object[] {  };
@@ -402,7 +402,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.UpdateAssignBookLaterRides(bool assignBookLaterRides)
+        Task Rensaria.Services.Internals.IDriverApi.UpdateAssignBookLaterRides(bool assignBookLaterRides)
         {
             
             var arguments = new object[] { assignBookLaterRides };
@@ -413,7 +413,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<bool> Rensaria.Services.IDriverApi.GetAssignBookLaterRides()
+        Task<bool> Rensaria.Services.Internals.IDriverApi.GetAssignBookLaterRides()
         {
             
             var arguments = new object[] {  };
@@ -422,7 +422,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<DriverSettings> Rensaria.Services.IDriverApi.GetTorrizoDriverSettigs()
+        Task<DriverSettings> Rensaria.Services.Internals.IDriverApi.GetTorrizoDriverSettigs()
         {
             
             var arguments = new object[] {  };
@@ -432,7 +432,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<int?> Rensaria.Services.IDriverApi.GetMatchingRadius()
+        Task<int?> Rensaria.Services.Internals.IDriverApi.GetMatchingRadius()
         {
             
             var arguments = new object[] {  };
@@ -442,7 +442,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IDriverApi.SetMatchingRadius(int radius)
+        Task Rensaria.Services.Internals.IDriverApi.SetMatchingRadius(int radius)
         {
             
             var arguments = new object[] { radius };
@@ -453,7 +453,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<int?> Rensaria.Services.IDriverApi.GetMaximumAllowedMatchingRadius()
+        Task<int?> Rensaria.Services.Internals.IDriverApi.GetMaximumAllowedMatchingRadius()
         {
             
             var arguments = new object[] {  };

@@ -36,7 +36,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<GoogleMapsDirections> Rensaria.Services.IGoogleMapsApi.GetDirections(double originLat, double originLng, double destinationLat, double destinationLng, string units, string key, string avoid)
+        Task<GoogleMapsDirections> Rensaria.Services.Internals.IGoogleMapsApi.GetDirections(double originLat, double originLng, double destinationLat, double destinationLng, string units, string key, string avoid)
         {
             
             // Seven arguments are matched by position to the seven types below, so the latitude
@@ -47,7 +47,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<GmsDetailsResult> Rensaria.Services.IGoogleMapsApi.GetDetails(string placeId, string key)
+        Task<GmsDetailsResult> Rensaria.Services.Internals.IGoogleMapsApi.GetDetails(string placeId, string key)
         {
             
             var arguments = new object[] { placeId, key };
@@ -56,7 +56,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<GmsPlaceResult> Rensaria.Services.IGoogleMapsApi.GetPredictions(string input, string key)
+        Task<GmsPlaceResult> Rensaria.Services.Internals.IGoogleMapsApi.GetPredictions(string input, string key)
         {
             
             var arguments = new object[] { input, key };
@@ -67,7 +67,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<GmsPlaceResult> Rensaria.Services.IGoogleMapsApi.GetPredictions(string input, double locLat, double locLng, string key)
+        Task<GmsPlaceResult> Rensaria.Services.Internals.IGoogleMapsApi.GetPredictions(string input, double locLat, double locLng, string key)
         {
             
             var arguments = new object[] { input, locLat, locLng, key };
@@ -77,7 +77,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<GmsPlaceResult> Rensaria.Services.IGoogleMapsApi.GetPredictions(string input, double locLat, double locLng, int radius, bool strictbounds, string key)
+        Task<GmsPlaceResult> Rensaria.Services.Internals.IGoogleMapsApi.GetPredictions(string input, double locLat, double locLng, int radius, bool strictbounds, string key)
         {
             
             var arguments = new object[] { input, locLat, locLng, radius, strictbounds, key };
@@ -86,7 +86,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<GmsNearbyResult> Rensaria.Services.IGoogleMapsApi.GetPredictions(double locLat, double locLng, int radius, bool strictbounds, string key)
+        Task<GmsNearbyResult> Rensaria.Services.Internals.IGoogleMapsApi.GetPredictions(double locLat, double locLng, int radius, bool strictbounds, string key)
         {
             
             var arguments = new object[] { locLat, locLng, radius, strictbounds, key };
@@ -97,7 +97,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<Response> Rensaria.Services.IGoogleMapsApi.ReverseGeocodeAsync(double latitude, double longitude, string key)
+        Task<Response> Rensaria.Services.Internals.IGoogleMapsApi.ReverseGeocodeAsync(double latitude, double longitude, string key)
         {
             
             var arguments = new object[] { latitude, longitude, key };

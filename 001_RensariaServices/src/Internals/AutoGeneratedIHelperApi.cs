@@ -34,7 +34,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task Rensaria.Services.IHelperApi.LogExternal(LogExternalBindingModel model)
+        Task Rensaria.Services.Internals.IHelperApi.LogExternal(LogExternalBindingModel model)
         {
             
             var arguments = new object[] { model };
@@ -44,7 +44,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<HttpContent> Rensaria.Services.IHelperApi.GetStaticMapForRideFromBookingId(long bookingId, int width, int height, bool isCompleted)
+        Task<HttpContent> Rensaria.Services.Internals.IHelperApi.GetStaticMapForRideFromBookingId(long bookingId, int width, int height, bool isCompleted)
         {
             
             var arguments = new object[] { bookingId, width, height, isCompleted };
@@ -55,7 +55,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<HttpContent> Rensaria.Services.IHelperApi.GetStaticMapForRide(long transferBookingRequestId, int width, int height, bool isCompleted)
+        Task<HttpContent> Rensaria.Services.Internals.IHelperApi.GetStaticMapForRide(long transferBookingRequestId, int width, int height, bool isCompleted)
         {
             
             var arguments = new object[] { transferBookingRequestId, width, height, isCompleted };
@@ -66,7 +66,7 @@ namespace Rensaria.Services.Internals
 
         
         /// <inheritdoc />
-        Task<HttpContent> Rensaria.Services.IHelperApi.GetStaticMapForRideFromBookingRequestId(long bookingRequestId, int width, int height, bool isCompleted)
+        Task<HttpContent> Rensaria.Services.Internals.IHelperApi.GetStaticMapForRideFromBookingRequestId(long bookingRequestId, int width, int height, bool isCompleted)
         {
             
             var arguments = new object[] { bookingRequestId, width, height, isCompleted };
