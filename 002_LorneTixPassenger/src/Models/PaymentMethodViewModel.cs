@@ -5,7 +5,6 @@ using Prism.Mvvm;
 using Rensaria.Services.Abstractions.Models;
 
 
-using LorneTix.Passenger.Extensions;
 using Rensaria.Services.Abstractions;
 
 namespace LorneTix.Passenger.Models

@@ -215,7 +215,7 @@ namespace LorneTix.Passenger.ViewModels
                     scale < 3.0 ? "2" :
                     scale < 4.0 ? "3" : "4";
 
-                string carClassBaseUrl = "https://assets.example/passengerappassets";
+                string carClassBaseUrl = SettingsService.GetValueOrDefault("AssetsUrl", "https://assets.example/passengerappassets");
 
                 string path = _diskCache.GetOrCreatePath("imgcache");
 

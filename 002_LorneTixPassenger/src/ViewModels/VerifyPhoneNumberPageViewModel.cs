@@ -246,7 +246,7 @@ namespace LorneTix.Passenger.ViewModels
 
             // The "../" prefix replaces this page instead of pushing onto it, so Back does not
             // return to verification.
-            var navigationTarget = _accountModel.VerifyRequestReason == VerifyRequestReason.ResetPassword
+            var navigationTarget = _accountModel.VerifyRequestReason == VerifyRequestReason.ForgotPassword
                 ? $"../{NavigationHelper.PageOfViewModel<ResetPasswordPageViewModel>()}"
                 : $"../{NavigationHelper.PageOfViewModel<RegistrationEmailPageViewModel>()}";
            

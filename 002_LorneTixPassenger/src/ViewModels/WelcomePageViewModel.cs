@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using LorneTix.Passenger.Models;
-using LorneTix.Passenger.Resources;
 using LorneTix.Passenger.Services;
 using static LorneTix.Passenger.Services.CountryPhoneCodes;
 using LorneTix.Passenger.ViewModels.Base;
@@ -73,7 +72,7 @@ namespace LorneTix.Passenger.ViewModels
         /// not false. A missing setting counts as true.
         /// </summary>
         public Keyboard Keyboard =>
-            SettingsService == null || !SettingsService.GetValueOrDefault<bool>("UseTelephoneKeyboard", true)
+            SettingsService == null || !SettingsService.GetValueOrDefault("UseTelephoneKeyboard", true)
                 ? Keyboard.Default
                 : Keyboard.Telephone;
 
@@ -256,7 +255,7 @@ namespace LorneTix.Passenger.ViewModels
                     // The request reason and timestamp are set only when a request id came back.
                     if (!string.IsNullOrWhiteSpace(_accountModel.RequestId))
                     {
-                        _accountModel.VerifyRequestReason = VerifyRequestReason.Initial;
+                        _accountModel.VerifyRequestReason = VerifyRequestReason.Registration;
                         _accountModel.VerificationRequested = DateTimeOffset.UtcNow;
                     }
                 }

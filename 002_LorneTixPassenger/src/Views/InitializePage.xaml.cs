@@ -1,7 +1,5 @@
-using LorneTix.Passenger.Resources;
 using LorneTix.Passenger.ViewModels;
 using LorneTix.Passenger.ViewModels.Base;
-using LorneTix.Passenger.Views.Base;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

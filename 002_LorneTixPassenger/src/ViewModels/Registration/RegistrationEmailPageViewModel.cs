@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using LorneTix.Passenger.Models;
 using LorneTix.Passenger.Services;
-using LorneTix.Passenger.Services.Logging;
 using LorneTix.Passenger.ViewModels.Base;
 using LorneTix.Passenger.Views.Popups;
 using Rensaria.Services.Abstractions;

@@ -1,9 +1,7 @@
 using System.Threading.Tasks;
-using LorneTix.Passenger.Resources;
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.Views.Popups;
 using Rensaria.Services.Abstractions;
-using Rensaria.Services.ApiModels;
 using Rensaria.Services.Internals;
 using Matcha.Validation;
 using Prism.Commands;

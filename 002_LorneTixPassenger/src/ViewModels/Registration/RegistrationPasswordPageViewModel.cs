@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using LorneTix.Passenger.Models;
-using LorneTix.Passenger.Resources;
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.ViewModels.Base;
 using LorneTix.Passenger.Views.Popups;

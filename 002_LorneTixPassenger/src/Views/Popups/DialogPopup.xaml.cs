@@ -16,22 +16,22 @@ namespace LorneTix.Passenger.Views.Popups
         /// </summary>
         private readonly Action _okAction;
 
-        public static Task ShowSuccess(string title, string subTitle, string actionText, Action action)
+        public static Task ShowSuccess(string title, string subTitle = null, string actionText = "OK", Action action = null)
         {
             return Show(@"dlg_success.png", title, subTitle, actionText, action);
         }
 
-        public static Task ShowWarning(string title, string subTitle, string actionText, Action action)
+        public static Task ShowWarning(string title, string subTitle = null, string actionText = "OK", Action action = null)
         {
             return Show(@"dlg_warning.png", title, subTitle, actionText, action);
         }
 
-        public static Task ShowError(string title, string subTitle, string actionText, Action action)
+        public static Task ShowError(string title, string subTitle = null, string actionText = "OK", Action action = null)
         {
             return Show(@"dlg_cancel.png", title, subTitle, actionText, action);
         }
 
-        public static Task ShowMask(string title, string subTitle, string actionText, Action action)
+        public static Task ShowMask(string title, string subTitle = null, string actionText = "OK", Action action = null)
         {
             return Show(@"mask.png", title, subTitle, actionText, action);
         }
@@ -52,7 +52,7 @@ namespace LorneTix.Passenger.Views.Popups
             return Show(icon, title, null, buttonText, okAction);
         }
 
-        public static async Task Show(string icon, string title, string subTitle, string buttonText, Action okCommand)
+        public static async Task Show(string icon, string title, string subTitle, string buttonText, Action okCommand = null)
         {
             var page = new DialogPopup(
                 icon,

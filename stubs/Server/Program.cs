@@ -1,0 +1,19 @@
+// Stand-in for the LorneTix backend and the services the app reaches over HTTP (asset host,
+// booking API, Google Maps, Stripe, push delivery): a small ASP.NET Core minimal API on loopback,
+// state in memory, seed data under data/. Settings: --urls (address and port), --data (folder).
+
+var builder = WebApplication.CreateBuilder(args);
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
+var app = builder.Build();
+
+var dataFolder = app.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data");
+
+// Car-class images, one placeholder per class, served at every scale the app asks for.
+app.MapGet("/passengerappassets/{name}", (string name) =>
+{
+    var match = System.Text.RegularExpressions.Regex.Match(name, @"^([a-z_]+)@[0-9.]+x\.png$");
+    var file = Path.Combine(dataFolder, "assets", match.Groups[1].Value + ".png");
+    return match.Success && File.Exists(file) ? Results.File(file, "image/png") : Results.NotFound();
+});
+
+app.Run();
