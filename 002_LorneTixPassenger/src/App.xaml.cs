@@ -1,6 +1,9 @@
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.ViewModels;
+using LorneTix.Passenger.ViewModels.Offers;
+using LorneTix.Passenger.ViewModels.Registration;
 using LorneTix.Passenger.Views;
+using LorneTix.Passenger.Views.Offers;
 using Prism.Ioc;
 using Rensaria.Services;
 using Rensaria.Services.Abstractions;
@@ -46,8 +49,41 @@ namespace LorneTix.Passenger
             containerRegistry.RegisterSingleton<PassengerService>();
 
             containerRegistry.RegisterForNavigation<NavigationPage>("Navigation");
-            containerRegistry.RegisterForNavigation<InitializePage, InitializePageViewModel>();
-            containerRegistry.RegisterForNavigation<WelcomePage, WelcomePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.MasterDetailPage, MasterDetailPageViewModel>("Master");
+            containerRegistry.RegisterForNavigation<InitializePage>();
+            containerRegistry.RegisterForNavigation<WelcomePage>();
+            containerRegistry.RegisterForNavigation<WelcomeBackPage>();
+            containerRegistry.RegisterForNavigation<SelectCountryPhoneCodePage>("SelectCountryPhoneCode");
+            containerRegistry.RegisterForNavigation<VerifyPhoneNumberPage>();
+            containerRegistry.RegisterForNavigation<RegistrationEmailPage, RegistrationEmailPageViewModel>();
+            containerRegistry.RegisterForNavigation<RegistrationPasswordPage, RegistrationPasswordPageViewModel>();
+            containerRegistry.RegisterForNavigation<RegistrationNamePage, RegistrationNamePageViewModel>();
+            containerRegistry.RegisterForNavigation<RegistrationPersonalDataPage>();
+            containerRegistry.RegisterForNavigation<RegistrationSuccessPage>();
+            containerRegistry.RegisterForNavigation<ResetPasswordPage>();
+            containerRegistry.RegisterForNavigation<ResetPasswordSuccessPage>();
+            containerRegistry.RegisterForNavigation<MainPage>();
+            containerRegistry.RegisterForNavigation<LocationRequiredPage>();
+            containerRegistry.RegisterForNavigation<ProfilePage>();
+            containerRegistry.RegisterForNavigation<WalletPage>();
+            containerRegistry.RegisterForNavigation<AddPaymentMethodPage>();
+            containerRegistry.RegisterForNavigation<AddCreditCardPage>();
+            containerRegistry.RegisterForNavigation<MyRidesPage>();
+            containerRegistry.RegisterForNavigation<ReceiptPage>();
+            containerRegistry.RegisterForNavigation<RatingPage>();
+            containerRegistry.RegisterForNavigation<PaymentFailedPage>();
+            containerRegistry.RegisterForNavigation<Secure3dPage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<PromoPage>();
+            containerRegistry.RegisterForNavigation<ContactUsPage>();
+            containerRegistry.RegisterForNavigation<LegalPage>();
+            containerRegistry.RegisterForNavigation<OfferInitialPage>();
+            containerRegistry.RegisterForNavigation<OffersPage>();
+            containerRegistry.RegisterForNavigation<OfferDetailsPage>();
+            containerRegistry.RegisterForNavigation<OrderPage>();
+            containerRegistry.RegisterForNavigation<OrderSummaryPage, OrderSummaryViewModel>("OrderSummary");
+            containerRegistry.RegisterForNavigation<OfferDeliveryLocationPage, OfferDeliveryLocationViewModel>();
+            containerRegistry.RegisterForNavigation<OffersPastOrdersPage>();
         }
     }
 }

@@ -57,6 +57,23 @@ namespace Xamarin.Forms.GoogleMaps
 
     public sealed class CameraIdledEventArgs : EventArgs
     {
+        public CameraIdledEventArgs(CameraPosition position)
+        {
+            Position = position;
+        }
+
+        public CameraPosition Position { get; }
+    }
+
+    /// <summary>Where the camera looks: the target sits at the centre of the padded map.</summary>
+    public sealed class CameraPosition
+    {
+        public CameraPosition(Position target)
+        {
+            Target = target;
+        }
+
+        public Position Target { get; }
     }
 
     public class Map : View
@@ -143,7 +160,7 @@ namespace Xamarin.Forms.GoogleMaps
 
             Region = ComputeRegion(_camera, Width, Height, Padding);
             OnPropertyChanged(nameof(Region));
-            Device.BeginInvokeOnMainThread(() => CameraIdled?.Invoke(this, new CameraIdledEventArgs()));
+            Device.BeginInvokeOnMainThread(() => CameraIdled?.Invoke(this, new CameraIdledEventArgs(new CameraPosition(_camera.Center))));
         }
 
         // The camera target sits at the centre of the padded area and the radius fits its shorter side;

@@ -23,12 +23,12 @@ namespace Rensaria.Services.Abstractions
         /// result.
         /// </summary>
         Task<GmsNearbyResult> GetPredictions(
-            LatLng position, int radiusInMeters, bool strictBounds);
+            LatLng position, int radiusInMeters, bool strictBounds = false);
 
         Task<GmsPlaceResult> GetPredictions(string searchText, LatLng position);
 
         Task<GmsPlaceResult> GetPredictions(
-            string searchText, LatLng position, int radiusInMeters, bool strictBounds);
+            string searchText, LatLng position, int radiusInMeters, bool strictBounds = false);
 
         Task<Response> ReverseGeocodeAsync(LatLng position);
     }

@@ -5,9 +5,12 @@ namespace Rensaria.Services.Internals
     /// </summary>
     public class CarViewModelForTransfer
     {
+        /// <summary>
+        /// The car family (category) the car belongs to.
+        /// </summary>
         public long Id { get; set; }
 
-        public string Description { get; set; }
+        public decimal? EstimatedPrice { get; set; }
 
         public FuelType FuelType { get; set; }
 

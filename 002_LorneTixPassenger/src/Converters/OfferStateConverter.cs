@@ -18,9 +18,9 @@ namespace LorneTix.Passenger.Converters
 
             // Statuses ordered before Offered show their own enum name, which relies on the enum's
             // numeric order.
-            if ((int)item.OrderStatus < (int)OfferOrderStatus.Offered)
+            if ((int)item.OrderStatus < (int)OfferOrderStatus.Dispatched)
                 return item.OrderStatus.ToString();
-            if (item.OrderStatus != OfferOrderStatus.Offered)
+            if (item.OrderStatus != OfferOrderStatus.Dispatched)
                 return "Unknown";
 
             var rideStatus = item.RideStatus;

@@ -16,8 +16,7 @@ namespace LorneTix.Passenger.Converters
                 : status)
             {
                 case OfferOrderStatus.Canceled: return "CANCELED";
-                case OfferOrderStatus.Completed: return "COMPLETED";
-                case OfferOrderStatus.Declined: return "DECLINED";
+                case OfferOrderStatus.Done: return "COMPLETED";
                 default:
                     // Other statuses are shown as their enum name in upper case, using the current
                     // culture.

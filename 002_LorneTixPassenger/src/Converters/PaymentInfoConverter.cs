@@ -13,7 +13,7 @@ namespace LorneTix.Passenger.Converters
             // value throws here.
             var successCash = Enum.TryParse(value.ToString(), out PaymentMethodExtended paymentEnum);
             return !successCash || paymentEnum == PaymentMethodExtended.Cash ||
-                   paymentEnum == PaymentMethodExtended.Other
+                   paymentEnum == PaymentMethodExtended.Unknown
                 ? "CASH"
                 : "PAID";
         }

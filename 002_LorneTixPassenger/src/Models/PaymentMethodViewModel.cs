@@ -70,8 +70,19 @@ namespace LorneTix.Passenger.Models
         public string Image { get; private set; }
         public bool IsEnabled { get; set; }
 
+        private bool _deleteEnabled = true;
+
         /// <summary>
-        /// Exact, case-sensitive match on Type. Null, "(none)" or any other text maps to None.
+        /// Whether the wallet offers to delete this method; off while its deletion runs.
+        /// </summary>
+        public bool DeleteEnabled
+        {
+            get => _deleteEnabled;
+            set => SetProperty(ref _deleteEnabled, value);
+        }
+
+        /// <summary>
+        /// Exact, case-sensitive match on Type. Null, "(none)" or any other text maps to Unknown.
         /// </summary>
         public PaymentMethodExtended PaymentMethodType
         {
@@ -91,7 +102,7 @@ namespace LorneTix.Passenger.Models
                 }
                 else
                 {
-                    return PaymentMethodExtended.None;
+                    return PaymentMethodExtended.Unknown;
                 }
             }
         }

@@ -240,11 +240,11 @@ namespace LorneTix.Passenger.ViewModels
 
             var options = new TokenCreateOptions
             {
-                Card = new CreditCardOptions()
+                Card = new TokenCardOptions()
                 {
                     Number = card,
-                    ExpYear = year,
-                    ExpMonth = month,
+                    ExpYear = year.ToString(),
+                    ExpMonth = month.ToString(),
                     Cvc = this.CVV,
                     Name = this.Name
                 }

@@ -99,7 +99,7 @@ namespace LorneTix.Passenger.ViewModels
 
         public override Task OnEnter(INavigationParameters parameters)
         {
-            Model.IsAegeanFoodVisible = false;
+            Model.IsObnozaFoodVisible = false;
             Model.IsFoodHistoryVisible = false;
             Model.EventAggregator.GetEvent<BookLaterAvailabilityEvent>().Publish(false);
             // The result is thrown away, so the navigation mode has no effect on how this state is

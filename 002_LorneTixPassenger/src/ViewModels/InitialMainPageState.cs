@@ -52,7 +52,7 @@ namespace LorneTix.Passenger.ViewModels
         {
             await base.OnEnter(parameters);
 
-            Model.IsAegeanFoodVisible = true;
+            Model.IsObnozaFoodVisible = true;
             Model.IsFoodHistoryVisible = false;
 
             Model.KeyboardHelper.HideKeyboard();

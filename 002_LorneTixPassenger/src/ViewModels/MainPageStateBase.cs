@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using LorneTix.Passenger.Services;
@@ -109,7 +110,7 @@ namespace LorneTix.Passenger.ViewModels
             set => SetProperty(ref _isLocationAddressVisible, value);
         }
 
-        protected MainPageViewModel Model { get; }
+        public MainPageViewModel Model { get; }
 
         public virtual Task OnExit(INavigationParameters parameters)
         {
@@ -163,6 +164,23 @@ namespace LorneTix.Passenger.ViewModels
         public virtual Task ProcessNotification(IDictionary<string, object> args)
         {
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Takes the assigned driver, the trip's pickup and drop-off pins and the routes off the
+        /// map, so the next trip draws its own.
+        /// </summary>
+        protected void RemoveTripFromMap()
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                foreach (var pin in Model.Map.Pins.Where(x => x.Label == "THE_DRIVER" || x.Label == "TRIP_PICKUP_PIN" || x.Label == "TRIP_DROPOFF_PIN").ToList())
+                {
+                    Model.Map.Pins.Remove(pin);
+                }
+
+                Model.Map.Polylines.Clear();
+            });
         }
 
         protected MainPageStateBase(MainPageViewModel model)

@@ -35,6 +35,7 @@ using Location = Xamarin.Essentials.Location;
 using LatLng = Rensaria.Services.Abstractions.Models.LatLng;
 using Distance = Xamarin.Forms.GoogleMaps.Distance;
 using Polyline = Xamarin.Forms.GoogleMaps.Polyline;
+using PaymentMethodViewModel = LorneTix.Passenger.Models.PaymentMethodViewModel;
 using Plugin.FirebasePushNotification;
 using Stripe;
 using Xamarin.Essentials;
@@ -512,7 +513,7 @@ namespace LorneTix.Passenger.ViewModels
             BookLaterCommand = new DelegateCommand(() =>
             {
                 eventAggregator.GetEvent<MasterDetailWorkAroundNavigateEvent>().Publish(
-                    new NavigationContext { Path = "BOOK_LATER" });
+                    new NavigationContext { Path = "BOOK_LATER", Parameters = new NavigationParameters() });
             });
 
             NavigateToOrdersHistoryCommand = new DelegateCommand(async () =>
@@ -1968,7 +1969,7 @@ namespace LorneTix.Passenger.ViewModels
                 // A card id is sent only for card payments and PayPal metadata only for PayPal;
                 // otherwise each is an empty string. The local copy changes only after the server
                 // call succeeds.
-                var stripeCardId = extPaymentMethod == PaymentMethodExtended.Card ? paymentMethod.CardInfo.Id : string.Empty;
+                var stripeCardId = extPaymentMethod == PaymentMethodExtended.CreditCard ? paymentMethod.CardInfo.Id : string.Empty;
                 var payPalClientMetadataId = extPaymentMethod == PaymentMethodExtended.PayPal ? CrossPayPalManager.Current.ClientMetadataId : string.Empty;
 
                 await ApiServices.UpdateBookingPaymentMethod(new UpdateBookingRequestPaymentMethod
@@ -2521,7 +2522,7 @@ namespace LorneTix.Passenger.ViewModels
                 // only after WhenAll, so both writes have finished.
                 var favoriteAddressesTask = Task.Run(async () => favoriteAddresses = await PassengerService.GetFavoriteAddresses(false));
                 // Only the 10 most recent bookings are listed.
-                var recentBookingsTask = Task.Run(async () => recentBookings = await ApiServices.GetTorrizoBookingRecentHistory(skip: 0, limit: 10));
+                var recentBookingsTask = Task.Run(async () => recentBookings = await ApiServices.GetTorrizoBookingRecentHistory(skipCount: 0, takeCount: 10));
 
                 await Task.WhenAll(favoriteAddressesTask, recentBookingsTask);
 

@@ -22,6 +22,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using PaymentMethodViewModel = LorneTix.Passenger.Models.PaymentMethodViewModel;
 
 namespace LorneTix.Passenger.ViewModels
 {
@@ -77,6 +78,11 @@ namespace LorneTix.Passenger.ViewModels
         }
 
         public bool HasUpcomingRides => IsUpcomingRidesBusy || UpcomingRides.Count != 0;
+
+        /// <summary>
+        /// Completed rides also show their id and status in development environments.
+        /// </summary>
+        public bool IsDevEnv => SettingsService.IsDevEnv;
 
         public bool UpcomingRideIsBusy
         {
@@ -208,7 +214,7 @@ namespace LorneTix.Passenger.ViewModels
                 IsUpcomingRidesBusy = true;
                 // Only 10 bookings are requested. They are sorted here by pickup time after the
                 // server has chosen which 10 to return.
-                var items = await _clientService.GetUpcomingBookingRequests(limit: 10);
+                var items = await _clientService.GetUpcomingBookingRequests(takeCount: 10);
                 UpcomingRides.ReplaceRange(items.OrderBy(x => x.PickupDateTime).Select(Map));
                 // ReplaceRange changes the count without touching the busy flag, so the dependent
                 // property is raised by hand.
@@ -268,7 +274,7 @@ namespace LorneTix.Passenger.ViewModels
                             IsBusy = true;
                             await _clientService.CancelTransferBookingRequest(model.Id);
 
-                            var items = await _clientService.GetUpcomingBookingRequests(limit: 10);
+                            var items = await _clientService.GetUpcomingBookingRequests(takeCount: 10);
                             UpcomingRides.ReplaceRange(items.OrderBy(x => x.PickupDateTime).Select(Map));
                             RaisePropertyChanged(nameof(HasUpcomingRides));
                         }
@@ -444,10 +450,10 @@ namespace LorneTix.Passenger.ViewModels
                 return "Cash";
             if (model.PaymentMethod == PaymentMethodExtended.PayPal)
                 return _paymentMethods.SingleOrDefault(x => x.PaymentMethodType == PaymentMethodExtended.PayPal)?.PayPalInfo.Account ?? "PayPal";
-            if (model.PaymentMethod != PaymentMethodExtended.Stripe)
+            if (model.PaymentMethod != PaymentMethodExtended.CreditCard)
                 return "????";
 
-            var card = _paymentMethods.SingleOrDefault(x => x.PaymentMethodType == PaymentMethodExtended.Stripe && x.CardInfo.Id == model.StripeCardId);
+            var card = _paymentMethods.SingleOrDefault(x => x.PaymentMethodType == PaymentMethodExtended.CreditCard && x.CardInfo.Id == model.StripeCardId);
             return card != null ? $"**** {card.CardInfo.Last4}" : "Credit Card";
         }
 

@@ -1,5 +1,4 @@
 using Rensaria.Services.Abstractions;
-using Rensaria.Services.Abstractions.Constants;
 using Rensaria.Services.Abstractions.Models;
 using Rensaria.Services.Exceptions;
 using LorneTix.Passenger.Models;

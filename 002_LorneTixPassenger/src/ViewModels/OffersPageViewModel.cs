@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LorneTix.Passenger.Helpers;
 using LorneTix.Passenger.Models;
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.ViewModels.Base;

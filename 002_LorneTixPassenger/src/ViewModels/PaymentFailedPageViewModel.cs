@@ -15,6 +15,7 @@ using Prism.Navigation;
 using Prism.Services;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
+using PaymentMethodViewModel = LorneTix.Passenger.Models.PaymentMethodViewModel;
 
 namespace LorneTix.Passenger.ViewModels
 {
@@ -244,7 +245,7 @@ namespace LorneTix.Passenger.ViewModels
                     {
                         BookingId = Model.DriverBookingId,
                         PaymentMethod = PaymentMethod.PaymentMethodType,
-                        StripeCardId = paymentMethodType == PaymentMethodExtended.Stripe
+                        StripeCardId = paymentMethodType == PaymentMethodExtended.CreditCard
                             ? PaymentMethod.CardInfo.Id
                             : string.Empty,
                         PayPalClientMetadataId = paymentMethodType == PaymentMethodExtended.PayPal

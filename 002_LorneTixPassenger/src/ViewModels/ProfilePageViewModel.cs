@@ -10,7 +10,7 @@ using Rensaria.Services.Abstractions.Models;
 using Rensaria.Services.Internals;
 using LorneTix.Passenger.Events;
 using LorneTix.Passenger.Services;
-using LorneTix.Passenger.Services.CountryPhoneCodes;
+using static LorneTix.Passenger.Services.CountryPhoneCodes;
 using LorneTix.Passenger.ViewModels.Base;
 using FFImageLoading;
 using FFImageLoading.Cache;

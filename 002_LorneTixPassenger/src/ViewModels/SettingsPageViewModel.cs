@@ -30,6 +30,7 @@ namespace LorneTix.Passenger.ViewModels
 
         public string Version => _versionInfo.Version;
         public string Environment => SettingsService.Environment;
+        public bool IsDevOrTestEnv => SettingsService.IsDevOrTestEnv;
 
         public int BookTimeStepInMinutes
         {

@@ -1,4 +1,8 @@
+using System;
 using LorneTix.Passenger.Controls.TabView;
+using LorneTix.Passenger.Converters;
+using LorneTix.Passenger.Models;
+using Prism.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -7,6 +11,11 @@ namespace LorneTix.Passenger.Views
     [XamlCompilation( XamlCompilationOptions.Compile )]
     public partial class ChooseLocationsView : Grid
     {
+        /// <summary>
+        /// Kept as a field so the tab control's bindings and tabs are set after creation.
+        /// </summary>
+        private TabViewControl TabViewCtrl;
+
         public ChooseLocationsView()
         {
             // Assigns TabViewCtrl from the XAML, so it must run before SetTabIndex.
@@ -17,6 +26,426 @@ namespace LorneTix.Passenger.Views
         {
             // false switches tabs without animation.
             TabViewCtrl.SetPosition( position, false );
+        }
+
+        private void InitializeComponent()
+        {
+            Resources = new ResourceDictionary();
+            Resources.Add("HeaderTabTextFontSize", 12d);
+            Resources.Add("HeaderTabTextFontAttributes", FontAttributes.Bold);
+            Resources.Add("HeaderTabTextFontFamily", "Roboto-Bold");
+
+            var listViewStyle = new Style(typeof(ListView))
+            {
+                BasedOn = (Style)GetResource("BaseListStyle")
+            };
+            listViewStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(34, 16, 34, 0) });
+            listViewStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            listViewStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            listViewStyle.Setters.Add(new Setter { Property = ListView.RowHeightProperty, Value = 44 });
+            listViewStyle.Setters.Add(new Setter { Property = ListView.SelectionModeProperty, Value = ListViewSelectionMode.None });
+            listViewStyle.Setters.Add(new Setter { Property = ListView.SeparatorVisibilityProperty, Value = SeparatorVisibility.None });
+            listViewStyle.Setters.Add(new Setter { Property = ListView.VerticalScrollBarVisibilityProperty, Value = ScrollBarVisibility.Never });
+            Resources.Add("AddressLinkListViewStyle", listViewStyle);
+
+            var headerStyle = new Style(typeof(Label));
+            headerStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromHex("#ff000000") });
+            headerStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 14d });
+            headerStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = GetResource("Roboto-Regular") });
+            headerStyle.Setters.Add(new Setter { Property = Label.LineBreakModeProperty, Value = LineBreakMode.TailTruncation });
+            headerStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            Resources.Add("AddressLinkHeaderStyle", headerStyle);
+
+            var detailsStyle = new Style(typeof(Label));
+            detailsStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromHex("#ff9e9e9e") });
+            detailsStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 12d });
+            detailsStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = GetResource("Roboto-Light") });
+            detailsStyle.Setters.Add(new Setter { Property = Label.LineBreakModeProperty, Value = LineBreakMode.TailTruncation });
+            detailsStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            detailsStyle.Setters.Add(new Setter
+            {
+                Property = VisualElement.MinimumHeightRequestProperty,
+                Value = Device.RuntimePlatform == Device.iOS ? 15d : 16d
+            });
+            Resources.Add("AddressLinkDetailsStyle", detailsStyle);
+
+            var locationTemplate = CreateAddressWithDetailsTemplate();
+            Resources.Add("LocationTemplate", locationTemplate);
+            var poiTemplate = CreateAddressHeaderTemplate();
+            Resources.Add("POITemplate", poiTemplate);
+            var emptyListTemplate = CreateNoDataTemplate();
+            Resources.Add("EmptyListTemplate", emptyListTemplate);
+            var errorListTemplate = new DataTemplate(new dj { parentValues = new object[] { this } }.LoadDataTemplate);
+            Resources.Add("ErrorListTemplate", errorListTemplate);
+
+            Resources.Add("CurrencyConverter", new CurrencyConverter());
+            Resources.Add("MainPageStateToBooleanConverter", new MainPageStateToBooleanConverter());
+
+            var poiTemplateSelector = new EmptyItemTemplateSelector
+            {
+                EmptyItem = AddressLink.Empty,
+                ErrorItem = AddressLink.Error,
+                ItemTemplate = poiTemplate,
+                EmptyTemplate = emptyListTemplate,
+                ErrorTemplate = errorListTemplate
+            };
+            Resources.Add("POITemplateSelector", poiTemplateSelector);
+
+            var emptyItemTemplateSelector = new EmptyItemTemplateSelector
+            {
+                EmptyItem = AddressLink.Empty,
+                ErrorItem = AddressLink.Error,
+                ItemTemplate = locationTemplate,
+                EmptyTemplate = emptyListTemplate,
+                ErrorTemplate = errorListTemplate
+            };
+            Resources.Add("EmptyItemTemplateSelector", emptyItemTemplateSelector);
+
+            HorizontalOptions = LayoutOptions.FillAndExpand;
+            VerticalOptions = LayoutOptions.FillAndExpand;
+            Padding = new Thickness(0);
+            Margin = new Thickness(0);
+            RowSpacing = 0;
+            ColumnSpacing = 0;
+
+            var predictionsList = new ListView
+            {
+                ItemTemplate = locationTemplate,
+                BackgroundColor = (Color)GetResource("WhiteColor"),
+                HasUnevenRows = true,
+                SelectionMode = ListViewSelectionMode.None,
+                SeparatorVisibility = SeparatorVisibility.None,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            predictionsList.SetBinding(ListView.ItemsSourceProperty, "Predictions");
+            predictionsList.SetBinding(ListView.IsRefreshingProperty, "IsPredictionsBusy");
+            predictionsList.Behaviors.Add(CreateItemTappedBehavior("LocationTappedCommand", "Item"));
+            Children.Add(predictionsList);
+
+            TabViewCtrl = new TabViewControl
+            {
+                HeaderBackgroundColor = Color.Transparent,
+                HeaderTabTextFontFamily = (string)GetResource("Roboto-Bold"),
+                HeaderTabTextFontSize = 12d,
+                HeaderTabTextColor = (Color)GetResource("BlackColor"),
+                HeaderSelectionUnderlineColor = (Color)GetResource("WhiteColor"),
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                BackgroundColor = (Color)GetResource("WhiteColor")
+            };
+            TabViewCtrl.SetBinding(VisualElement.IsVisibleProperty,
+                new Binding("IsPredictionsVisible", converter: (IValueConverter)GetResource("NotConverter")));
+            TabViewCtrl.SetBinding(TabViewControl.SelectedTabIndexProperty, "SelectedTabIndex");
+            TabViewCtrl.Behaviors.Add(CreateItemTappedBehavior("QuickLinksTappedCommand", null));
+
+            TabViewCtrl.ItemSource.Add(CreateTabItem("RECENT", "recent_tab.png", "recent_tab_inactive.png",
+                "RecentLocations", emptyItemTemplateSelector));
+            TabViewCtrl.ItemSource.Add(CreateTabItem("FAVORITES", "favorite_tab.png", "favorite_tab_inactive.png",
+                "FavoriteLocations", emptyItemTemplateSelector));
+            TabViewCtrl.ItemSource.Add(CreateTabItem("POI", "locations_tab.png", "locations_tab_inactive.png",
+                "PointsOfInterest", poiTemplateSelector));
+
+            Children.Add(TabViewCtrl);
+        }
+
+        private TabItem CreateTabItem(string headerText, string icon, string inactiveIcon, string itemsSourcePath, DataTemplate itemTemplate)
+        {
+            var tabItem = new TabItem();
+            tabItem.SetValue(TabItem.HeaderTextProperty, headerText);
+            tabItem.SetValue(TabItem.HeaderIconProperty, ImageSource.FromFile(icon));
+            tabItem.SetValue(TabItem.HeaderInactiveIconProperty, ImageSource.FromFile(inactiveIcon));
+            tabItem.HeaderIconSize = 20d;
+            // These casts only succeed because InitializeComponent stored the values as double,
+            // string and FontAttributes; changing a stored type breaks every tab.
+            tabItem.HeaderTabTextFontSize = (double)Resources["HeaderTabTextFontSize"];
+            tabItem.HeaderTabTextFontFamily = (string)Resources["HeaderTabTextFontFamily"];
+            tabItem.HeaderTabTextFontAttributes = (FontAttributes)Resources["HeaderTabTextFontAttributes"];
+
+            var listView = new ListView
+            {
+                ItemTemplate = itemTemplate,
+                HasUnevenRows = true,
+                BackgroundColor = (Color)GetResource("WhiteColor"),
+                Style = (Style)Resources["AddressLinkListViewStyle"]
+            };
+            // The path is resolved against the inherited binding context, so each tab list binds
+            // directly to a view-model collection.
+            listView.SetBinding(ListView.ItemsSourceProperty, itemsSourcePath);
+            listView.Behaviors.Add(CreateItemTappedBehavior("LocationTappedCommand", "Item"));
+
+            tabItem.SetValue(TabItem.ContentProperty, listView);
+            return tabItem;
+        }
+
+        private static EventToCommandBehavior CreateItemTappedBehavior(string commandPath, string eventArgsParameterPath)
+        {
+            var behavior = new EventToCommandBehavior
+            {
+                EventName = "ItemTapped"
+            };
+            behavior.SetBinding(EventToCommandBehavior.CommandProperty, commandPath);
+            // A null path leaves EventArgsParameterPath unset, so the tab control passes its event
+            // args unchanged, unlike the list views, which pass only the tapped item.
+            if (eventArgsParameterPath != null)
+            {
+                behavior.EventArgsParameterPath = eventArgsParameterPath;
+            }
+            return behavior;
+        }
+
+        private object GetResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+            {
+                return value;
+            }
+            // Lookup falls back to application-wide resources only when this view's dictionary
+            // lacks the key; a key missing from both throws from the indexer.
+            return Application.Current.Resources[key];
+        }
+
+        private DataTemplate CreateAddressWithDetailsTemplate()
+        {
+            // The factory runs once per cell, so each row gets its own button, labels and
+            // separator rather than sharing instances.
+            return new DataTemplate(() =>
+            {
+                var favoriteButton = CreateFavoriteButton();
+
+                var headerLabel = new Label
+                {
+                    Style = FindStyle("AddressLinkHeaderStyle")
+                };
+                headerLabel.SetBinding(Label.TextProperty, "Header");
+
+                var detailsLabel = new Label
+                {
+                    Style = FindStyle("AddressLinkDetailsStyle"),
+                    VerticalOptions = LayoutOptions.FillAndExpand
+                };
+                detailsLabel.SetBinding(Label.TextProperty, "Details");
+
+                var textStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Vertical,
+                    Margin = new Thickness(10, 0, 0, 0),
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                textStack.Children.Add(headerLabel);
+                textStack.Children.Add(detailsLabel);
+                // The separator is added last and ends the text column, so it sits under the
+                // details text rather than across the favourite button.
+                textStack.Children.Add(CreateSeparator());
+
+                // Both row styles request a height of 40, the same as the favourite button.
+                var rowStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    HeightRequest = 40
+                };
+                rowStack.Children.Add(favoriteButton);
+                rowStack.Children.Add(textStack);
+
+                return new ViewCell { View = rowStack };
+            });
+        }
+
+        /// <summary>
+        /// Same layout as the details row without the details label; the header centres and expands
+        /// to take the space the details would have used.
+        /// </summary>
+        private DataTemplate CreateAddressHeaderTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var favoriteButton = CreateFavoriteButton();
+
+                var headerLabel = new Label
+                {
+                    Style = FindStyle("AddressLinkHeaderStyle"),
+                    VerticalOptions = LayoutOptions.CenterAndExpand
+                };
+                headerLabel.SetBinding(Label.TextProperty, "Header");
+
+                var textStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Vertical,
+                    Margin = new Thickness(10, 0, 0, 0),
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.FillAndExpand
+                };
+                textStack.Children.Add(headerLabel);
+                textStack.Children.Add(CreateSeparator());
+
+                var rowStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    HeightRequest = 40
+                };
+                rowStack.Children.Add(favoriteButton);
+                rowStack.Children.Add(textStack);
+
+                return new ViewCell { View = rowStack };
+            });
+        }
+
+        private ImageButton CreateFavoriteButton()
+        {
+            var favoriteButton = new ImageButton
+            {
+                WidthRequest = 40,
+                HeightRequest = 40,
+                Padding = new Thickness(10),
+                BackgroundColor = Color.Transparent
+            };
+            favoriteButton.SetBinding(ImageButton.SourceProperty, "ImageSource");
+            // The command lives on the view's BindingContext, not on the row item, so the binding
+            // is sourced from this view; the row item itself is passed as the parameter.
+            favoriteButton.SetBinding(ImageButton.CommandProperty,
+                new Binding("BindingContext.ToggleFavoriteAddressCommand", source: this));
+            favoriteButton.SetBinding(ImageButton.CommandParameterProperty, ".");
+            return favoriteButton;
+        }
+
+        /// <summary>
+        /// A one-unit, full-width line placed at the bottom of its column.
+        /// </summary>
+        private static BoxView CreateSeparator()
+        {
+            return new BoxView
+            {
+                HeightRequest = 1,
+                BackgroundColor = Color.FromRgb(238, 239, 239),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.End
+            };
+        }
+
+        /// <summary>
+        /// Walks from this view up through its parents, then the application; the first dictionary
+        /// holding the key wins, so a nearer definition hides an outer one. Returns null when no
+        /// level has the key or the value is not a Style.
+        /// </summary>
+        private Style FindStyle(string key)
+        {
+            // Parents are only set once the view is in a tree, so a lookup made earlier reaches
+            // only this view's own resources and the application's.
+            for (Element element = this; element != null; element = element.Parent)
+            {
+                if (element is VisualElement visual && visual.Resources != null
+                    && visual.Resources.TryGetValue(key, out var value))
+                {
+                    return value as Style;
+                }
+            }
+
+            if (Application.Current?.Resources != null
+                && Application.Current.Resources.TryGetValue(key, out var appValue))
+            {
+                return appValue as Style;
+            }
+
+            return null;
+        }
+
+        // Cell shown when a list has nothing to display.
+        private static DataTemplate CreateNoDataTemplate()
+        {
+            // The lambda runs once per created cell, so each cell gets its own labels instead of
+            // sharing one view.
+            return new DataTemplate(() =>
+            {
+                var layout = new StackLayout
+                {
+                    Orientation = StackOrientation.Vertical
+                };
+
+                var noDataLabel = new Label
+                {
+                    Text = "No available data",
+                    HorizontalOptions = LayoutOptions.Center,
+                    FontSize = 14
+                };
+                // Dynamic resources follow later changes to the keyed value, so the theme can
+                // restyle this label.
+                noDataLabel.SetDynamicResource(Label.TextColorProperty, "BlackColor");
+                noDataLabel.SetDynamicResource(Label.FontFamilyProperty, "Roboto-Regular");
+                layout.Children.Add(noDataLabel);
+
+                // The grey is fixed, so this label won't follow a color-resource change.
+                var refreshHintLabel = new Label
+                {
+                    Text = "please pull to refresh",
+                    HorizontalOptions = LayoutOptions.Center,
+                    TextColor = Color.FromHex("#9E9E9E"),
+                    FontSize = 12
+                };
+                refreshHintLabel.SetDynamicResource(Label.FontFamilyProperty, "Roboto-Light");
+                layout.Children.Add(refreshHintLabel);
+
+                return new ViewCell
+                {
+                    View = layout
+                };
+            });
+        }
+
+        private sealed partial class dj {
+            internal object[] parentValues;
+
+
+            /// <summary>
+            /// Each call builds new views, so rows never share a cell.
+            /// </summary>
+            internal object LoadDataTemplate() {
+                ViewCell cell = new ViewCell();
+                StackLayout layout = new StackLayout();
+                layout.Orientation = StackOrientation.Vertical;
+
+                Label w0 = new Label();
+                w0.Text = "We are sorry, but an error has occured";
+                w0.HorizontalOptions = LayoutOptions.Center;
+                // The cast throws if the resource stored under this key is not a Color; the font
+                // casts below likewise need strings.
+                w0.TextColor = (Color)FindResource("BlackColor");
+                w0.FontFamily = (string)FindResource("Roboto-Regular");
+                w0.FontSize = 14;
+                layout.Children.Add(w0);
+
+                Label w1 = new Label();
+                w1.Text = "please pull to refresh";
+                w1.HorizontalOptions = LayoutOptions.Center;
+                // Equal channels at full alpha give an opaque grey that does not follow shared
+                // styles.
+                w1.TextColor = new Color(0.6196078658103943D, 0.6196078658103943D, 0.6196078658103943D, 1D);
+                w1.FontFamily = (string)FindResource("Roboto-Light");
+                w1.FontSize = 12;
+                layout.Children.Add(w1);
+
+                cell.View = layout;
+                return cell;
+            }
+
+            /// <summary>
+            /// Searches parentValues in order, checking each entry's own resources, then
+            /// application resources. The first match wins, so a nearer key shadows an app-level
+            /// one. A missing key throws instead of returning null.
+            /// </summary>
+            private object FindResource(string key) {
+                if (parentValues != null) {
+                    foreach (object parent in parentValues) {
+                        if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out object value))
+                            return value;
+                        if (parent is ResourceDictionary dictionary && dictionary.TryGetValue(key, out object dictionaryValue))
+                            return dictionaryValue;
+                    }
+                }
+                if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out object appValue))
+                    return appValue;
+                throw new InvalidOperationException($"StaticResource not found for key {key}");
+            }
         }
     }
 }

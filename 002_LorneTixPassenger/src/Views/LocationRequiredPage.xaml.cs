@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace LorneTix.Passenger.Views
 {
-    [XamlFilePath("Views/LocationRequiredPage.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LocationRequiredPage : ContentPage
     {
         public LocationRequiredPage()

@@ -2,6 +2,7 @@
 using LorneTix.Passenger.Events;
 using Prism.Events;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace LorneTix.Passenger.Views
@@ -28,7 +29,7 @@ namespace LorneTix.Passenger.Views
         {
             base.OnAppearing();
 
-            On<iOS>().SafeAreaInsets(); 
+            ((Xamarin.Forms.Page)this).On<iOS>().SafeAreaInsets();
         }
 
         private void MasterDetailPage_OnIsPresentedChanged(object sender, System.EventArgs e)

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using IMapService = LorneTix.Passenger.Services.IMapService;
 using LatLng = Android.Gms.Maps.Model.LatLng;
+using Marker = Android.Gms.Maps.Model.Marker;
 
 namespace LorneTix.Passenger.Droid.Services
 {

@@ -387,7 +387,7 @@ namespace LorneTix.Passenger.ViewModels.Offers
                         Address = addressLink.Address,
                         Description = addressLink.Header,
                         LatLng = addressLink.Location,
-                        Type = FavoriteAddressType.Stored
+                        Type = FavoriteAddressType.Other
                     });
                 }
 
@@ -555,7 +555,7 @@ namespace LorneTix.Passenger.ViewModels.Offers
 
                 // Both lists start empty and are overwritten inside the tasks. Task.WhenAll
                 // rethrows if either call fails, so a partial result never reaches the list.
-                await Task.WhenAll(new[]
+                await Task.WhenAll(new Task[]
                 {
                     Task.Run(async () => favoriteAddresses = await _passengerService.GetFavoriteAddresses(false)),
                     Task.Run(async () => recentBookings = await _apiServices.GetTorrizoBookingRecentHistory())

@@ -1,0 +1,268 @@
+using System;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using LorneTix.Passenger.Events;
+using LorneTix.Passenger.Services;
+using LorneTix.Passenger.Views;
+using Prism.Commands;
+using Prism.Navigation;
+using Rensaria.Services.Abstractions.Models;
+using Xamarin.Forms;
+using PaymentMethodViewModel = LorneTix.Passenger.Models.PaymentMethodViewModel;
+
+namespace LorneTix.Passenger.ViewModels
+{
+    /// <summary>
+    /// Map page state while the passenger is on the way to the drop-off: the route, the arrival
+    /// time, and changes of drop-off or payment method. One shared instance per page model,
+    /// created by Initialize.
+    /// </summary>
+    public sealed class OnTripMainPageState : MainPageStateBase
+    {
+        private readonly View _header;
+        private readonly View _footer;
+        private IDisposable _driverUpdates;
+        private string _estimatedTimeOfArrival;
+        private string _paymentMethod;
+        private string _paymentMethodImage;
+        private bool _isExpaneded = true;
+        private bool _isOnChangeDropoff;
+
+        public static OnTripMainPageState Instance { get; private set; }
+
+        public override string NavBarTitle => "On Trip";
+
+        public override string NavBarButtonImage => "burger_onmap.png";
+
+        public override GridLength MapHeight => new GridLength(1, GridUnitType.Star);
+
+        public override bool IsMenuButtonVisible => false;
+
+        public override bool IsRecenterButtonVisible => true;
+
+        public override bool IsChooseVehicleCtrlVisible => false;
+
+        public string DropoffAddress
+        {
+            get
+            {
+                var dropoff = Model.AssignedBookingData?.DropoffLocation;
+                return dropoff == null ? null : (!string.IsNullOrWhiteSpace(dropoff.Name) ? dropoff.Name : dropoff.Address);
+            }
+        }
+
+        /// <summary>
+        /// Arrival clock time, "HH:mm", set from the route on each driver update.
+        /// </summary>
+        public string EstimatedTimeOfArrival
+        {
+            get => _estimatedTimeOfArrival;
+            set => SetProperty(ref _estimatedTimeOfArrival, value);
+        }
+
+        /// <summary>
+        /// Name of the payment method of the ride, as the wallet shows it.
+        /// </summary>
+        public string PaymentMethod
+        {
+            get => _paymentMethod;
+            private set => SetProperty(ref _paymentMethod, value);
+        }
+
+        public string PaymentMethodImage
+        {
+            get => _paymentMethodImage;
+            private set => SetProperty(ref _paymentMethodImage, value);
+        }
+
+        /// <summary>
+        /// Whether the arrival time and payment rows are shown.
+        /// </summary>
+        public bool IsExpaneded
+        {
+            get => _isExpaneded;
+            set => SetProperty(ref _isExpaneded, value);
+        }
+
+        public bool IsOnChangeDropoff
+        {
+            get => _isOnChangeDropoff;
+            set => SetProperty(ref _isOnChangeDropoff, value);
+        }
+
+        public DelegateCommand ChangeDropoffCommand { get; }
+
+        public DelegateCommand CancelChangeDropoffCommand { get; }
+
+        public DelegateCommand ChangePaymentMethodCommand { get; }
+
+        public DelegateCommand ExpandCollapseCommand { get; }
+
+        public DelegateCommand MenuCommand { get; }
+
+        public DelegateCommand CancelCommand { get; }
+
+        /// <summary>
+        /// The trip cannot be left from the phone.
+        /// </summary>
+        public override bool OnBackButtonPressed() => false;
+
+        public override async Task OnEnter(INavigationParameters parameters)
+        {
+            await base.OnEnter(parameters);
+
+            Model.IsObnozaFoodVisible = false;
+            Model.IsFoodHistoryVisible = false;
+            Model.EventAggregator.GetEvent<BookLaterAvailabilityEvent>().Publish(false);
+            Model.IsToggleMapTypeButtonVisible = false;
+            Model.IsMarkerVisible = false;
+            Model.IsWhereToVisible = false;
+            Model.HideDriverPins();
+
+            IsOnChangeDropoff = false;
+            RaisePropertyChanged(nameof(DropoffAddress));
+
+            _header.IsVisible = true;
+            _footer.IsVisible = true;
+
+            _driverUpdates?.Dispose();
+            _driverUpdates = Observable
+                .Interval(TimeSpan.FromSeconds(Model._settingsService.GetValueOrDefault("RefreshIntervalInSeconds", 10)))
+                .Subscribe(async x => await Model.UpdateDriverLocationAsync(nameof(OnTripMainPageState)));
+
+            await Task.WhenAll(
+                Model.UpdateDriverLocationAsync(nameof(OnTripMainPageState)),
+                RefreshPaymentMethodAsync());
+        }
+
+        public override Task OnExit(INavigationParameters parameters)
+        {
+            _driverUpdates?.Dispose();
+            _driverUpdates = null;
+
+            // Leaving for the drop-off choice keeps the trip on the map.
+            if (!parameters.ContainsKey("LocationMode"))
+            {
+                RemoveTripFromMap();
+                EstimatedTimeOfArrival = null;
+            }
+
+            _header.IsVisible = false;
+            _footer.IsVisible = false;
+
+            return base.OnExit(parameters);
+        }
+
+        /// <summary>
+        /// Takes the payment method the wallet returns and sets it on the ride.
+        /// </summary>
+        public override bool OnNavigatedTo(INavigationParameters parameters)
+        {
+            if (!parameters.ContainsKey(nameof(PaymentMethodViewModel)))
+            {
+                return false;
+            }
+
+            var paymentMethod = parameters.GetValue<PaymentMethodViewModel>(nameof(PaymentMethodViewModel));
+
+            Task.Run(async () =>
+            {
+                if (paymentMethod != null && await Model.ChangePaymentMethodImplAsync(paymentMethod))
+                {
+                    await RefreshPaymentMethodAsync();
+                }
+            });
+
+            return true;
+        }
+
+        public static void Initialize(MainPageViewModel model)
+        {
+            Instance = new OnTripMainPageState(model);
+        }
+
+        private OnTripMainPageState(MainPageViewModel model) : base(model)
+        {
+            // The new drop-off is chosen in the location state, which sends it and comes back.
+            ChangeDropoffCommand = new DelegateCommand(async () =>
+            {
+                IsOnChangeDropoff = true;
+                await Model.GoToState(ChooseLocationsMainPageState.Instance, new NavigationParameters
+                {
+                    { "LocationMode", LocationMode.OnTripDropOff }
+                });
+            });
+
+            CancelChangeDropoffCommand = new DelegateCommand(() => IsOnChangeDropoff = false);
+
+            ChangePaymentMethodCommand = new DelegateCommand(async () =>
+            {
+                await Model.NavigationService.NavigateToViewModelAsync<WalletPageViewModel>(new NavigationParameters
+                {
+                    { "useMode", "selectPaymentMethod" }
+                });
+            });
+
+            ExpandCollapseCommand = new DelegateCommand(() => IsExpaneded = !IsExpaneded);
+
+            MenuCommand = new DelegateCommand(() => Model.OpenMenuCommand.Execute());
+
+            CancelCommand = new DelegateCommand(() => IsOnChangeDropoff = false);
+
+            Model.PropertyChanged += (sender, args) =>
+            {
+                if (args.PropertyName == nameof(MainPageViewModel.AssignedBookingData))
+                {
+                    RaisePropertyChanged(nameof(DropoffAddress));
+                }
+            };
+
+            _header = new OnTripHeaderView
+            {
+                BindingContext = this,
+                IsVisible = false
+            };
+
+            _footer = new OnTripMainPageStateView
+            {
+                BindingContext = this,
+                IsVisible = false
+            };
+
+            Model.Page.AddHeader(_header);
+            Model.Page.AddFooter(_footer);
+        }
+
+        /// <summary>
+        /// Finds the ride's payment method among the passenger's, for its name and picture; the
+        /// card is matched by its id.
+        /// </summary>
+        private async Task RefreshPaymentMethodAsync()
+        {
+            var data = Model.AssignedBookingData;
+
+            if (data == null)
+            {
+                return;
+            }
+
+            PaymentMethodViewModel method = null;
+
+            try
+            {
+                var methods = (await Model.PassengerService.GetPaymentMethods(false, true))?.Items;
+
+                method = methods?.FirstOrDefault(x => x.PaymentMethodType == data.PaymentMethod &&
+                                                      (data.PaymentMethod != PaymentMethodExtended.CreditCard || x.CardInfo?.Id == data.StripeCardId));
+            }
+            catch (Exception exception)
+            {
+                Model.TrackError(exception);
+            }
+
+            PaymentMethod = method?.Name ?? data.PaymentMethod.ToString();
+            PaymentMethodImage = method?.Image ?? "creditcard.png";
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorneTix.Passenger.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AddCreditCardPage : ContentPage
+    {
+        public AddCreditCardPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

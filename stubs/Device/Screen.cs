@@ -1,0 +1,483 @@
+// Stand-in for the phone's screen: what the running app shows (the current page, the popups and
+// dialogs above it) as text, and the finger's taps, typing and the back button on it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+using Application = Xamarin.Forms.Application;
+
+namespace LorneTix.Device
+{
+    internal static class Screen
+    {
+        /// <summary>The page the user sees: the top of the navigation, master-detail and modal stacks.</summary>
+        public static Page CurrentPage()
+        {
+            var page = Application.Current?.MainPage;
+            while (page != null)
+            {
+                var modal = page.Navigation.ModalStack.LastOrDefault();
+                if (modal != null && modal != page)
+                {
+                    page = modal;
+                    continue;
+                }
+
+                switch (page)
+                {
+                    case MasterDetailPage master:
+                        page = master.IsPresented ? master.Master : master.Detail;
+                        continue;
+                    case NavigationPage navigation when navigation.CurrentPage != null:
+                        page = navigation.CurrentPage;
+                        continue;
+                    case TabbedPage tabs when tabs.CurrentPage != null:
+                        page = tabs.CurrentPage;
+                        continue;
+                }
+
+                return page;
+            }
+
+            return null;
+        }
+
+        private static IReadOnlyList<PopupPage> Popups()
+        {
+            var popups = PopupNavigation.Instance.PopupStack;
+            foreach (var popup in popups)
+            {
+                Platform.GetRenderer(popup);
+            }
+
+            return popups;
+        }
+
+        /// <summary>What the screen shows, top layer last: the page, its popups, then open dialogs.</summary>
+        public static string Describe(List<object> dialogs)
+        {
+            var text = new StringBuilder();
+            var page = CurrentPage();
+            if (page == null)
+            {
+                return "(no page)" + Environment.NewLine;
+            }
+
+            text.AppendLine("page: " + Name(page) + (string.IsNullOrEmpty(page.Title) ? string.Empty : " \"" + page.Title + "\""));
+            Walk(page, 1, text);
+            foreach (var popup in Popups())
+            {
+                text.AppendLine("popup: " + popup.GetType().Name);
+                Walk(popup, 1, text);
+            }
+
+            foreach (var dialog in dialogs)
+            {
+                switch (dialog)
+                {
+                    case AlertArguments alert:
+                        text.AppendLine("alert: " + alert.Title + " | " + alert.Message + " [" + alert.Accept + "]" + (alert.Cancel == null ? string.Empty : " [" + alert.Cancel + "]"));
+                        break;
+                    case ActionSheetArguments sheet:
+                        text.AppendLine("sheet: " + sheet.Title + " " + string.Join(" ", new[] { sheet.Destruction }.Concat(sheet.Buttons).Append(sheet.Cancel).Where(b => b != null).Select(b => "[" + b + "]")));
+                        break;
+                }
+            }
+
+            return text.ToString();
+        }
+
+        private static string Name(Page page) => page.GetType().Name;
+
+        private static void Walk(Element element, int depth, StringBuilder text)
+        {
+            foreach (var child in Children(element))
+            {
+                if (child is VisualElement visual && !visual.IsVisible)
+                {
+                    continue;
+                }
+
+                var line = Line(child);
+                if (line != null)
+                {
+                    text.Append(' ', depth * 2).AppendLine(line);
+                }
+
+                if (!(child is Cell) || line == null)
+                {
+                    Walk(child, depth, text);
+                }
+            }
+        }
+
+        /// <summary>The children shown on screen: list rows from their templates, else the logical children.</summary>
+        private static IEnumerable<Element> Children(Element element)
+        {
+            if (element is ListView list)
+            {
+                return Cells(list);
+            }
+
+            if (element is ViewCell cell)
+            {
+                return cell.View == null ? Enumerable.Empty<Element>() : new[] { cell.View };
+            }
+
+            if (element is ItemsView items && items.ItemsSource != null)
+            {
+                return ItemsViewContent(items);
+            }
+
+            return ((IElementController)element).LogicalChildren.ToList();
+        }
+
+        private static IEnumerable<Element> Cells(ListView list)
+        {
+            foreach (var item in ((ITemplatedItemsView<Cell>)list).TemplatedItems.ToList())
+            {
+                if (item is IEnumerable group && !(item is Cell))
+                {
+                    foreach (var cell in group.OfType<Cell>())
+                    {
+                        yield return cell;
+                    }
+                }
+                else if (item is Cell cell)
+                {
+                    yield return cell;
+                }
+            }
+        }
+
+        private static IEnumerable<Element> ItemsViewContent(ItemsView items)
+        {
+            var position = items is CarouselView carousel ? carousel.Position : -1;
+            var index = 0;
+            foreach (var item in items.ItemsSource)
+            {
+                if (position < 0 || index == position)
+                {
+                    var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+                    if (template?.CreateContent() is View view)
+                    {
+                        view.BindingContext = item;
+                        yield return view;
+                    }
+                }
+
+                index++;
+            }
+        }
+
+        private static string Line(Element element)
+        {
+            var name = XamlName(element);
+            var tag = name == null ? string.Empty : " [" + name + "]";
+            var disabled = element is VisualElement visual && !visual.IsEnabled ? " (disabled)" : string.Empty;
+            switch (element)
+            {
+                case Label label:
+                    var text = label.FormattedText?.ToString() ?? label.Text;
+                    return string.IsNullOrWhiteSpace(text) ? null : "label: " + text + tag;
+                case Button button:
+                    return "button: " + button.Text + tag + disabled;
+                case ImageButton _:
+                    return "button:" + tag + disabled;
+                case Entry entry:
+                    return "entry" + tag + ": \"" + entry.Text + "\"" + (string.IsNullOrEmpty(entry.Placeholder) ? string.Empty : " (" + entry.Placeholder + ")") + disabled;
+                case Editor editor:
+                    return "editor" + tag + ": \"" + editor.Text + "\"" + (string.IsNullOrEmpty(editor.Placeholder) ? string.Empty : " (" + editor.Placeholder + ")") + disabled;
+                case SearchBar search:
+                    return "search" + tag + ": \"" + search.Text + "\"";
+                case Picker picker:
+                    return "picker" + tag + ": " + (picker.SelectedItem ?? picker.Title);
+                case DatePicker date:
+                    return "date" + tag + ": " + date.Date.ToString("yyyy-MM-dd");
+                case Switch toggle:
+                    return "switch" + tag + ": " + (toggle.IsToggled ? "on" : "off");
+                case CheckBox check:
+                    return "check" + tag + ": " + (check.IsChecked ? "on" : "off");
+                case ActivityIndicator busy when busy.IsRunning:
+                    return "busy";
+                case TextCell textCell:
+                    return "row: " + textCell.Text + (string.IsNullOrEmpty(textCell.Detail) ? string.Empty : " | " + textCell.Detail);
+                case ViewCell viewCell:
+                    var texts = Texts(viewCell.View).ToList();
+                    return texts.Count == 0 ? null : "row: " + string.Join(" | ", texts);
+                default:
+                    return null;
+            }
+        }
+
+        private static IEnumerable<string> Texts(Element element)
+        {
+            if (element == null || element is VisualElement visual && !visual.IsVisible)
+            {
+                yield break;
+            }
+
+            if (element is Label label && !string.IsNullOrWhiteSpace(label.FormattedText?.ToString() ?? label.Text))
+            {
+                yield return label.FormattedText?.ToString() ?? label.Text;
+            }
+
+            if (element is Button button && !string.IsNullOrWhiteSpace(button.Text))
+            {
+                yield return button.Text;
+            }
+
+            foreach (var child in Children(element))
+            {
+                foreach (var text in Texts(child))
+                {
+                    yield return text;
+                }
+            }
+        }
+
+        /// <summary>The x:Name an element has in the XAML class that holds it.</summary>
+        private static string XamlName(Element element)
+        {
+            for (var owner = element.Parent; owner != null; owner = owner.Parent)
+            {
+                foreach (var field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (typeof(Element).IsAssignableFrom(field.FieldType) && ReferenceEquals(field.GetValue(owner), element))
+                    {
+                        return field.Name;
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>Every visible element of the top layer, with the list row that holds it.</summary>
+        private static IEnumerable<Element> TopLayer()
+        {
+            var popup = Popups().LastOrDefault();
+            Element root = popup ?? (Element)CurrentPage();
+            return root == null ? Enumerable.Empty<Element>() : Visible(root);
+        }
+
+        private static IEnumerable<Element> Visible(Element element)
+        {
+            foreach (var child in Children(element))
+            {
+                if (child is VisualElement visual && !visual.IsVisible)
+                {
+                    continue;
+                }
+
+                yield return child;
+                foreach (var descendant in Visible(child))
+                {
+                    yield return descendant;
+                }
+            }
+        }
+
+        private static bool Matches(Element element, string target, bool exact)
+        {
+            if (string.Equals(XamlName(element), target, StringComparison.Ordinal))
+            {
+                return true;
+            }
+
+            string text;
+            switch (element)
+            {
+                case Button button:
+                    text = button.Text;
+                    break;
+                case Label label:
+                    text = label.FormattedText?.ToString() ?? label.Text;
+                    break;
+                case Entry entry:
+                    text = entry.Placeholder;
+                    break;
+                case Editor editor:
+                    text = editor.Placeholder;
+                    break;
+                case TextCell cell:
+                    text = cell.Text;
+                    break;
+                case ViewCell cell:
+                    text = string.Join(" | ", Texts(cell.View));
+                    break;
+                default:
+                    return false;
+            }
+
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return false;
+            }
+
+            return exact
+                ? string.Equals(text.Trim(), target, StringComparison.OrdinalIgnoreCase)
+                : text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        private static Element Find(string target)
+        {
+            var elements = TopLayer().ToList();
+            return elements.FirstOrDefault(e => Matches(e, target, true) && !(e is Cell))
+                ?? elements.FirstOrDefault(e => Matches(e, target, true))
+                ?? elements.FirstOrDefault(e => Matches(e, target, false) && !(e is Cell))
+                ?? elements.FirstOrDefault(e => Matches(e, target, false));
+        }
+
+        public static string Tap(List<object> dialogs, string target)
+        {
+            if (dialogs.Count > 0)
+            {
+                return "a dialog is open: answer it";
+            }
+
+            var element = Find(target);
+            if (element == null)
+            {
+                return "nothing to tap: " + target;
+            }
+
+            if (element is VisualElement visual && !visual.IsEnabled)
+            {
+                return "disabled: " + target;
+            }
+
+            switch (element)
+            {
+                case Button button:
+                    ((IButtonController)button).SendClicked();
+                    return null;
+                case ImageButton imageButton:
+                    ((IButtonController)imageButton).SendClicked();
+                    return null;
+                case InputView input:
+                    input.Focus();
+                    return null;
+                case Cell cell:
+                    return TapRow(cell);
+            }
+
+            for (var view = element as View; view != null; view = view.Parent as View)
+            {
+                var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                if (tap != null)
+                {
+                    tap.SendTapped(view);
+                    return null;
+                }
+
+                if (view.Parent is ViewCell cell)
+                {
+                    return TapRow(cell);
+                }
+            }
+
+            return "nothing happens on " + target;
+        }
+
+        private static string TapRow(Cell cell)
+        {
+            if (!(cell.Parent is ListView list))
+            {
+                return "not a list row";
+            }
+
+            var rows = Cells(list).ToList();
+            var index = rows.IndexOf(cell);
+            list.NotifyRowTapped(index, cell);
+            return null;
+        }
+
+        public static string Type(string rest)
+        {
+            var elements = TopLayer().Where(e => e is InputView).ToList();
+            foreach (var candidate in elements.OrderByDescending(e => XamlName(e)?.Length ?? 0))
+            {
+                var name = XamlName(candidate);
+                var placeholder = (candidate as Entry)?.Placeholder ?? (candidate as Editor)?.Placeholder;
+                var key = name != null && rest.StartsWith(name + " ", StringComparison.Ordinal) ? name
+                    : !string.IsNullOrEmpty(placeholder) && rest.StartsWith(placeholder + " ", StringComparison.OrdinalIgnoreCase) ? placeholder
+                    : null;
+                if (key == null)
+                {
+                    continue;
+                }
+
+                var input = (InputView)candidate;
+                if (!input.IsEnabled)
+                {
+                    return "disabled: " + key;
+                }
+
+                input.Focus();
+                input.Text = rest.Substring(key.Length + 1);
+                return null;
+            }
+
+            return "no field: " + rest;
+        }
+
+        public static string Back()
+        {
+            var popup = Popups().LastOrDefault();
+            if (popup != null)
+            {
+                popup.SendBackButtonAsync();
+                return null;
+            }
+
+            Activity.Current?.OnBackPressed();
+            return null;
+        }
+
+        public static string Answer(List<object> dialogs, string button)
+        {
+            var dialog = dialogs.LastOrDefault();
+            switch (dialog)
+            {
+                case AlertArguments alert:
+                    if (string.Equals(button, alert.Accept, StringComparison.OrdinalIgnoreCase))
+                    {
+                        dialogs.Remove(alert);
+                        alert.SetResult(true);
+                        return null;
+                    }
+
+                    if (string.Equals(button, alert.Cancel, StringComparison.OrdinalIgnoreCase))
+                    {
+                        dialogs.Remove(alert);
+                        alert.SetResult(false);
+                        return null;
+                    }
+
+                    return "no such button: " + button;
+                case ActionSheetArguments sheet:
+                    var choice = new[] { sheet.Destruction, sheet.Cancel }.Concat(sheet.Buttons)
+                        .FirstOrDefault(b => string.Equals(b, button, StringComparison.OrdinalIgnoreCase));
+                    if (choice == null)
+                    {
+                        return "no such button: " + button;
+                    }
+
+                    dialogs.Remove(sheet);
+                    sheet.SetResult(choice);
+                    return null;
+                default:
+                    return "no dialog open";
+            }
+        }
+    }
+}
