@@ -41,6 +41,7 @@ namespace LorneTix.Passenger
             containerRegistry.RegisterInstance<IHelperService>(apiServices);
             containerRegistry.RegisterInstance<IMessagingService>(apiServices);
             containerRegistry.RegisterInstance<IOfferService>(apiServices);
+            containerRegistry.RegisterInstance<IDriverService>(apiServices);
             containerRegistry.RegisterInstance<IGoogleMapsService>(new GoogleMapsService(
                 settings.GetValueOrDefault("GoogleMapsUrl", "https://maps.googleapis.com/maps"),
                 settings.GetValueOrDefault("GoogleMapsKey", string.Empty),

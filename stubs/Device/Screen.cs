@@ -140,22 +140,19 @@ namespace LorneTix.Device
             return ((IElementController)element).LogicalChildren.ToList();
         }
 
-        private static IEnumerable<Element> Cells(ListView list)
+        /// <summary>The rows of a list, group by group when it is grouped (headers left out).</summary>
+        private static IEnumerable<Element> Cells(ListView list) => Rows(list).Select(row => row.Cell);
+
+        private static IEnumerable<(Cell Cell, int Group, int Index)> Rows(ListView list)
         {
-            foreach (var item in ((ITemplatedItemsView<Cell>)list).TemplatedItems.ToList())
+            var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (!list.IsGroupingEnabled)
             {
-                if (item is IEnumerable group && !(item is Cell))
-                {
-                    foreach (var cell in group.OfType<Cell>())
-                    {
-                        yield return cell;
-                    }
-                }
-                else if (item is Cell cell)
-                {
-                    yield return cell;
-                }
+                return items.ToList().Select((cell, index) => (cell, -1, index));
             }
+
+            return Enumerable.Range(0, items.Count)
+                .SelectMany(group => items.GetGroup(group).ToList().Select((cell, index) => (cell, group, index)));
         }
 
         private static IEnumerable<Element> ItemsViewContent(ItemsView items)
@@ -395,9 +392,16 @@ namespace LorneTix.Device
                 return "not a list row";
             }
 
-            var rows = Cells(list).ToList();
-            var index = rows.IndexOf(cell);
-            list.NotifyRowTapped(index, cell);
+            var row = Rows(list).First(r => r.Cell == cell || Equals(r.Cell.BindingContext, cell.BindingContext));
+            if (row.Group < 0)
+            {
+                list.NotifyRowTapped(row.Index, cell);
+            }
+            else
+            {
+                list.NotifyRowTapped(row.Group, row.Index, cell);
+            }
+
             return null;
         }
 
