@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using LorneTix.Passenger.Events;
 using LorneTix.Passenger.Views;
 using LorneTix.Passenger.Views.Popups;
 using Prism.Commands;
@@ -17,9 +16,6 @@ namespace LorneTix.Passenger.ViewModels
     /// </summary>
     public sealed class ChooseDateTimePageState : MainPageStateBase
     {
-        private readonly View _header;
-        private readonly View _content;
-        private readonly View _footer;
         private DateTime? _bookDate;
         private TimeSpan _bookTime;
         private double _bookTimeValue;
@@ -91,26 +87,13 @@ namespace LorneTix.Passenger.ViewModels
 
         public DelegateCommand BookLaterConfirmCommand { get; }
 
-        public DelegateCommand GoBackCommand { get; }
-
-        public DelegateCommand CancelCommand { get; }
-
-        public override bool OnBackButtonPressed()
-        {
-            GoBackCommand.Execute();
-            return false;
-        }
+        public override bool OnBackButtonPressed() => GoBack();
 
         public override async Task OnEnter(INavigationParameters parameters)
         {
             await base.OnEnter(parameters);
 
-            Model.IsObnozaFoodVisible = false;
-            Model.IsFoodHistoryVisible = false;
-            Model.EventAggregator.GetEvent<BookLaterAvailabilityEvent>().Publish(false);
-            Model.IsToggleMapTypeButtonVisible = false;
-            Model.IsMarkerVisible = false;
-            Model.IsWhereToVisible = false;
+            HideIdleMapControls();
 
             _step = Math.Max(1, Model._settingsService.GetValueOrDefault("BookTimeStepInMinutes", 10));
 
@@ -139,16 +122,12 @@ namespace LorneTix.Passenger.ViewModels
                 UpdateTimeRange();
             }
 
-            _header.IsVisible = true;
-            _content.IsVisible = true;
-            _footer.IsVisible = true;
+            ShowViews(true);
         }
 
         public override Task OnExit(INavigationParameters parameters)
         {
-            _header.IsVisible = false;
-            _content.IsVisible = false;
-            _footer.IsVisible = false;
+            ShowViews(false);
 
             return base.OnExit(parameters);
         }
@@ -186,27 +165,9 @@ namespace LorneTix.Passenger.ViewModels
 
             CancelCommand = new DelegateCommand(async () => await Model.GoToState(InitialMainPageState.Instance));
 
-            _header = new ChooseDateHeaderView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _content = new ChooseDateContentView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _footer = new ChooseDateFooterView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            Model.Page.AddHeader(_header);
-            Model.Page.AddContent(_content);
-            Model.Page.AddFooter(_footer);
+            AddView(new ChooseDateHeaderView(), Model.Page.AddHeader);
+            AddView(new ChooseDateContentView(), Model.Page.AddContent);
+            AddView(new ChooseDateFooterView(), Model.Page.AddFooter);
         }
 
         /// <summary>

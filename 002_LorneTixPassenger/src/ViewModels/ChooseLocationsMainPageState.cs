@@ -1,17 +1,11 @@
 using System;
-using System.ComponentModel;
-using System.Linq;
-using System.Reactive.Concurrency;
-using System.Reactive.Linq;
 using System.Threading.Tasks;
 using LorneTix.Passenger.Models;
-using LorneTix.Passenger.Services;
 using LorneTix.Passenger.Views;
 using Prism.Commands;
 using Prism.Navigation;
 using Rensaria.Services.Abstractions.Models;
 using Xamarin.Forms;
-using Xamarin.Forms.GoogleMaps;
 
 namespace LorneTix.Passenger.ViewModels
 {
@@ -23,14 +17,12 @@ namespace LorneTix.Passenger.ViewModels
     public sealed class ChooseLocationsMainPageState : MainPageStateBase
     {
         private readonly ChooseLocationsHeaderView _header;
-        private readonly View _footer;
         private LocationMode _locationMode;
         private TorrizoLocationViewModel _pickup;
         private TorrizoLocationViewModel _dropoff;
         private TorrizoLocationViewModel _mapLocation;
         private IDisposable _mapSubscription;
         private bool _isChoosingOnMap;
-        private bool _isSettingAddress;
         private string _pickupLocationAddress;
         private string _dropoffLocationAddress;
         private bool _isPickupSelected;
@@ -103,16 +95,10 @@ namespace LorneTix.Passenger.ViewModels
 
         public DelegateCommand ConfirmChooseOnMapCommand { get; }
 
-        public DelegateCommand GoBackCommand { get; }
-
         /// <summary>
         /// Leaves choose-on-map first; otherwise goes a step back, as the nav bar does.
         /// </summary>
-        public override bool OnBackButtonPressed()
-        {
-            GoBackCommand.Execute();
-            return false;
-        }
+        public override bool OnBackButtonPressed() => GoBack();
 
         public override Task OnEnter(INavigationParameters parameters)
         {
@@ -151,8 +137,7 @@ namespace LorneTix.Passenger.ViewModels
             Select(_locationMode == LocationMode.Pickup || _locationMode == LocationMode.OnlyPickup);
             ShowLists();
 
-            _header.IsVisible = true;
-            _footer.IsVisible = true;
+            ShowViews(true);
             Device.BeginInvokeOnMainThread(() =>
             {
                 if (IsPickupSelected)
@@ -177,8 +162,7 @@ namespace LorneTix.Passenger.ViewModels
             Model.KeyboardHelper.HideKeyboard();
             Device.BeginInvokeOnMainThread(() => Model.Predictions.Clear());
 
-            _header.IsVisible = false;
-            _footer.IsVisible = false;
+            ShowViews(false);
 
             return base.OnExit(parameters);
         }
@@ -189,88 +173,11 @@ namespace LorneTix.Passenger.ViewModels
         /// </summary>
         public async Task LocationTappedAsync(AddressLink addressLink)
         {
-            if (addressLink == null || addressLink == AddressLink.Empty || addressLink == AddressLink.Error)
-            {
-                return;
-            }
-
-            TorrizoLocationViewModel location = null;
-
-            if (!string.IsNullOrWhiteSpace(addressLink.PlaceId))
-            {
-                var details = await Model.GoogleMapsService.GetDetails(addressLink.PlaceId);
-                var coords = details.Item?.Geometry?.Location;
-
-                if (coords != null)
-                {
-                    location = new TorrizoLocationViewModel
-                    {
-                        PlaceId = details.Item.PlaceId,
-                        Name = details.Item.Name,
-                        Address = details.Item.FormattedAddress,
-                        Geography = new LatLng { Lat = coords.Latitude, Lng = coords.Longitude }
-                    };
-                }
-            }
-            else if (addressLink.Location != null)
-            {
-                location = new TorrizoLocationViewModel
-                {
-                    Name = addressLink.Header,
-                    Address = addressLink.Address,
-                    Geography = addressLink.Location
-                };
-            }
+            var location = await ResolveLocationAsync(addressLink);
 
             if (location != null)
             {
                 await SetLocationAsync(location);
-            }
-        }
-
-        /// <summary>
-        /// Searches places by the typed text, near the last known position when there is one, and
-        /// shows them in place of the quick links. Blank text hides the results.
-        /// </summary>
-        internal async Task SearchPredictionsAsync(string searchText)
-        {
-            try
-            {
-                Model.IsPredictionsBusy = true;
-
-                if (string.IsNullOrWhiteSpace(searchText))
-                {
-                    Model.IsPredictionsVisible = false;
-                    Device.BeginInvokeOnMainThread(() => Model.Predictions.Clear());
-                    return;
-                }
-
-                Model.IsPredictionsVisible = true;
-
-                var location = await GeolocationServiceHelper.GetSafeLastKnownLocationAsync();
-                var result = location == null
-                    ? await Model.GoogleMapsService.GetPredictions(searchText)
-                    : await Model.GoogleMapsService.GetPredictions(searchText, new LatLng { Lat = location.Latitude, Lng = location.Longitude }, MainPageViewModel.MaxRadiusInMeters);
-
-                var predictions = (result?.Predictions ?? Enumerable.Empty<Rensaria.Services.Internals.GmsPlacePrediction>())
-                    .Select(x => new AddressLink
-                    {
-                        PlaceId = x.PlaceId,
-                        Header = x.FormattedPrediction?.MainText,
-                        Details = x.FormattedPrediction?.SecondaryText,
-                        ImageSource = string.IsNullOrWhiteSpace(x.Icon) ? "general_location_li.png" : ImageSource.FromUri(new Uri(x.Icon))
-                    })
-                    .ToList();
-
-                Device.BeginInvokeOnMainThread(() => Model.Predictions.ReplaceRange(predictions));
-            }
-            catch (Exception exception)
-            {
-                Model.TrackError("Error searching for places.", exception);
-            }
-            finally
-            {
-                Model.IsPredictionsBusy = false;
             }
         }
 
@@ -342,29 +249,15 @@ namespace LorneTix.Passenger.ViewModels
                 }
             });
 
-            // Only typing searches: the state's own writes set _isSettingAddress around them. The
-            // search runs for the text of the entry being edited, 700 ms after typing stops.
-            Observable.FromEventPattern<PropertyChangedEventArgs>(this, nameof(PropertyChanged))
-                .Where(e => !_isSettingAddress &&
-                            ((e.EventArgs.PropertyName == nameof(PickupLocationAddress) && IsPickupSelected) ||
-                             (e.EventArgs.PropertyName == nameof(DropoffLocationAddress) && IsDropoffSelected)))
-                .Throttle(TimeSpan.FromMilliseconds(700), Scheduler.Default)
-                .Subscribe(async e => await SearchPredictionsAsync(IsPickupSelected ? PickupLocationAddress : DropoffLocationAddress));
+            // Only typing searches, for the text of the entry being edited; the state writes its
+            // own texts through SetAddress.
+            SearchWhenTyped(
+                name => (name == nameof(PickupLocationAddress) && IsPickupSelected) ||
+                        (name == nameof(DropoffLocationAddress) && IsDropoffSelected),
+                () => IsPickupSelected ? PickupLocationAddress : DropoffLocationAddress);
 
-            _header = new ChooseLocationsHeaderView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _footer = new ChooseLocationsFooterView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            Model.Page.AddHeader(_header);
-            Model.Page.AddFooter(_footer);
+            _header = AddView(new ChooseLocationsHeaderView(), Model.Page.AddHeader);
+            AddView(new ChooseLocationsFooterView(), Model.Page.AddFooter);
         }
 
         /// <summary>
@@ -425,12 +318,10 @@ namespace LorneTix.Passenger.ViewModels
 
         private void SetAddress(bool forPickup, TorrizoLocationViewModel location)
         {
-            var text = location == null ? null : (!string.IsNullOrWhiteSpace(location.Name) ? location.Name : location.Address);
+            var text = DisplayName(location);
 
-            try
+            SetSearchText(() =>
             {
-                _isSettingAddress = true;
-
                 if (forPickup)
                 {
                     PickupLocationAddress = text;
@@ -439,11 +330,7 @@ namespace LorneTix.Passenger.ViewModels
                 {
                     DropoffLocationAddress = text;
                 }
-            }
-            finally
-            {
-                _isSettingAddress = false;
-            }
+            });
         }
 
         private void Select(bool pickup)
@@ -486,9 +373,7 @@ namespace LorneTix.Passenger.ViewModels
             RaisePropertyChanged(nameof(IsRecenterButtonVisible));
 
             _mapSubscription?.Dispose();
-            _mapSubscription = Observable
-                .FromEventPattern<CameraIdledEventArgs>(Model.Map, "CameraIdled")
-                .Subscribe(async x => await ReverseGeocodeAsync(x.EventArgs.Position.Target));
+            _mapSubscription = WhenMapStops(ReverseGeocodeAsync);
 
             Model.RecenterTo = current?.Geography;
             Model.RecenterCommand.Execute(Model.RecenterTo);
@@ -510,25 +395,13 @@ namespace LorneTix.Passenger.ViewModels
             RaisePropertyChanged(nameof(IsRecenterButtonVisible));
         }
 
-        private async Task ReverseGeocodeAsync(Position target)
+        private async Task ReverseGeocodeAsync(TorrizoLocationViewModel location)
         {
             var forPickup = IsPickupSelected;
-            var location = new TorrizoLocationViewModel
-            {
-                Geography = new LatLng { Lat = target.Latitude, Lng = target.Longitude }
-            };
 
             try
             {
-                var response = await Model.GoogleMapsService.ReverseGeocodeAsync(location.Geography);
-                var result = response?.Results?.FirstOrDefault();
-
-                if (result != null)
-                {
-                    location.PlaceId = result.PlaceId;
-                    location.Name = Model.GetDisplayAddress(result);
-                    location.Address = result.FormattedAddress;
-                }
+                await FillAddressAsync(location);
             }
             catch (Exception exception)
             {

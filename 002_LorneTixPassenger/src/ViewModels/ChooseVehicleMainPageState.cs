@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LorneTix.Passenger.Events;
 using LorneTix.Passenger.Models;
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.Views;
@@ -28,9 +27,6 @@ namespace LorneTix.Passenger.ViewModels
     {
         private const string BoatImage = "carclass_boat.png";
 
-        private readonly View _header;
-        private readonly View _footer;
-        private readonly View _overlay;
         private List<CarCategoryItem> _categories = new List<CarCategoryItem>();
         private int _carCategoryIndex;
         private CarCategoryItem _carCategory;
@@ -123,15 +119,7 @@ namespace LorneTix.Passenger.ViewModels
 
         public DelegateCommand OnPriceExplanationCommand { get; }
 
-        public DelegateCommand GoBackCommand { get; }
-
-        public DelegateCommand CancelCommand { get; }
-
-        public override bool OnBackButtonPressed()
-        {
-            GoBackCommand.Execute();
-            return false;
-        }
+        public override bool OnBackButtonPressed() => GoBack();
 
         public override async Task OnEnter(INavigationParameters parameters)
         {
@@ -148,18 +136,11 @@ namespace LorneTix.Passenger.ViewModels
                 NavigationFromInitialState = false;
             }
 
-            Model.IsObnozaFoodVisible = false;
-            Model.IsFoodHistoryVisible = false;
-            Model.EventAggregator.GetEvent<BookLaterAvailabilityEvent>().Publish(false);
-            Model.IsToggleMapTypeButtonVisible = false;
-            Model.IsMarkerVisible = false;
-            Model.IsWhereToVisible = false;
+            HideIdleMapControls();
 
             RaiseBookModeChanged();
 
-            _header.IsVisible = true;
-            _footer.IsVisible = true;
-            _overlay.IsVisible = true;
+            ShowViews(true);
 
             Model.ShowDriverPins();
             Model.StartDriversRefresh(() => CarCategory == null || CarCategory.IsBoat ? (long?)null : CarCategory.Id, null);
@@ -173,9 +154,7 @@ namespace LorneTix.Passenger.ViewModels
             Model.ShowOrHidePickupAndDropoffPins(false);
             Model.ClearMap(false, true);
 
-            _header.IsVisible = false;
-            _footer.IsVisible = false;
-            _overlay.IsVisible = false;
+            ShowViews(false);
 
             return base.OnExit(parameters);
         }
@@ -281,35 +260,11 @@ namespace LorneTix.Passenger.ViewModels
 
             CancelCommand = new DelegateCommand(async () => await Model.GoToState(InitialMainPageState.Instance));
 
-            Model.PropertyChanged += (sender, args) =>
-            {
-                if (args.PropertyName == nameof(MainPageViewModel.PaymentMethod))
-                {
-                    RaisePropertyChanged(nameof(PaymentMethod));
-                }
-            };
+            ForwardModelChanges(nameof(MainPageViewModel.PaymentMethod));
 
-            _header = new ChooseVehicleHeaderView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _footer = new ChooseVehicleFooterView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _overlay = new ChooseVehicleOverlayView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            Model.Page.AddHeader(_header);
-            Model.Page.AddFooter(_footer);
-            Model.Page.AddOverlay(_overlay);
+            AddView(new ChooseVehicleHeaderView(), Model.Page.AddHeader);
+            AddView(new ChooseVehicleFooterView(), Model.Page.AddFooter);
+            AddView(new ChooseVehicleOverlayView(), Model.Page.AddOverlay);
         }
 
         private void RaiseBookModeChanged()
@@ -499,14 +454,7 @@ namespace LorneTix.Passenger.ViewModels
 
             try
             {
-                var result = (await Model.GoogleMapsService.ReverseGeocodeAsync(location.Geography))?.Results?.FirstOrDefault();
-
-                if (result != null)
-                {
-                    location.PlaceId = result.PlaceId;
-                    location.Name = Model.GetDisplayAddress(result);
-                    location.Address = result.FormattedAddress;
-                }
+                await FillAddressAsync(location);
             }
             catch (Exception exception)
             {

@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Reactive.Linq;
 using System.Threading.Tasks;
 using LorneTix.Passenger.Events;
 using LorneTix.Passenger.Views;
@@ -23,8 +21,6 @@ namespace LorneTix.Passenger.ViewModels
     /// </summary>
     public sealed class ConfirmPickupMainPageState : MainPageStateBase
     {
-        private readonly View _header;
-        private readonly View _footer;
         private IDisposable _mapSubscription;
         private TorrizoLocationViewModel _mapLocation;
         private string _mapLocationAddress;
@@ -71,15 +67,7 @@ namespace LorneTix.Passenger.ViewModels
 
         public DelegateCommand ConfirmPickupCommand { get; }
 
-        public DelegateCommand GoBackCommand { get; }
-
-        public DelegateCommand CancelCommand { get; }
-
-        public override bool OnBackButtonPressed()
-        {
-            GoBackCommand.Execute();
-            return false;
-        }
+        public override bool OnBackButtonPressed() => GoBack();
 
         public override async Task OnEnter(INavigationParameters parameters)
         {
@@ -88,7 +76,7 @@ namespace LorneTix.Passenger.ViewModels
             var pickup = Model.BookingRequest.PickupLocationViewModel;
 
             _mapLocation = pickup;
-            MapLocationAddress = pickup == null ? null : (!string.IsNullOrWhiteSpace(pickup.Name) ? pickup.Name : pickup.Address);
+            MapLocationAddress = DisplayName(pickup);
 
             Model.IsObnozaFoodVisible = false;
             Model.IsFoodHistoryVisible = false;
@@ -99,13 +87,10 @@ namespace LorneTix.Passenger.ViewModels
             Model.MarkerImage = "pickup.png";
             Model.IsMarkerVisible = true;
 
-            _header.IsVisible = true;
-            _footer.IsVisible = true;
+            ShowViews(true);
 
             _mapSubscription?.Dispose();
-            _mapSubscription = Observable
-                .FromEventPattern<CameraIdledEventArgs>(Model.Map, "CameraIdled")
-                .Subscribe(async x => await ReverseGeocodeAsync(x.EventArgs.Position.Target));
+            _mapSubscription = WhenMapStops(ReverseGeocodeAsync);
 
             Model.RecenterTo = pickup?.Geography;
             Model.RecenterDistance = Distance.FromKilometers(0.2);
@@ -120,8 +105,7 @@ namespace LorneTix.Passenger.ViewModels
             Model.IsMarkerVisible = false;
             IsMapBusy = false;
 
-            _header.IsVisible = false;
-            _footer.IsVisible = false;
+            ShowViews(false);
 
             return base.OnExit(parameters);
         }
@@ -159,20 +143,8 @@ namespace LorneTix.Passenger.ViewModels
 
             CancelCommand = new DelegateCommand(async () => await Model.GoToState(InitialMainPageState.Instance));
 
-            _header = new ConfirmPickupHeaderView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _footer = new ConfirmPickupFooterView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            Model.Page.AddHeader(_header);
-            Model.Page.AddFooter(_footer);
+            AddView(new ConfirmPickupHeaderView(), Model.Page.AddHeader);
+            AddView(new ConfirmPickupFooterView(), Model.Page.AddFooter);
         }
 
         /// <summary>
@@ -243,25 +215,12 @@ namespace LorneTix.Passenger.ViewModels
             });
         }
 
-        private async Task ReverseGeocodeAsync(Position target)
+        private async Task ReverseGeocodeAsync(TorrizoLocationViewModel location)
         {
-            var location = new TorrizoLocationViewModel
-            {
-                Geography = new LatLng { Lat = target.Latitude, Lng = target.Longitude }
-            };
-
             try
             {
                 IsMapBusy = true;
-
-                var result = (await Model.GoogleMapsService.ReverseGeocodeAsync(location.Geography))?.Results?.FirstOrDefault();
-
-                if (result != null)
-                {
-                    location.PlaceId = result.PlaceId;
-                    location.Name = Model.GetDisplayAddress(result);
-                    location.Address = result.FormattedAddress;
-                }
+                await FillAddressAsync(location);
             }
             catch (Exception exception)
             {

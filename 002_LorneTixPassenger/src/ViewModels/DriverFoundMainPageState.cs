@@ -1,7 +1,5 @@
 using System;
-using System.Reactive.Linq;
 using System.Threading.Tasks;
-using LorneTix.Passenger.Events;
 using LorneTix.Passenger.Models;
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.Views;
@@ -21,11 +19,6 @@ namespace LorneTix.Passenger.ViewModels
     /// </summary>
     public sealed class DriverFoundMainPageState : MainPageStateBase
     {
-        private readonly View _header;
-        private readonly View _footer;
-        private readonly View _overlay;
-        private IDisposable _driverUpdates;
-
         public static DriverFoundMainPageState Instance { get; private set; }
 
         public override string NavBarTitle => "Your Driver";
@@ -65,41 +58,28 @@ namespace LorneTix.Passenger.ViewModels
         {
             await base.OnEnter(parameters);
 
-            Model.IsObnozaFoodVisible = false;
-            Model.IsFoodHistoryVisible = false;
-            Model.EventAggregator.GetEvent<BookLaterAvailabilityEvent>().Publish(false);
-            Model.IsToggleMapTypeButtonVisible = false;
-            Model.IsMarkerVisible = false;
-            Model.IsWhereToVisible = false;
+            HideIdleMapControls();
             Model.HideDriverPins();
 
-            _header.IsVisible = true;
-            _footer.IsVisible = true;
-            _overlay.IsVisible = true;
+            ShowViews(true);
 
             Model.RecenterTo = Model.AssignedBookingData?.PickupLocation?.Geography;
             Model.RecenterCommand.Execute(Model.RecenterTo);
 
             // The driver is looked up at once and then every refresh interval until the state is
             // left.
-            _driverUpdates?.Dispose();
-            _driverUpdates = Observable
-                .Interval(TimeSpan.FromSeconds(Model._settingsService.GetValueOrDefault("RefreshIntervalInSeconds", 10)))
-                .Subscribe(async x => await Model.UpdateDriverLocationAsync(nameof(DriverFoundMainPageState)));
+            StartDriverUpdates(nameof(DriverFoundMainPageState));
 
             await Model.UpdateDriverLocationAsync(nameof(DriverFoundMainPageState));
         }
 
         public override Task OnExit(INavigationParameters parameters)
         {
-            _driverUpdates?.Dispose();
-            _driverUpdates = null;
+            StopDriverUpdates();
 
             RemoveTripFromMap();
 
-            _header.IsVisible = false;
-            _footer.IsVisible = false;
-            _overlay.IsVisible = false;
+            ShowViews(false);
 
             return base.OnExit(parameters);
         }
@@ -166,40 +146,15 @@ namespace LorneTix.Passenger.ViewModels
             MenuCommand = new DelegateCommand(() => Model.OpenMenuCommand.Execute());
 
             // The views bind these through the state, so the page model's changes are passed on.
-            Model.PropertyChanged += (sender, args) =>
-            {
-                switch (args.PropertyName)
-                {
-                    case nameof(MainPageViewModel.AssignedBookingData):
-                    case nameof(MainPageViewModel.AssignedBookingCategoryImage):
-                    case nameof(MainPageViewModel.MessageIcon):
-                    case nameof(MainPageViewModel.MessageColor):
-                        RaisePropertyChanged(args.PropertyName);
-                        break;
-                }
-            };
+            ForwardModelChanges(
+                nameof(MainPageViewModel.AssignedBookingData),
+                nameof(MainPageViewModel.AssignedBookingCategoryImage),
+                nameof(MainPageViewModel.MessageIcon),
+                nameof(MainPageViewModel.MessageColor));
 
-            _header = new DriverFoundHeaderView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _footer = new DriverFoundFooterView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _overlay = new DriverFoundOverlayView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            Model.Page.AddHeader(_header);
-            Model.Page.AddFooter(_footer);
-            Model.Page.AddOverlay(_overlay);
+            AddView(new DriverFoundHeaderView(), Model.Page.AddHeader);
+            AddView(new DriverFoundFooterView(), Model.Page.AddFooter);
+            AddView(new DriverFoundOverlayView(), Model.Page.AddOverlay);
         }
     }
 }

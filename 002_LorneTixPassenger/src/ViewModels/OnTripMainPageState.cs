@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using System.Reactive.Linq;
 using System.Threading.Tasks;
-using LorneTix.Passenger.Events;
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.Views;
 using Prism.Commands;
@@ -20,9 +18,6 @@ namespace LorneTix.Passenger.ViewModels
     /// </summary>
     public sealed class OnTripMainPageState : MainPageStateBase
     {
-        private readonly View _header;
-        private readonly View _footer;
-        private IDisposable _driverUpdates;
         private string _estimatedTimeOfArrival;
         private string _paymentMethod;
         private string _paymentMethodImage;
@@ -43,14 +38,7 @@ namespace LorneTix.Passenger.ViewModels
 
         public override bool IsChooseVehicleCtrlVisible => false;
 
-        public string DropoffAddress
-        {
-            get
-            {
-                var dropoff = Model.AssignedBookingData?.DropoffLocation;
-                return dropoff == null ? null : (!string.IsNullOrWhiteSpace(dropoff.Name) ? dropoff.Name : dropoff.Address);
-            }
-        }
+        public string DropoffAddress => DisplayName(Model.AssignedBookingData?.DropoffLocation);
 
         /// <summary>
         /// Arrival clock time, "HH:mm", set from the route on each driver update.
@@ -101,8 +89,6 @@ namespace LorneTix.Passenger.ViewModels
 
         public DelegateCommand MenuCommand { get; }
 
-        public DelegateCommand CancelCommand { get; }
-
         /// <summary>
         /// The trip cannot be left from the phone.
         /// </summary>
@@ -112,24 +98,15 @@ namespace LorneTix.Passenger.ViewModels
         {
             await base.OnEnter(parameters);
 
-            Model.IsObnozaFoodVisible = false;
-            Model.IsFoodHistoryVisible = false;
-            Model.EventAggregator.GetEvent<BookLaterAvailabilityEvent>().Publish(false);
-            Model.IsToggleMapTypeButtonVisible = false;
-            Model.IsMarkerVisible = false;
-            Model.IsWhereToVisible = false;
+            HideIdleMapControls();
             Model.HideDriverPins();
 
             IsOnChangeDropoff = false;
             RaisePropertyChanged(nameof(DropoffAddress));
 
-            _header.IsVisible = true;
-            _footer.IsVisible = true;
+            ShowViews(true);
 
-            _driverUpdates?.Dispose();
-            _driverUpdates = Observable
-                .Interval(TimeSpan.FromSeconds(Model._settingsService.GetValueOrDefault("RefreshIntervalInSeconds", 10)))
-                .Subscribe(async x => await Model.UpdateDriverLocationAsync(nameof(OnTripMainPageState)));
+            StartDriverUpdates(nameof(OnTripMainPageState));
 
             await Task.WhenAll(
                 Model.UpdateDriverLocationAsync(nameof(OnTripMainPageState)),
@@ -138,8 +115,7 @@ namespace LorneTix.Passenger.ViewModels
 
         public override Task OnExit(INavigationParameters parameters)
         {
-            _driverUpdates?.Dispose();
-            _driverUpdates = null;
+            StopDriverUpdates();
 
             // Leaving for the drop-off choice keeps the trip on the map.
             if (!parameters.ContainsKey("LocationMode"))
@@ -148,8 +124,7 @@ namespace LorneTix.Passenger.ViewModels
                 EstimatedTimeOfArrival = null;
             }
 
-            _header.IsVisible = false;
-            _footer.IsVisible = false;
+            ShowViews(false);
 
             return base.OnExit(parameters);
         }
@@ -218,20 +193,8 @@ namespace LorneTix.Passenger.ViewModels
                 }
             };
 
-            _header = new OnTripHeaderView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _footer = new OnTripMainPageStateView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            Model.Page.AddHeader(_header);
-            Model.Page.AddFooter(_footer);
+            AddView(new OnTripHeaderView(), Model.Page.AddHeader);
+            AddView(new OnTripMainPageStateView(), Model.Page.AddFooter);
         }
 
         /// <summary>

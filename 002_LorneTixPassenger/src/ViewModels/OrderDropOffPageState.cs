@@ -1,10 +1,4 @@
-using System;
-using System.ComponentModel;
-using System.Linq;
-using System.Reactive.Concurrency;
-using System.Reactive.Linq;
 using System.Threading.Tasks;
-using LorneTix.Passenger.Events;
 using LorneTix.Passenger.Models;
 using LorneTix.Passenger.Services;
 using LorneTix.Passenger.Views;
@@ -26,12 +20,9 @@ namespace LorneTix.Passenger.ViewModels
         private const double ButtonsHeight = 81d;
         private const double EntryMargin = 22d;
 
-        private readonly View _header;
-        private readonly View _footer;
         private string _orderDropOffAddress;
         private bool _isSearchLocationInputVisible;
         private bool _isQuickLinksExpanded;
-        private bool _isSettingAddress;
 
         public static OrderDropOffPageState Instance { get; private set; }
 
@@ -114,33 +105,19 @@ namespace LorneTix.Passenger.ViewModels
 
         public DelegateCommand OnEntryUnfocusedCommand { get; }
 
-        public DelegateCommand GoBackCommand { get; }
-
-        public DelegateCommand CancelCommand { get; }
-
-        public override bool OnBackButtonPressed()
-        {
-            GoBackCommand.Execute();
-            return false;
-        }
+        public override bool OnBackButtonPressed() => GoBack();
 
         public override async Task OnEnter(INavigationParameters parameters)
         {
             await base.OnEnter(parameters);
 
-            Model.IsObnozaFoodVisible = false;
-            Model.IsFoodHistoryVisible = true;
-            Model.EventAggregator.GetEvent<BookLaterAvailabilityEvent>().Publish(false);
-            Model.IsToggleMapTypeButtonVisible = true;
-            Model.IsMarkerVisible = false;
-            Model.IsWhereToVisible = false;
+            HideIdleMapControls(showFoodHistory: true, showMapTypeToggle: true);
             Model.ShowQuickLinks = false;
             Model.BookMode = BookMode.AegeanFood;
 
             HideQuickLinks();
 
-            _header.IsVisible = true;
-            _footer.IsVisible = true;
+            ShowViews(true);
         }
 
         public override Task OnExit(INavigationParameters parameters)
@@ -148,8 +125,7 @@ namespace LorneTix.Passenger.ViewModels
             Model.IsFoodHistoryVisible = false;
             Model.KeyboardHelper.HideKeyboard();
 
-            _header.IsVisible = false;
-            _footer.IsVisible = false;
+            ShowViews(false);
 
             return base.OnExit(parameters);
         }
@@ -163,7 +139,7 @@ namespace LorneTix.Passenger.ViewModels
             Model.IsPredictionsVisible = false;
             _isQuickLinksExpanded = false;
             IsSearchLocationInputVisible = false;
-            SetAddress(null);
+            SetSearchText(() => OrderDropOffAddress = null);
         }
 
         public static void Initialize(MainPageViewModel model)
@@ -186,15 +162,7 @@ namespace LorneTix.Passenger.ViewModels
             GoWithCurrentLocationCommand = new DelegateCommand(async () => await SafeExecuteAsync(async () =>
             {
                 var location = await Model.GetCurrentLocationAsync();
-                var result = (await Model.GoogleMapsService.ReverseGeocodeAsync(location.Geography))?.Results?.FirstOrDefault();
-
-                if (result != null)
-                {
-                    location.PlaceId = result.PlaceId;
-                    location.Name = Model.GetDisplayAddress(result);
-                    location.Address = result.FormattedAddress;
-                }
-
+                await FillAddressAsync(location);
                 await NavigateToOffersAsync(location);
             }));
 
@@ -216,50 +184,15 @@ namespace LorneTix.Passenger.ViewModels
             CancelCommand = new DelegateCommand(async () => await Model.GoToState(InitialMainPageState.Instance));
 
             // The quick links in the footer bind the page model's lists through this state.
-            Model.PropertyChanged += (sender, args) =>
-            {
-                switch (args.PropertyName)
-                {
-                    case nameof(MainPageViewModel.IsPredictionsBusy):
-                    case nameof(MainPageViewModel.IsPredictionsVisible):
-                    case nameof(MainPageViewModel.SelectedTabIndex):
-                        RaisePropertyChanged(args.PropertyName);
-                        break;
-                }
-            };
+            ForwardModelChanges(
+                nameof(MainPageViewModel.IsPredictionsBusy),
+                nameof(MainPageViewModel.IsPredictionsVisible),
+                nameof(MainPageViewModel.SelectedTabIndex));
 
-            Observable.FromEventPattern<PropertyChangedEventArgs>(this, nameof(PropertyChanged))
-                .Where(e => e.EventArgs.PropertyName == nameof(OrderDropOffAddress) && IsSearchLocationInputVisible && !_isSettingAddress)
-                .Throttle(TimeSpan.FromMilliseconds(700), Scheduler.Default)
-                .Subscribe(async e => await ChooseLocationsMainPageState.Instance.SearchPredictionsAsync(OrderDropOffAddress));
+            SearchWhenTyped(name => name == nameof(OrderDropOffAddress) && IsSearchLocationInputVisible, () => OrderDropOffAddress);
 
-            _header = new OrderDropOffHeaderView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            _footer = new OrderDropOffFooterView
-            {
-                BindingContext = this,
-                IsVisible = false
-            };
-
-            Model.Page.AddHeader(_header);
-            Model.Page.AddFooter(_footer);
-        }
-
-        private void SetAddress(string text)
-        {
-            try
-            {
-                _isSettingAddress = true;
-                OrderDropOffAddress = text;
-            }
-            finally
-            {
-                _isSettingAddress = false;
-            }
+            AddView(new OrderDropOffHeaderView(), Model.Page.AddHeader);
+            AddView(new OrderDropOffFooterView(), Model.Page.AddFooter);
         }
 
         private void ExpandQuickLinks(bool expanded)
@@ -287,38 +220,7 @@ namespace LorneTix.Passenger.ViewModels
         /// </summary>
         private async Task LocationTappedAsync(AddressLink addressLink)
         {
-            if (addressLink == null || addressLink == AddressLink.Empty || addressLink == AddressLink.Error)
-            {
-                return;
-            }
-
-            TorrizoLocationViewModel location = null;
-
-            if (!string.IsNullOrWhiteSpace(addressLink.PlaceId))
-            {
-                var details = await Model.GoogleMapsService.GetDetails(addressLink.PlaceId);
-                var coords = details.Item?.Geometry?.Location;
-
-                if (coords != null)
-                {
-                    location = new TorrizoLocationViewModel
-                    {
-                        PlaceId = details.Item.PlaceId,
-                        Name = details.Item.Name,
-                        Address = details.Item.FormattedAddress,
-                        Geography = new LatLng { Lat = coords.Latitude, Lng = coords.Longitude }
-                    };
-                }
-            }
-            else if (addressLink.Location != null)
-            {
-                location = new TorrizoLocationViewModel
-                {
-                    Name = addressLink.Header,
-                    Address = addressLink.Address,
-                    Geography = addressLink.Location
-                };
-            }
+            var location = await ResolveLocationAsync(addressLink);
 
             if (location != null)
             {

@@ -48,20 +48,9 @@ namespace LorneTix.Passenger.Views
             listViewStyle.Setters.Add(new Setter { Property = ListView.VerticalScrollBarVisibilityProperty, Value = ScrollBarVisibility.Never });
             Resources.Add("AddressLinkListViewStyle", listViewStyle);
 
-            var headerStyle = new Style(typeof(Label));
-            headerStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromHex("#ff000000") });
-            headerStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 14d });
-            headerStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = GetResource("Roboto-Regular") });
-            headerStyle.Setters.Add(new Setter { Property = Label.LineBreakModeProperty, Value = LineBreakMode.TailTruncation });
-            headerStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
-            Resources.Add("AddressLinkHeaderStyle", headerStyle);
+            Resources.Add("AddressLinkHeaderStyle", CreateAddressLinkStyle("#ff000000", 14d, "Roboto-Regular"));
 
-            var detailsStyle = new Style(typeof(Label));
-            detailsStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromHex("#ff9e9e9e") });
-            detailsStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 12d });
-            detailsStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = GetResource("Roboto-Light") });
-            detailsStyle.Setters.Add(new Setter { Property = Label.LineBreakModeProperty, Value = LineBreakMode.TailTruncation });
-            detailsStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            var detailsStyle = CreateAddressLinkStyle("#ff9e9e9e", 12d, "Roboto-Light");
             detailsStyle.Setters.Add(new Setter
             {
                 Property = VisualElement.MinimumHeightRequestProperty,
@@ -81,24 +70,21 @@ namespace LorneTix.Passenger.Views
             Resources.Add("CurrencyConverter", new CurrencyConverter());
             Resources.Add("MainPageStateToBooleanConverter", new MainPageStateToBooleanConverter());
 
-            var poiTemplateSelector = new EmptyItemTemplateSelector
+            // The empty and error rows of a list get their own templates; the others get
+            // itemTemplate.
+            EmptyItemTemplateSelector CreateTemplateSelector(DataTemplate itemTemplate) => new EmptyItemTemplateSelector
             {
                 EmptyItem = AddressLink.Empty,
                 ErrorItem = AddressLink.Error,
-                ItemTemplate = poiTemplate,
+                ItemTemplate = itemTemplate,
                 EmptyTemplate = emptyListTemplate,
                 ErrorTemplate = errorListTemplate
             };
+
+            var poiTemplateSelector = CreateTemplateSelector(poiTemplate);
             Resources.Add("POITemplateSelector", poiTemplateSelector);
 
-            var emptyItemTemplateSelector = new EmptyItemTemplateSelector
-            {
-                EmptyItem = AddressLink.Empty,
-                ErrorItem = AddressLink.Error,
-                ItemTemplate = locationTemplate,
-                EmptyTemplate = emptyListTemplate,
-                ErrorTemplate = errorListTemplate
-            };
+            var emptyItemTemplateSelector = CreateTemplateSelector(locationTemplate);
             Resources.Add("EmptyItemTemplateSelector", emptyItemTemplateSelector);
 
             HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -147,6 +133,20 @@ namespace LorneTix.Passenger.Views
                 "PointsOfInterest", poiTemplateSelector));
 
             Children.Add(TabViewCtrl);
+        }
+
+        /// <summary>
+        /// A style for the labels of the address rows: one truncated line filling the row's width.
+        /// </summary>
+        private Style CreateAddressLinkStyle(string textColor, double fontSize, string fontFamilyKey)
+        {
+            var style = new Style(typeof(Label));
+            style.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = Color.FromHex(textColor) });
+            style.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = fontSize });
+            style.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = GetResource(fontFamilyKey) });
+            style.Setters.Add(new Setter { Property = Label.LineBreakModeProperty, Value = LineBreakMode.TailTruncation });
+            style.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            return style;
         }
 
         private TabItem CreateTabItem(string headerText, string icon, string inactiveIcon, string itemsSourcePath, DataTemplate itemTemplate)
@@ -211,8 +211,6 @@ namespace LorneTix.Passenger.Views
             // separator rather than sharing instances.
             return new DataTemplate(() =>
             {
-                var favoriteButton = CreateFavoriteButton();
-
                 var headerLabel = new Label
                 {
                     Style = FindStyle("AddressLinkHeaderStyle")
@@ -226,29 +224,7 @@ namespace LorneTix.Passenger.Views
                 };
                 detailsLabel.SetBinding(Label.TextProperty, "Details");
 
-                var textStack = new StackLayout
-                {
-                    Orientation = StackOrientation.Vertical,
-                    Margin = new Thickness(10, 0, 0, 0),
-                    HorizontalOptions = LayoutOptions.FillAndExpand,
-                    VerticalOptions = LayoutOptions.Center
-                };
-                textStack.Children.Add(headerLabel);
-                textStack.Children.Add(detailsLabel);
-                // The separator is added last and ends the text column, so it sits under the
-                // details text rather than across the favourite button.
-                textStack.Children.Add(CreateSeparator());
-
-                // Both row styles request a height of 40, the same as the favourite button.
-                var rowStack = new StackLayout
-                {
-                    Orientation = StackOrientation.Horizontal,
-                    HeightRequest = 40
-                };
-                rowStack.Children.Add(favoriteButton);
-                rowStack.Children.Add(textStack);
-
-                return new ViewCell { View = rowStack };
+                return CreateAddressRow(LayoutOptions.Center, headerLabel, detailsLabel);
             });
         }
 
@@ -260,8 +236,6 @@ namespace LorneTix.Passenger.Views
         {
             return new DataTemplate(() =>
             {
-                var favoriteButton = CreateFavoriteButton();
-
                 var headerLabel = new Label
                 {
                     Style = FindStyle("AddressLinkHeaderStyle"),
@@ -269,26 +243,42 @@ namespace LorneTix.Passenger.Views
                 };
                 headerLabel.SetBinding(Label.TextProperty, "Header");
 
-                var textStack = new StackLayout
-                {
-                    Orientation = StackOrientation.Vertical,
-                    Margin = new Thickness(10, 0, 0, 0),
-                    HorizontalOptions = LayoutOptions.FillAndExpand,
-                    VerticalOptions = LayoutOptions.FillAndExpand
-                };
-                textStack.Children.Add(headerLabel);
-                textStack.Children.Add(CreateSeparator());
-
-                var rowStack = new StackLayout
-                {
-                    Orientation = StackOrientation.Horizontal,
-                    HeightRequest = 40
-                };
-                rowStack.Children.Add(favoriteButton);
-                rowStack.Children.Add(textStack);
-
-                return new ViewCell { View = rowStack };
+                return CreateAddressRow(LayoutOptions.FillAndExpand, headerLabel);
             });
+        }
+
+        /// <summary>
+        /// A row of 40 units, the favourite button's height: the favourite button, then
+        /// <paramref name="labels"/> in a column placed by <paramref name="textVerticalOptions"/>.
+        /// </summary>
+        private ViewCell CreateAddressRow(LayoutOptions textVerticalOptions, params Label[] labels)
+        {
+            var favoriteButton = CreateFavoriteButton();
+
+            var textStack = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Margin = new Thickness(10, 0, 0, 0),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = textVerticalOptions
+            };
+            foreach (var label in labels)
+            {
+                textStack.Children.Add(label);
+            }
+            // The separator is added last and ends the text column, so it sits under the text
+            // rather than across the favourite button.
+            textStack.Children.Add(CreateSeparator());
+
+            var rowStack = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HeightRequest = 40
+            };
+            rowStack.Children.Add(favoriteButton);
+            rowStack.Children.Add(textStack);
+
+            return new ViewCell { View = rowStack };
         }
 
         private ImageButton CreateFavoriteButton()

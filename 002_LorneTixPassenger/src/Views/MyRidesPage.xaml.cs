@@ -119,24 +119,14 @@ namespace LorneTix.Passenger.Views
         /// </summary>
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent() {
-            var grayColor = new global::Xamarin.Forms.Color(0.6196078658103943, 0.6196078658103943, 0.6196078658103943, 1.0);
-            var underlineColor = new global::Xamarin.Forms.Color(0.42352941632270813, 0.772549033164978, 0.6274510025978088, 1.0);
-
             var rootGrid = new Grid();
             var navBarLayout = new StackLayout();
             var navBar = new NavBar();
             var tabView = new TabViewControl();
-            var completedTab = new TabItem();
             var CompletedRidesGridCtrl = new Grid();
             var CompletedRidesListViewCtrl = new ListView(ListViewCachingStrategy.RecycleElement);
-            var noCompletedRidesLayout = new StackLayout();
-            var noCompletedRidesLabel = new Label();
-            var carWaitingLabel = new Label();
-            var upcomingTab = new TabItem();
             var UpcomingRidesGridCtrl = new Grid();
             var upcomingRidesListView = new ListView(ListViewCachingStrategy.RecycleElement);
-            var noUpcomingRidesLayout = new StackLayout();
-            var noUpcomingRidesLabel = new Label();
 
             INameScope __namescope = new NameScope();
             NameScope.SetNameScope(this, __namescope);
@@ -169,19 +159,8 @@ namespace LorneTix.Passenger.Views
             frameBorderColor.Platforms.Add(new On { Platform = new List<string> { "iOS" }, Value = GetStaticResource("BorderColor") });
             this.Resources.Add("FrameBorderColor", frameBorderColor);
 
-            var completedRideTemplate = new DataTemplate();
-            var completedRideLoader = new CompletedRideTemplateLoader();
-            completedRideLoader.parentValues = new object[] { completedRideTemplate, this };
-            completedRideLoader.root = this;
-            ((IDataTemplate)completedRideTemplate).LoadTemplate = new Func<object>(completedRideLoader.LoadDataTemplate);
-            this.Resources.Add("CompletedRideTemplate", completedRideTemplate);
-
-            var upcomingRideTemplate = new DataTemplate();
-            var upcomingRideLoader = new UpcomingRideTemplateLoader();
-            upcomingRideLoader.parentValues = new object[] { upcomingRideTemplate, this };
-            upcomingRideLoader.root = this;
-            ((IDataTemplate)upcomingRideTemplate).LoadTemplate = new Func<object>(upcomingRideLoader.LoadDataTemplate);
-            this.Resources.Add("UpcomingRideTemplate", upcomingRideTemplate);
+            AddRideTemplate("CompletedRideTemplate", new CompletedRideTemplateLoader());
+            AddRideTemplate("UpcomingRideTemplate", new UpcomingRideTemplateLoader());
 
             rootGrid.SetBinding(View.MarginProperty, "PageMargin");
             rootGrid.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -212,27 +191,7 @@ namespace LorneTix.Passenger.Views
             tabView.HorizontalOptions = LayoutOptions.FillAndExpand;
             tabView.VerticalOptions = LayoutOptions.FillAndExpand;
 
-            completedTab.SetValue(TabItem.HeaderSelectionUnderlineColorProperty, underlineColor);
-            completedTab.SetValue(TabItem.HeaderSelectionUnderlineThicknessProperty, 1.0);
-            completedTab.HeaderTabTextFontFamily = (string)GetStaticResource("Roboto-Regular");
-            completedTab.SetValue(TabItem.HeaderTabTextFontSizeProperty, 13.0);
-            completedTab.SetValue(TabItem.HeaderTextProperty, "COMPLETED");
-            completedTab.HeaderTextColor = (Color)GetStaticResource("BlackColor");
-
-            CompletedRidesGridCtrl.HorizontalOptions = LayoutOptions.FillAndExpand;
-            CompletedRidesGridCtrl.VerticalOptions = LayoutOptions.FillAndExpand;
-
-            CompletedRidesListViewCtrl.Margin = new Thickness(8, 3, 8, 0);
-            CompletedRidesListViewCtrl.HasUnevenRows = true;
-            CompletedRidesListViewCtrl.IsPullToRefreshEnabled = true;
-            CompletedRidesListViewCtrl.BackgroundColor = (Color)GetStaticResource("WhiteColor");
-            CompletedRidesListViewCtrl.SetBinding(ListView.IsRefreshingProperty, "IsCompletedRidesBusy");
-            CompletedRidesListViewCtrl.SetBinding(VisualElement.IsVisibleProperty, "HasCompletedRides");
-            CompletedRidesListViewCtrl.ItemTemplate = (DataTemplate)GetStaticResource("CompletedRideTemplate");
-            CompletedRidesListViewCtrl.SetBinding(ListView.ItemsSourceProperty, "CompletedRides");
-            CompletedRidesListViewCtrl.SetBinding(ListView.RefreshCommandProperty, "RefreshCompletedRidesCommand");
-            CompletedRidesListViewCtrl.SelectionMode = ListViewSelectionMode.None;
-            CompletedRidesListViewCtrl.SeparatorVisibility = SeparatorVisibility.None;
+            SetUpRidesList(CompletedRidesListViewCtrl, "Completed");
             var infiniteScrollBehavior = new InfiniteScrollBehavior();
             infiniteScrollBehavior.SetBinding(InfiniteScrollBehavior.IsLoadingMoreProperty, "IsCompletedRidesBusy");
             CompletedRidesListViewCtrl.Behaviors.Add(infiniteScrollBehavior);
@@ -242,69 +201,93 @@ namespace LorneTix.Passenger.Views
             rideTappedBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ItemTapped");
             CompletedRidesListViewCtrl.Behaviors.Add(rideTappedBehavior);
             CompletedRidesGridCtrl.Children.Add(CompletedRidesListViewCtrl);
+            CompletedRidesGridCtrl.Children.Add(CreateNoRidesLayout("Completed", "You have not completed any rides yet!", "A high - end car is waiting..."));
+            ((Collection<TabItem>)tabView.GetValue(TabViewControl.ItemSourceProperty)).Add(CreateRidesTab("COMPLETED", CompletedRidesGridCtrl));
 
-            noCompletedRidesLayout.HorizontalOptions = LayoutOptions.Center;
-            noCompletedRidesLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasCompletedRides", converter: (IValueConverter)GetStaticResource("NotConverter")));
-            noCompletedRidesLayout.VerticalOptions = LayoutOptions.Center;
-
-            noCompletedRidesLabel.FontFamily = (string)GetStaticResource("Roboto-Regular");
-            noCompletedRidesLabel.FontSize = 14;
-            noCompletedRidesLabel.HorizontalTextAlignment = TextAlignment.Center;
-            noCompletedRidesLabel.Text = "You have not completed any rides yet!";
-            noCompletedRidesLabel.TextColor = grayColor;
-            noCompletedRidesLayout.Children.Add(noCompletedRidesLabel);
-
-            carWaitingLabel.FontFamily = (string)GetStaticResource("Roboto-Regular");
-            carWaitingLabel.FontSize = 14;
-            carWaitingLabel.HorizontalTextAlignment = TextAlignment.Center;
-            carWaitingLabel.Text = "A high - end car is waiting...";
-            carWaitingLabel.TextColor = grayColor;
-            noCompletedRidesLayout.Children.Add(carWaitingLabel);
-            CompletedRidesGridCtrl.Children.Add(noCompletedRidesLayout);
-
-            completedTab.SetValue(TabItem.ContentProperty, CompletedRidesGridCtrl);
-            ((Collection<TabItem>)tabView.GetValue(TabViewControl.ItemSourceProperty)).Add(completedTab);
-
-            upcomingTab.SetValue(TabItem.HeaderSelectionUnderlineColorProperty, underlineColor);
-            upcomingTab.SetValue(TabItem.HeaderSelectionUnderlineThicknessProperty, 1.0);
-            upcomingTab.HeaderTabTextFontFamily = (string)GetStaticResource("Roboto-Regular");
-            upcomingTab.SetValue(TabItem.HeaderTabTextFontSizeProperty, 13.0);
-            upcomingTab.SetValue(TabItem.HeaderTextProperty, "UPCOMING");
-            upcomingTab.HeaderTextColor = (Color)GetStaticResource("BlackColor");
-
-            UpcomingRidesGridCtrl.HorizontalOptions = LayoutOptions.FillAndExpand;
-            UpcomingRidesGridCtrl.VerticalOptions = LayoutOptions.FillAndExpand;
-
-            upcomingRidesListView.Margin = new Thickness(8, 3, 8, 0);
-            upcomingRidesListView.HasUnevenRows = true;
-            upcomingRidesListView.IsPullToRefreshEnabled = true;
-            upcomingRidesListView.BackgroundColor = (Color)GetStaticResource("WhiteColor");
-            upcomingRidesListView.SetBinding(ListView.IsRefreshingProperty, "IsUpcomingRidesBusy");
-            upcomingRidesListView.SetBinding(VisualElement.IsVisibleProperty, "HasUpcomingRides");
-            upcomingRidesListView.ItemTemplate = (DataTemplate)GetStaticResource("UpcomingRideTemplate");
-            upcomingRidesListView.SetBinding(ListView.ItemsSourceProperty, "UpcomingRides");
-            upcomingRidesListView.SetBinding(ListView.RefreshCommandProperty, "RefreshUpcomingRidesCommand");
-            upcomingRidesListView.SelectionMode = ListViewSelectionMode.None;
-            upcomingRidesListView.SeparatorVisibility = SeparatorVisibility.None;
+            SetUpRidesList(upcomingRidesListView, "Upcoming");
             UpcomingRidesGridCtrl.Children.Add(upcomingRidesListView);
-
-            noUpcomingRidesLayout.HorizontalOptions = LayoutOptions.Center;
-            noUpcomingRidesLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasUpcomingRides", converter: (IValueConverter)GetStaticResource("NotConverter")));
-            noUpcomingRidesLayout.VerticalOptions = LayoutOptions.Center;
-
-            noUpcomingRidesLabel.FontFamily = (string)GetStaticResource("Roboto-Regular");
-            noUpcomingRidesLabel.FontSize = 14;
-            noUpcomingRidesLabel.HorizontalTextAlignment = TextAlignment.Center;
-            noUpcomingRidesLabel.Text = "You have no upcoming rides.";
-            noUpcomingRidesLabel.TextColor = grayColor;
-            noUpcomingRidesLayout.Children.Add(noUpcomingRidesLabel);
-            UpcomingRidesGridCtrl.Children.Add(noUpcomingRidesLayout);
-
-            upcomingTab.SetValue(TabItem.ContentProperty, UpcomingRidesGridCtrl);
-            ((Collection<TabItem>)tabView.GetValue(TabViewControl.ItemSourceProperty)).Add(upcomingTab);
+            UpcomingRidesGridCtrl.Children.Add(CreateNoRidesLayout("Upcoming", "You have no upcoming rides."));
+            ((Collection<TabItem>)tabView.GetValue(TabViewControl.ItemSourceProperty)).Add(CreateRidesTab("UPCOMING", UpcomingRidesGridCtrl));
 
             rootGrid.Children.Add(tabView);
             this.Content = rootGrid;
+        }
+
+        /// <summary>
+        /// Adds to the page's resources, under <paramref name="key"/>, a template whose rows
+        /// <paramref name="loader"/> builds.
+        /// </summary>
+        private void AddRideTemplate(string key, RideTemplateLoader loader)
+        {
+            var template = new DataTemplate();
+            loader.parentValues = new object[] { template, this };
+            loader.root = this;
+            ((IDataTemplate)template).LoadTemplate = new Func<object>(loader.LoadDataTemplate);
+            this.Resources.Add(key, template);
+        }
+
+        /// <summary>
+        /// A tab of the page, with <paramref name="content"/> filling it.
+        /// </summary>
+        private TabItem CreateRidesTab(string headerText, Grid content)
+        {
+            var tab = new TabItem();
+            tab.SetValue(TabItem.HeaderSelectionUnderlineColorProperty, new global::Xamarin.Forms.Color(0.42352941632270813, 0.772549033164978, 0.6274510025978088, 1.0));
+            tab.SetValue(TabItem.HeaderSelectionUnderlineThicknessProperty, 1.0);
+            tab.HeaderTabTextFontFamily = (string)GetStaticResource("Roboto-Regular");
+            tab.SetValue(TabItem.HeaderTabTextFontSizeProperty, 13.0);
+            tab.SetValue(TabItem.HeaderTextProperty, headerText);
+            tab.HeaderTextColor = (Color)GetStaticResource("BlackColor");
+
+            content.HorizontalOptions = LayoutOptions.FillAndExpand;
+            content.VerticalOptions = LayoutOptions.FillAndExpand;
+            tab.SetValue(TabItem.ContentProperty, content);
+            return tab;
+        }
+
+        /// <summary>
+        /// Binds a list to the view model's rides of one <paramref name="kind"/>, "Completed" or
+        /// "Upcoming": {kind}Rides, shown with the {kind}RideTemplate resource while
+        /// Has{kind}Rides, refreshed by pulling through Refresh{kind}RidesCommand while
+        /// Is{kind}RidesBusy.
+        /// </summary>
+        private void SetUpRidesList(ListView list, string kind)
+        {
+            list.Margin = new Thickness(8, 3, 8, 0);
+            list.HasUnevenRows = true;
+            list.IsPullToRefreshEnabled = true;
+            list.BackgroundColor = (Color)GetStaticResource("WhiteColor");
+            list.SetBinding(ListView.IsRefreshingProperty, $"Is{kind}RidesBusy");
+            list.SetBinding(VisualElement.IsVisibleProperty, $"Has{kind}Rides");
+            list.ItemTemplate = (DataTemplate)GetStaticResource($"{kind}RideTemplate");
+            list.SetBinding(ListView.ItemsSourceProperty, $"{kind}Rides");
+            list.SetBinding(ListView.RefreshCommandProperty, $"Refresh{kind}RidesCommand");
+            list.SelectionMode = ListViewSelectionMode.None;
+            list.SeparatorVisibility = SeparatorVisibility.None;
+        }
+
+        /// <summary>
+        /// The grey lines shown in the middle of a tab while it has no rides of the
+        /// <paramref name="kind"/>, that is while Has{kind}Rides is false.
+        /// </summary>
+        private StackLayout CreateNoRidesLayout(string kind, params string[] texts)
+        {
+            var layout = new StackLayout();
+            layout.HorizontalOptions = LayoutOptions.Center;
+            layout.SetBinding(VisualElement.IsVisibleProperty, new Binding($"Has{kind}Rides", converter: (IValueConverter)GetStaticResource("NotConverter")));
+            layout.VerticalOptions = LayoutOptions.Center;
+
+            foreach (var text in texts)
+            {
+                var label = new Label();
+                label.FontFamily = (string)GetStaticResource("Roboto-Regular");
+                label.FontSize = 14;
+                label.HorizontalTextAlignment = TextAlignment.Center;
+                label.Text = text;
+                label.TextColor = new global::Xamarin.Forms.Color(0.6196078658103943, 0.6196078658103943, 0.6196078658103943, 1.0);
+                layout.Children.Add(label);
+            }
+            return layout;
         }
 
         /// <summary>
@@ -317,13 +300,25 @@ namespace LorneTix.Passenger.Views
             return Application.Current.Resources[key];
         }
 
-        private sealed partial class CompletedRideTemplateLoader {
+        /// <summary>
+        /// Builds what the rows of both lists share: the framed cell with the route map on top,
+        /// the driver's picture, name and price under it, and the border drawn on Android.
+        /// </summary>
+        private abstract class RideTemplateLoader {
 
             internal object[] parentValues;
 
             internal MyRidesPage root;
 
-            internal object LoadDataTemplate() {
+            internal abstract object LoadDataTemplate();
+
+            /// <summary>
+            /// The row's cell: the route map, named TripImageCtrl in the cell, with its loading
+            /// indicator, then <paramref name="content"/>, in a frame with the border drawn over
+            /// it on Android. The border lets touches through when
+            /// <paramref name="borderPassesTouches"/>.
+            /// </summary>
+            protected Xamarin.Forms.ViewCell CreateCell(bool borderPassesTouches, params Xamarin.Forms.View[] content) {
                 Xamarin.Forms.ViewCell TripViewTemplate = new Xamarin.Forms.ViewCell();
                 Xamarin.Forms.Frame TripsHolderFrame = new Xamarin.Forms.Frame();
                 Xamarin.Forms.Grid grid = new Xamarin.Forms.Grid();
@@ -331,24 +326,6 @@ namespace LorneTix.Passenger.Views
                 Xamarin.Forms.Grid TripImageCell = new Xamarin.Forms.Grid();
                 FFImageLoading.Forms.CachedImage TripImageCtrl = new FFImageLoading.Forms.CachedImage();
                 Xamarin.Forms.ActivityIndicator TripImageLoader = new Xamarin.Forms.ActivityIndicator();
-                Xamarin.Forms.Grid RideDetailsCell = new Xamarin.Forms.Grid();
-                Xamarin.Forms.StackLayout RowBackgrounds = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.BoxView TopRowHeight = new Xamarin.Forms.BoxView();
-                Xamarin.Forms.BoxView BottomRowHeight = new Xamarin.Forms.BoxView();
-                Xamarin.Forms.StackLayout RideDetailsRow = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.Frame RideDriverImgHolder = new Xamarin.Forms.Frame();
-                FFImageLoading.Forms.CachedImage RideDriverImg = new FFImageLoading.Forms.CachedImage();
-                Xamarin.Forms.StackLayout SourceDestCol = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.StackLayout SourceDestSubRowDriver = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.Label RideDriverName = new Xamarin.Forms.Label();
-                Xamarin.Forms.Label RidePrice = new Xamarin.Forms.Label();
-                Xamarin.Forms.StackLayout SourceDestSubRow = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.Label RideCarTypeLabel = new Xamarin.Forms.Label();
-                Xamarin.Forms.Label RideDateTimeLabel = new Xamarin.Forms.Label();
-                Xamarin.Forms.StackLayout DevInfo = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.StackLayout DevInfoRow = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.Label RideIdLabel = new Xamarin.Forms.Label();
-                Xamarin.Forms.Label RideStatusText = new Xamarin.Forms.Label();
                 SkiaSharp.Views.Forms.SKCanvasView CustomHeaderSurface = new SkiaSharp.Views.Forms.SKCanvasView();
 
                 Xamarin.Forms.Internals.NameScope nameScope = new Xamarin.Forms.Internals.NameScope();
@@ -387,23 +364,42 @@ namespace LorneTix.Passenger.Views
                 TripImageCell.Children.Add(TripImageLoader);
                 DataContent.Children.Add(TripImageCell);
 
-                RowBackgrounds.Orientation = Xamarin.Forms.StackOrientation.Vertical;
+                foreach (var view in content) {
+                    DataContent.Children.Add(view);
+                }
+                grid.Children.Add(DataContent);
 
-                TopRowHeight.BackgroundColor = new Xamarin.Forms.Color(1.0, 1.0, 1.0, 1.0);
-                TopRowHeight.HeightRequest = (double)GetResource("TopRowHeight");
-                TopRowHeight.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                RowBackgrounds.Children.Add(TopRowHeight);
+                CustomHeaderSurface.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
+                if (borderPassesTouches) {
+                    CustomHeaderSurface.InputTransparent = true;
+                }
+                CustomHeaderSurface.IsVisible = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android;
+                CustomHeaderSurface.PaintSurface += new System.EventHandler<SkiaSharp.Views.Forms.SKPaintSurfaceEventArgs>(root.OnCanvasViewPaintSurface);
+                CustomHeaderSurface.VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
+                grid.Children.Add(CustomHeaderSurface);
 
-                BottomRowHeight.BackgroundColor = new Xamarin.Forms.Color(0.9490196108818054, 0.9490196108818054, 0.9490196108818054, 1.0);
-                BottomRowHeight.HeightRequest = (double)GetResource("BottomRowHeight");
-                BottomRowHeight.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                RowBackgrounds.Children.Add(BottomRowHeight);
-                RideDetailsCell.Children.Add(RowBackgrounds);
+                TripsHolderFrame.Content = grid;
+                TripViewTemplate.View = TripsHolderFrame;
+                return TripViewTemplate;
+            }
+
+            /// <summary>
+            /// The driver's round picture, at the top of the row when
+            /// <paramref name="pictureAtTop"/>, and a column with the driver's name and the price
+            /// bound to <paramref name="pricePath"/>, followed by <paramref name="lines"/>.
+            /// </summary>
+            protected Xamarin.Forms.StackLayout CreateDetailsRow(string pricePath, bool pictureAtTop, params Xamarin.Forms.View[] lines) {
+                Xamarin.Forms.StackLayout RideDetailsRow = new Xamarin.Forms.StackLayout();
+                Xamarin.Forms.Frame RideDriverImgHolder = new Xamarin.Forms.Frame();
+                FFImageLoading.Forms.CachedImage RideDriverImg = new FFImageLoading.Forms.CachedImage();
+                Xamarin.Forms.StackLayout SourceDestCol = new Xamarin.Forms.StackLayout();
+                Xamarin.Forms.StackLayout SourceDestSubRowDriver = new Xamarin.Forms.StackLayout();
+                Xamarin.Forms.Label RideDriverName = new Xamarin.Forms.Label();
+                Xamarin.Forms.Label RidePrice = new Xamarin.Forms.Label();
 
                 RideDetailsRow.Padding = new Xamarin.Forms.Thickness(4.0, 4.0);
                 RideDetailsRow.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
                 RideDetailsRow.Orientation = Xamarin.Forms.StackOrientation.Horizontal;
-                RideDetailsRow.VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
 
                 RideDriverImgHolder.Margin = new Xamarin.Forms.Thickness(10.0, 0.0);
                 RideDriverImgHolder.BackgroundColor = new Xamarin.Forms.Color(0.9490196108818054, 0.9490196108818054, 0.9490196108818054, 1.0);
@@ -411,6 +407,9 @@ namespace LorneTix.Passenger.Views
                 RideDriverImgHolder.HasShadow = false;
                 RideDriverImgHolder.HeightRequest = 54.0;
                 RideDriverImgHolder.WidthRequest = 54.0;
+                if (pictureAtTop) {
+                    RideDriverImgHolder.VerticalOptions = Xamarin.Forms.LayoutOptions.Start;
+                }
 
                 RideDriverImg.Aspect = Xamarin.Forms.Aspect.AspectFit;
                 RideDriverImg.CacheType = FFImageLoading.Cache.CacheType.Memory;
@@ -444,35 +443,87 @@ namespace LorneTix.Passenger.Views
                 RidePrice.FontSize = 14.0;
                 RidePrice.HorizontalOptions = Xamarin.Forms.LayoutOptions.EndAndExpand;
                 RidePrice.HorizontalTextAlignment = Xamarin.Forms.TextAlignment.End;
-                RidePrice.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding("Price", stringFormat: "€{0:F2}"));
+                RidePrice.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding(pricePath, stringFormat: "€{0:F2}"));
                 RidePrice.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
                 RidePrice.VerticalOptions = Xamarin.Forms.LayoutOptions.End;
                 SourceDestSubRowDriver.Children.Add(RidePrice);
                 SourceDestCol.Children.Add(SourceDestSubRowDriver);
 
+                foreach (var line in lines) {
+                    SourceDestCol.Children.Add(line);
+                }
+                RideDetailsRow.Children.Add(SourceDestCol);
+                return RideDetailsRow;
+            }
+
+            /// <summary>
+            /// A line of the details in the regular font, 13 units, black.
+            /// </summary>
+            protected Xamarin.Forms.Label CreateDetailsLabel(Xamarin.Forms.BindingBase text) {
+                Xamarin.Forms.Label label = new Xamarin.Forms.Label();
+                label.FontFamily = (string)GetResource("Roboto-Regular");
+                label.FontSize = 13.0;
+                label.SetBinding(Xamarin.Forms.Label.TextProperty, text);
+                label.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
+                return label;
+            }
+
+            protected object GetResource(string key) {
+                object value;
+                if (root.Resources != null && root.Resources.TryGetValue(key, out value)) {
+                    return value;
+                }
+                return Xamarin.Forms.Application.Current.Resources[key];
+            }
+        }
+
+        /// <summary>
+        /// Row of a completed ride: the route map, the driver, the price, the car type and the
+        /// date, with the ride's id and status in the development environment.
+        /// </summary>
+        private sealed class CompletedRideTemplateLoader : RideTemplateLoader {
+
+            internal override object LoadDataTemplate() {
+                Xamarin.Forms.Grid RideDetailsCell = new Xamarin.Forms.Grid();
+                Xamarin.Forms.StackLayout RowBackgrounds = new Xamarin.Forms.StackLayout();
+                Xamarin.Forms.BoxView TopRowHeight = new Xamarin.Forms.BoxView();
+                Xamarin.Forms.BoxView BottomRowHeight = new Xamarin.Forms.BoxView();
+                Xamarin.Forms.StackLayout SourceDestSubRow = new Xamarin.Forms.StackLayout();
+                Xamarin.Forms.Label RideCarTypeLabel = CreateDetailsLabel(new Xamarin.Forms.Binding("DriverCarType"));
+                Xamarin.Forms.Label RideDateTimeLabel = CreateDetailsLabel(new Xamarin.Forms.Binding("DateTime", stringFormat: "{0:d-MMM-yyyy}"));
+                Xamarin.Forms.StackLayout DevInfo = new Xamarin.Forms.StackLayout();
+                Xamarin.Forms.StackLayout DevInfoRow = new Xamarin.Forms.StackLayout();
+                Xamarin.Forms.Label RideIdLabel = new Xamarin.Forms.Label();
+                Xamarin.Forms.Label RideStatusText = new Xamarin.Forms.Label();
+
+                RowBackgrounds.Orientation = Xamarin.Forms.StackOrientation.Vertical;
+
+                TopRowHeight.BackgroundColor = new Xamarin.Forms.Color(1.0, 1.0, 1.0, 1.0);
+                TopRowHeight.HeightRequest = (double)GetResource("TopRowHeight");
+                TopRowHeight.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
+                RowBackgrounds.Children.Add(TopRowHeight);
+
+                BottomRowHeight.BackgroundColor = new Xamarin.Forms.Color(0.9490196108818054, 0.9490196108818054, 0.9490196108818054, 1.0);
+                BottomRowHeight.HeightRequest = (double)GetResource("BottomRowHeight");
+                BottomRowHeight.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
+                RowBackgrounds.Children.Add(BottomRowHeight);
+                RideDetailsCell.Children.Add(RowBackgrounds);
+
                 SourceDestSubRow.HeightRequest = 24.0;
                 SourceDestSubRow.Orientation = Xamarin.Forms.StackOrientation.Horizontal;
 
-                RideCarTypeLabel.FontFamily = (string)GetResource("Roboto-Regular");
-                RideCarTypeLabel.FontSize = 13.0;
                 RideCarTypeLabel.HorizontalOptions = Xamarin.Forms.LayoutOptions.StartAndExpand;
-                RideCarTypeLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "DriverCarType");
-                RideCarTypeLabel.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
                 RideCarTypeLabel.VerticalOptions = Xamarin.Forms.LayoutOptions.Center;
                 SourceDestSubRow.Children.Add(RideCarTypeLabel);
 
-                RideDateTimeLabel.FontFamily = (string)GetResource("Roboto-Regular");
-                RideDateTimeLabel.FontSize = 13.0;
                 RideDateTimeLabel.HorizontalOptions = Xamarin.Forms.LayoutOptions.EndAndExpand;
                 RideDateTimeLabel.HorizontalTextAlignment = Xamarin.Forms.TextAlignment.End;
-                RideDateTimeLabel.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding("DateTime", stringFormat: "{0:d-MMM-yyyy}"));
-                RideDateTimeLabel.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
                 RideDateTimeLabel.VerticalOptions = Xamarin.Forms.LayoutOptions.Center;
                 SourceDestSubRow.Children.Add(RideDateTimeLabel);
-                SourceDestCol.Children.Add(SourceDestSubRow);
-                RideDetailsRow.Children.Add(SourceDestCol);
+
+                Xamarin.Forms.StackLayout RideDetailsRow = CreateDetailsRow("Price", false, SourceDestSubRow);
+                RideDetailsRow.VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
                 RideDetailsCell.Children.Add(RideDetailsRow);
-                DataContent.Children.Add(RideDetailsCell);
 
                 DevInfo.BackgroundColor = Xamarin.Forms.Color.CadetBlue;
                 DevInfo.SetBinding(Xamarin.Forms.VisualElement.IsVisibleProperty, new Xamarin.Forms.Binding("BindingContext.IsDevEnv", source: root.FindByName<object>("This")));
@@ -491,26 +542,8 @@ namespace LorneTix.Passenger.Views
                 RideStatusText.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding("Status", stringFormat: "Status: {0}"));
                 DevInfoRow.Children.Add(RideStatusText);
                 DevInfo.Children.Add(DevInfoRow);
-                DataContent.Children.Add(DevInfo);
-                grid.Children.Add(DataContent);
 
-                CustomHeaderSurface.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                CustomHeaderSurface.IsVisible = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android;
-                CustomHeaderSurface.PaintSurface += new System.EventHandler<SkiaSharp.Views.Forms.SKPaintSurfaceEventArgs>(root.OnCanvasViewPaintSurface);
-                CustomHeaderSurface.VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                grid.Children.Add(CustomHeaderSurface);
-
-                TripsHolderFrame.Content = grid;
-                TripViewTemplate.View = TripsHolderFrame;
-                return TripViewTemplate;
-            }
-
-            private object GetResource(string key) {
-                object value;
-                if (root.Resources != null && root.Resources.TryGetValue(key, out value)) {
-                    return value;
-                }
-                return Xamarin.Forms.Application.Current.Resources[key];
+                return CreateCell(false, RideDetailsCell, DevInfo);
             }
         }
 
@@ -518,145 +551,21 @@ namespace LorneTix.Passenger.Views
         /// Row of an upcoming ride: the route map, the driver, the estimated price, the pickup time
         /// and addresses, and the notes, change and cancel buttons of the page's view model.
         /// </summary>
-        private sealed partial class UpcomingRideTemplateLoader {
+        private sealed class UpcomingRideTemplateLoader : RideTemplateLoader {
 
-            internal object[] parentValues;
-
-            internal MyRidesPage root;
-
-            internal object LoadDataTemplate() {
-                Xamarin.Forms.ViewCell TripViewTemplate = new Xamarin.Forms.ViewCell();
-                Xamarin.Forms.Frame TripsHolderFrame = new Xamarin.Forms.Frame();
-                Xamarin.Forms.Grid grid = new Xamarin.Forms.Grid();
-                Xamarin.Forms.StackLayout DataContent = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.Grid TripImageCell = new Xamarin.Forms.Grid();
-                FFImageLoading.Forms.CachedImage TripImageCtrl = new FFImageLoading.Forms.CachedImage();
-                Xamarin.Forms.ActivityIndicator TripImageLoader = new Xamarin.Forms.ActivityIndicator();
-                Xamarin.Forms.StackLayout RideDetailsRow = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.Frame RideDriverImgHolder = new Xamarin.Forms.Frame();
-                FFImageLoading.Forms.CachedImage RideDriverImg = new FFImageLoading.Forms.CachedImage();
-                Xamarin.Forms.StackLayout SourceDestCol = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.StackLayout SourceDestSubRowDriver = new Xamarin.Forms.StackLayout();
-                Xamarin.Forms.Label RideDriverName = new Xamarin.Forms.Label();
-                Xamarin.Forms.Label RidePrice = new Xamarin.Forms.Label();
-                Xamarin.Forms.Label RideDateTimeLabel = new Xamarin.Forms.Label();
-                Xamarin.Forms.Label RidePickupLabel = new Xamarin.Forms.Label();
-                Xamarin.Forms.Label RideDropoffLabel = new Xamarin.Forms.Label();
+            internal override object LoadDataTemplate() {
+                Xamarin.Forms.Label RideDateTimeLabel = CreateDetailsLabel(new Xamarin.Forms.Binding("PickupDateTime", stringFormat: "{0:d-MMM-yyyy HH:mm}"));
+                Xamarin.Forms.Label RidePickupLabel = CreateDetailsLabel(new Xamarin.Forms.Binding("PickupLocation.Address", stringFormat: "From: {0}"));
+                Xamarin.Forms.Label RideDropoffLabel = CreateDetailsLabel(new Xamarin.Forms.Binding("DropoffLocation.Address", stringFormat: "To: {0}"));
                 Xamarin.Forms.StackLayout ButtonsRow = new Xamarin.Forms.StackLayout();
                 Xamarin.Forms.Button NotesButton = new Xamarin.Forms.Button();
                 Xamarin.Forms.Button ChangeButton = new Xamarin.Forms.Button();
                 Xamarin.Forms.Button CancelButton = new Xamarin.Forms.Button();
-                SkiaSharp.Views.Forms.SKCanvasView CustomHeaderSurface = new SkiaSharp.Views.Forms.SKCanvasView();
-
-                Xamarin.Forms.Internals.NameScope nameScope = new Xamarin.Forms.Internals.NameScope();
-                Xamarin.Forms.Internals.NameScope.SetNameScope(TripViewTemplate, nameScope);
-                ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("TripImageCtrl", TripImageCtrl);
-                if (TripImageCtrl.StyleId == null) {
-                    TripImageCtrl.StyleId = "TripImageCtrl";
-                }
 
                 var page = root.FindByName<object>("This");
 
-                TripsHolderFrame.Margin = new Xamarin.Forms.Thickness(0, 6);
-                TripsHolderFrame.BorderColor = (Xamarin.Forms.Color)(Xamarin.Forms.OnPlatform<Xamarin.Forms.Color>)GetResource("FrameBorderColor");
-                TripsHolderFrame.CornerRadius = 3f;
-                TripsHolderFrame.IsClippedToBounds = true;
-
-                grid.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-
-                DataContent.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                DataContent.Orientation = Xamarin.Forms.StackOrientation.Vertical;
-
-                TripImageCell.HeightRequest = (double)GetResource("TripImageHeight");
-                TripImageCell.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                TripImageCell.VerticalOptions = Xamarin.Forms.LayoutOptions.StartAndExpand;
-
-                TripImageCtrl.Aspect = Xamarin.Forms.Aspect.AspectFit;
-                TripImageCtrl.HeightRequest = (double)GetResource("TripImageHeight");
-                TripImageCtrl.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                TripImageCtrl.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "RideImageSource");
-                TripImageCtrl.VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                TripImageCell.Children.Add(TripImageCtrl);
-
-                TripImageLoader.BindingContext = TripImageCtrl;
-                TripImageLoader.HorizontalOptions = Xamarin.Forms.LayoutOptions.Center;
-                TripImageLoader.SetBinding(Xamarin.Forms.ActivityIndicator.IsRunningProperty, "IsLoading");
-                TripImageLoader.SetBinding(Xamarin.Forms.VisualElement.IsVisibleProperty, "IsLoading");
-                TripImageLoader.VerticalOptions = Xamarin.Forms.LayoutOptions.Center;
-                TripImageCell.Children.Add(TripImageLoader);
-                DataContent.Children.Add(TripImageCell);
-
-                RideDetailsRow.Padding = new Xamarin.Forms.Thickness(4.0, 4.0);
-                RideDetailsRow.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                RideDetailsRow.Orientation = Xamarin.Forms.StackOrientation.Horizontal;
-
-                RideDriverImgHolder.Margin = new Xamarin.Forms.Thickness(10.0, 0.0);
-                RideDriverImgHolder.BackgroundColor = new Xamarin.Forms.Color(0.9490196108818054, 0.9490196108818054, 0.9490196108818054, 1.0);
-                RideDriverImgHolder.CornerRadius = 27f;
-                RideDriverImgHolder.HasShadow = false;
-                RideDriverImgHolder.HeightRequest = 54.0;
-                RideDriverImgHolder.WidthRequest = 54.0;
-                RideDriverImgHolder.VerticalOptions = Xamarin.Forms.LayoutOptions.Start;
-
-                RideDriverImg.Aspect = Xamarin.Forms.Aspect.AspectFit;
-                RideDriverImg.CacheType = FFImageLoading.Cache.CacheType.Memory;
-                RideDriverImg.DownsampleToViewSize = true;
-                RideDriverImg.ErrorPlaceholder = (Xamarin.Forms.ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("client_default_avatar.png");
-                RideDriverImg.HeightRequest = 50.0;
-                RideDriverImg.HorizontalOptions = Xamarin.Forms.LayoutOptions.Center;
-                RideDriverImg.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "DriverImageUrl");
-                RideDriverImg.VerticalOptions = Xamarin.Forms.LayoutOptions.Center;
-                RideDriverImg.WidthRequest = 50.0;
-                RideDriverImg.Transformations.Add(new FFImageLoading.Transformations.CircleTransformation());
-                RideDriverImgHolder.Content = RideDriverImg;
-                RideDetailsRow.Children.Add(RideDriverImgHolder);
-
-                SourceDestCol.Margin = new Xamarin.Forms.Thickness(10.0, 0.0, 30.0, 0.0);
-                SourceDestCol.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                SourceDestCol.Orientation = Xamarin.Forms.StackOrientation.Vertical;
-
-                SourceDestSubRowDriver.HeightRequest = 30.0;
-                SourceDestSubRowDriver.Orientation = Xamarin.Forms.StackOrientation.Horizontal;
-
-                RideDriverName.FontFamily = (string)GetResource("Roboto-Bold");
-                RideDriverName.FontSize = 14.0;
-                RideDriverName.HorizontalOptions = Xamarin.Forms.LayoutOptions.StartAndExpand;
-                RideDriverName.SetBinding(Xamarin.Forms.Label.TextProperty, "DriverName");
-                RideDriverName.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
-                RideDriverName.VerticalOptions = Xamarin.Forms.LayoutOptions.End;
-                SourceDestSubRowDriver.Children.Add(RideDriverName);
-
-                RidePrice.FontFamily = (string)GetResource("Roboto-Bold");
-                RidePrice.FontSize = 14.0;
-                RidePrice.HorizontalOptions = Xamarin.Forms.LayoutOptions.EndAndExpand;
-                RidePrice.HorizontalTextAlignment = Xamarin.Forms.TextAlignment.End;
-                RidePrice.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding("EstimatedPrice", stringFormat: "€{0:F2}"));
-                RidePrice.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
-                RidePrice.VerticalOptions = Xamarin.Forms.LayoutOptions.End;
-                SourceDestSubRowDriver.Children.Add(RidePrice);
-                SourceDestCol.Children.Add(SourceDestSubRowDriver);
-
-                RideDateTimeLabel.FontFamily = (string)GetResource("Roboto-Regular");
-                RideDateTimeLabel.FontSize = 13.0;
-                RideDateTimeLabel.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding("PickupDateTime", stringFormat: "{0:d-MMM-yyyy HH:mm}"));
-                RideDateTimeLabel.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
-                SourceDestCol.Children.Add(RideDateTimeLabel);
-
-                RidePickupLabel.FontFamily = (string)GetResource("Roboto-Regular");
-                RidePickupLabel.FontSize = 13.0;
                 RidePickupLabel.LineBreakMode = Xamarin.Forms.LineBreakMode.TailTruncation;
-                RidePickupLabel.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding("PickupLocation.Address", stringFormat: "From: {0}"));
-                RidePickupLabel.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
-                SourceDestCol.Children.Add(RidePickupLabel);
-
-                RideDropoffLabel.FontFamily = (string)GetResource("Roboto-Regular");
-                RideDropoffLabel.FontSize = 13.0;
                 RideDropoffLabel.LineBreakMode = Xamarin.Forms.LineBreakMode.TailTruncation;
-                RideDropoffLabel.SetBinding(Xamarin.Forms.Label.TextProperty, new Xamarin.Forms.Binding("DropoffLocation.Address", stringFormat: "To: {0}"));
-                RideDropoffLabel.TextColor = (Xamarin.Forms.Color)GetResource("BlackColor");
-                SourceDestCol.Children.Add(RideDropoffLabel);
-                RideDetailsRow.Children.Add(SourceDestCol);
-                DataContent.Children.Add(RideDetailsRow);
 
                 ButtonsRow.BackgroundColor = new Xamarin.Forms.Color(0.9490196108818054, 0.9490196108818054, 0.9490196108818054, 1.0);
                 ButtonsRow.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
@@ -679,27 +588,8 @@ namespace LorneTix.Passenger.Views
                     button.TextColor = (Xamarin.Forms.Color)GetResource("BlueColor");
                     ButtonsRow.Children.Add(button);
                 }
-                DataContent.Children.Add(ButtonsRow);
-                grid.Children.Add(DataContent);
 
-                CustomHeaderSurface.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                CustomHeaderSurface.InputTransparent = true;
-                CustomHeaderSurface.IsVisible = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android;
-                CustomHeaderSurface.PaintSurface += new System.EventHandler<SkiaSharp.Views.Forms.SKPaintSurfaceEventArgs>(root.OnCanvasViewPaintSurface);
-                CustomHeaderSurface.VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;
-                grid.Children.Add(CustomHeaderSurface);
-
-                TripsHolderFrame.Content = grid;
-                TripViewTemplate.View = TripsHolderFrame;
-                return TripViewTemplate;
-            }
-
-            private object GetResource(string key) {
-                object value;
-                if (root.Resources != null && root.Resources.TryGetValue(key, out value)) {
-                    return value;
-                }
-                return Xamarin.Forms.Application.Current.Resources[key];
+                return CreateCell(true, CreateDetailsRow("EstimatedPrice", true, RideDateTimeLabel, RidePickupLabel, RideDropoffLabel), ButtonsRow);
             }
         }
     }
