@@ -212,6 +212,8 @@ namespace LorneTix.Device
                     return Screen.Type(rest);
                 case "back":
                     return Screen.Back();
+                case "map":
+                    return Screen.MoveMap(rest);
                 case "answer":
                     return Screen.Answer(Dialogs, rest);
                 default:

@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen: what the running app shows (the current page, the popups and
 // dialogs above it) as text, and the finger's taps, typing and the back button on it.
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -186,15 +187,15 @@ namespace LorneTix.Device
                     var text = label.FormattedText?.ToString() ?? label.Text;
                     return string.IsNullOrWhiteSpace(text) ? null : "label: " + text + tag;
                 case Button button:
-                    return "button: " + button.Text + tag + disabled;
-                case ImageButton _:
-                    return "button:" + tag + disabled;
+                    return "button: " + (string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File : button.Text) + tag + disabled;
+                case ImageButton image:
+                    return "button: " + (image.Source as FileImageSource)?.File + tag + disabled;
                 case Entry entry:
                     return "entry" + tag + ": \"" + entry.Text + "\"" + (string.IsNullOrEmpty(entry.Placeholder) ? string.Empty : " (" + entry.Placeholder + ")") + disabled;
                 case Editor editor:
                     return "editor" + tag + ": \"" + editor.Text + "\"" + (string.IsNullOrEmpty(editor.Placeholder) ? string.Empty : " (" + editor.Placeholder + ")") + disabled;
                 case SearchBar search:
-                    return "search" + tag + ": \"" + search.Text + "\"";
+                    return "search" + tag + ": \"" + search.Text + "\" (" + search.Placeholder + ")";
                 case Picker picker:
                     return "picker" + tag + ": " + (picker.SelectedItem ?? picker.Title);
                 case DatePicker date:
@@ -203,6 +204,10 @@ namespace LorneTix.Device
                     return "switch" + tag + ": " + (toggle.IsToggled ? "on" : "off");
                 case CheckBox check:
                     return "check" + tag + ": " + (check.IsChecked ? "on" : "off");
+                case Xamarin.Forms.GoogleMaps.Map map:
+                    var centre = map.CameraPosition?.Target;
+                    return "map: " + (centre == null ? "-" : string.Format(CultureInfo.InvariantCulture, "{0:0.####},{1:0.####}", centre.Value.Latitude, centre.Value.Longitude))
+                        + string.Concat(map.Pins.Where(p => p.IsVisible).Select(p => string.Format(CultureInfo.InvariantCulture, " | pin {0} {1:0.####},{2:0.####}", p.Label, p.Position.Latitude, p.Position.Longitude)));
                 case ActivityIndicator busy when busy.IsRunning:
                     return "busy";
                 case TextCell textCell:
@@ -230,6 +235,11 @@ namespace LorneTix.Device
             if (element is Button button && !string.IsNullOrWhiteSpace(button.Text))
             {
                 yield return button.Text;
+            }
+
+            if (element is ImageButton image && image.Source is FileImageSource file)
+            {
+                yield return "[" + file.File + "]";
             }
 
             foreach (var child in Children(element))
@@ -294,10 +304,16 @@ namespace LorneTix.Device
             switch (element)
             {
                 case Button button:
-                    text = button.Text;
+                    text = string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File : button.Text;
                     break;
                 case Label label:
                     text = label.FormattedText?.ToString() ?? label.Text;
+                    break;
+                case ImageButton image:
+                    text = (image.Source as FileImageSource)?.File;
+                    break;
+                case CheckBox _:
+                    text = "check";
                     break;
                 case Entry entry:
                     text = entry.Placeholder;
@@ -325,9 +341,9 @@ namespace LorneTix.Device
                 : text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
-        private static Element Find(string target)
+        private static Element Find(string target, Element row = null)
         {
-            var elements = TopLayer().ToList();
+            var elements = (row == null ? TopLayer() : Visible(row)).ToList();
             return elements.FirstOrDefault(e => Matches(e, target, true) && !(e is Cell))
                 ?? elements.FirstOrDefault(e => Matches(e, target, true))
                 ?? elements.FirstOrDefault(e => Matches(e, target, false) && !(e is Cell))
@@ -341,7 +357,17 @@ namespace LorneTix.Device
                 return "a dialog is open: answer it";
             }
 
-            var element = Find(target);
+            // "tap X in Y": X inside the list row that shows Y.
+            var within = target.IndexOf(" in ", StringComparison.Ordinal);
+            var row = within > 0 ? TopLayer().OfType<Cell>().FirstOrDefault(c => Texts(c).Contains(target.Substring(within + 4))) : null;
+            var element = row == null ? Find(target) : Find(target.Substring(0, within), row);
+            var pin = TopLayer().OfType<Xamarin.Forms.GoogleMaps.Map>().SelectMany(m => m.Pins.Where(p => p.IsVisible && p.Label == target).Select(p => (Map: m, Pin: p))).FirstOrDefault();
+            if (element == null && pin.Pin != null)
+            {
+                pin.Map.SendPinClicked(pin.Pin);
+                return null;
+            }
+
             if (element == null)
             {
                 return "nothing to tap: " + target;
@@ -362,6 +388,9 @@ namespace LorneTix.Device
                     return null;
                 case InputView input:
                     input.Focus();
+                    return null;
+                case CheckBox check:
+                    check.IsChecked = !check.IsChecked;
                     return null;
                 case Cell cell:
                     return TapRow(cell);
@@ -407,11 +436,36 @@ namespace LorneTix.Device
 
         public static string Type(string rest)
         {
+            foreach (var choice in TopLayer().Where(e => e is Picker || e is DatePicker))
+            {
+                var name = XamlName(choice);
+                if (name == null || !rest.StartsWith(name + " ", StringComparison.Ordinal))
+                {
+                    continue;
+                }
+
+                var value = rest.Substring(name.Length + 1);
+                if (choice is DatePicker date)
+                {
+                    date.Date = DateTime.Parse(value, CultureInfo.InvariantCulture);
+                }
+                else if (((Picker)choice).Items.Contains(value))
+                {
+                    ((Picker)choice).SelectedItem = value;
+                }
+                else
+                {
+                    return "no such choice: " + value;
+                }
+
+                return null;
+            }
+
             var elements = TopLayer().Where(e => e is InputView).ToList();
             foreach (var candidate in elements.OrderByDescending(e => XamlName(e)?.Length ?? 0))
             {
                 var name = XamlName(candidate);
-                var placeholder = (candidate as Entry)?.Placeholder ?? (candidate as Editor)?.Placeholder;
+                var placeholder = (candidate as Entry)?.Placeholder ?? (candidate as Editor)?.Placeholder ?? (candidate as SearchBar)?.Placeholder;
                 var key = name != null && rest.StartsWith(name + " ", StringComparison.Ordinal) ? name
                     : !string.IsNullOrEmpty(placeholder) && rest.StartsWith(placeholder + " ", StringComparison.OrdinalIgnoreCase) ? placeholder
                     : null;
@@ -431,7 +485,33 @@ namespace LorneTix.Device
                 return null;
             }
 
+            // A field with neither name nor placeholder is found by the label shown above it.
+            var layer = TopLayer().ToList();
+            var caption = layer.OfType<Label>().Where(l => !string.IsNullOrEmpty(l.Text) && rest.StartsWith(l.Text + " ", StringComparison.Ordinal))
+                .OrderByDescending(l => l.Text.Length).FirstOrDefault();
+            if (caption != null && layer.Skip(layer.IndexOf(caption)).OfType<InputView>().FirstOrDefault() is InputView field)
+            {
+                field.Focus();
+                field.Text = rest.Substring(caption.Text.Length + 1);
+                return null;
+            }
+
             return "no field: " + rest;
+        }
+
+        /// <summary>The finger moves the map until its centre is at "lat,lng".</summary>
+        public static string MoveMap(string rest)
+        {
+            var map = TopLayer().OfType<Xamarin.Forms.GoogleMaps.Map>().FirstOrDefault();
+            var parts = rest.Split(',');
+            if (map == null || parts.Length != 2 || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lng))
+            {
+                return "no map to move to: " + rest;
+            }
+
+            map.MoveToRegion(Xamarin.Forms.GoogleMaps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.GoogleMaps.Position(lat, lng), new Xamarin.Forms.GoogleMaps.Distance(1000)));
+            return null;
         }
 
         public static string Back()

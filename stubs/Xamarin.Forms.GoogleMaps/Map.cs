@@ -127,6 +127,8 @@ namespace Xamarin.Forms.GoogleMaps
 
         public MapRegion Region { get; private set; }
 
+        public CameraPosition CameraPosition => _camera == null ? null : new CameraPosition(_camera.Center);
+
         public void MoveToRegion(MapSpan mapSpan, bool animate = true)
         {
             _camera = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));

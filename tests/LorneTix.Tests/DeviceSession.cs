@@ -22,7 +22,8 @@ namespace LorneTix.Tests
         private static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
 
         private readonly Process _server;
-        private readonly Process _device;
+        private readonly string _deviceArguments;
+        private Process _device;
         private readonly StringBuilder _serverOutput = new StringBuilder();
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "lornetix-test-" + Guid.NewGuid().ToString("N"));
@@ -45,9 +46,25 @@ namespace LorneTix.Tests
             var prefs = Path.Combine(Folder, "prefs.json");
             File.WriteAllText(prefs, "{ \"ServerUrl\": \"" + ServerUrl + "/\", \"LocalEnvironmentUrl\": \"" + ServerUrl + "/\", " +
                 "\"AssetsUrl\": \"" + ServerUrl + "/passengerappassets\", \"GoogleMapsUrl\": \"" + ServerUrl + "/maps\" }");
-            _device = Start(Build("stubs/Device", "LorneTix.Device.dll"),
-                $"--folder \"{Path.Combine(Folder, "device")}\" --prefs \"{prefs}\" --server {ServerUrl} --location 37.9838,23.7275");
+            _deviceArguments = $"--folder \"{Path.Combine(Folder, "device")}\" --prefs \"{prefs}\" --server {ServerUrl} --location 37.9838,23.7275";
+            _device = Start(Build("stubs/Device", "LorneTix.Device.dll"), _deviceArguments);
             Screen = ReadScreen();
+        }
+
+        /// <summary>Closes the app and starts it again on the same device.</summary>
+        public string Restart()
+        {
+            _device.Kill(true);
+            _device.WaitForExit();
+            _device = Start(Build("stubs/Device", "LorneTix.Device.dll"), _deviceArguments);
+            return Screen = ReadScreen();
+        }
+
+        /// <summary>A line typed on the backend's console.</summary>
+        public void ServerCommand(string line)
+        {
+            _server.StandardInput.WriteLine(line);
+            _server.StandardInput.Flush();
         }
 
         public string DeviceFolder => Path.Combine(Folder, "device");
