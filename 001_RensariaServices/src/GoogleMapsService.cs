@@ -30,7 +30,7 @@ namespace Rensaria.Services
         public Task<GoogleMapsDirections> GetDirections(LatLng origin, LatLng destination, bool avoidTolls = false)
         {
             // A fresh Refit client is built on every call. The service keeps only strings.
-            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl);
+            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             // Units are always metric. "tolls" is sent when avoidTolls is set, and an empty string
             // otherwise.
             return api.GetDirections(origin.Lat, origin.Lng, destination.Lat, destination.Lng, "metric", _gmapsKey,
@@ -39,26 +39,26 @@ namespace Rensaria.Services
 
         public Task<GmsDetailsResult> GetDetails(string placeId)
         {
-            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl);
+            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return api.GetDetails(placeId, _placesApiKey);
         }
 
         public Task<GmsPlaceResult> GetPredictions(string searchText)
         {
-            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl);
+            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return api.GetPredictions(searchText, _placesApiKey);
         }
 
         public Task<GmsPlaceResult> GetPredictions(string searchText, LatLng position)
         {
-            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl);
+            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return api.GetPredictions(searchText, position.Lat, position.Lng, _placesApiKey);
         }
 
         public Task<GmsPlaceResult> GetPredictions(string searchText, LatLng position, int radiusInMeters,
             bool strictBounds)
         {
-            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl);
+            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return api.GetPredictions(searchText, position.Lat, position.Lng,
                 radiusInMeters, strictBounds, _placesApiKey);
         }
@@ -69,14 +69,14 @@ namespace Rensaria.Services
         /// </summary>
         public Task<GmsNearbyResult> GetPredictions(LatLng position, int radiusInMeters, bool strictbounds)
         {
-            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl);
+            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return api.GetPredictions(position.Lat, position.Lng,
                 radiusInMeters, strictbounds, _placesApiKey);
         }
 
         public Task<Response> ReverseGeocodeAsync(LatLng position)
         {
-            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl);
+            var api = RestService.For<IGoogleMapsApi>(_gmapsUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return api.ReverseGeocodeAsync(position.Lat, position.Lng, _geocodeApiKey);
         }
     }
