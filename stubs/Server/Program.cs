@@ -1,7 +1,8 @@
 // Stand-in for the LorneTix backend and the services the app reaches over HTTP (asset host,
 // booking API, Google Maps, Stripe, push delivery): a small ASP.NET Core minimal API on loopback,
-// state in memory, seed data under data/. Settings: --urls (address and port), --data (folder).
-// Lines typed on its console are commands (Backend.RunCommand); SMS codes are written there.
+// state in memory, seed data under data/. Settings: --urls (address and port), --data (folder),
+// --search-seconds (how long a ride request waits for a driver). Lines typed on its console are
+// commands (Backend.RunRideCommand, Backend.RunCommand); SMS codes are written there.
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -30,6 +31,8 @@ app.MapGet("/push/{token}", (string token) => Backend.Json(backend.TakePushes(to
 backend.MapAccounts(app);
 backend.MapClients(app);
 backend.MapPayments(app);
+backend.MapRides(app);
+backend.MapDispatch(app);
 
 _ = Task.Run(async () =>
 {
@@ -37,7 +40,7 @@ _ = Task.Run(async () =>
     while ((line = Console.ReadLine()) != null)
     {
         await backend.Gate.WaitAsync();
-        try { backend.RunCommand(line); } finally { backend.Gate.Release(); }
+        try { if (!backend.RunRideCommand(line)) backend.RunCommand(line); } finally { backend.Gate.Release(); }
     }
 });
 
