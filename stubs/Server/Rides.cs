@@ -6,6 +6,7 @@
 // PayPal charges answer unpaid until the console command "pay <bookingId>" lets that booking's
 // charges through; its 3-D Secure page is served here.
 using System.Globalization;
+using Newtonsoft.Json;
 using Rensaria.Services.Abstractions.Models;
 using Rensaria.Services.Internals;
 using Rensaria.Services.Models;
@@ -102,20 +103,15 @@ partial class Backend
     void Track(Ride ride)
     {
         var passenger = ride.Passenger;
-        if (ride.Searching && !ride.BookLater)
+        var type = ride.Searching && !ride.BookLater ? "TorrizoBookingRequest"
+            : ride.Status >= TorrizoBookingStatus.Started && ride.Status <= TorrizoBookingStatus.OnRide ? "TorrizoBooking"
+            : null;
+        if (type != null)
         {
             passenger.Status = new ClientStatusViewModel
             {
-                ResourceType = "TorrizoBookingRequest", ResourceId = ride.RequestId, Status = ride.Status.ToString(),
-                JsonData = Newtonsoft.Json.JsonConvert.SerializeObject(BookingData(ride), Settings)
-            };
-        }
-        else if (ride.Status >= TorrizoBookingStatus.Started && ride.Status <= TorrizoBookingStatus.OnRide)
-        {
-            passenger.Status = new ClientStatusViewModel
-            {
-                ResourceType = "TorrizoBooking", ResourceId = ride.BookingId, Status = ride.Status.ToString(),
-                JsonData = Newtonsoft.Json.JsonConvert.SerializeObject(BookingData(ride), Settings)
+                ResourceType = type, ResourceId = ride.BookingId != 0 ? ride.BookingId : ride.RequestId, Status = ride.Status.ToString(),
+                JsonData = JsonConvert.SerializeObject(BookingData(ride), Settings)
             };
         }
         else if (passenger.Status != null && (passenger.Status.ResourceId == ride.RequestId || passenger.Status.ResourceId == ride.BookingId))
