@@ -39,7 +39,7 @@ partial class Backend
         {
             var model = await Read<DriverQuery>(request);
             return Json(Drivers
-                .Where(d => d.Driver.Available && (model.TorrizoCategoryId == 0 || d.Driver.CategoryId == model.TorrizoCategoryId))
+                .Where(d => d.Driver.Available && !Busy(d) && (model.TorrizoCategoryId == 0 || d.Driver.CategoryId == model.TorrizoCategoryId))
                 .Select(d => (Driver: d, Metres: Distance(model.Position.Lat, model.Position.Lng, d.Driver.Lat, d.Driver.Lng)))
                 .Where(d => d.Metres <= DriverSearchRadius)
                 .OrderBy(d => d.Metres)
