@@ -25,7 +25,7 @@ partial class Backend
         ride.OfferedTo = Drivers
             .Where(d => d.Driver.Available && d.Driver.CategoryId == ride.CategoryId && !ride.Declined.Contains(d) && !Busy(d))
             .Select(d => (Driver: d, Metres: Distance(pickup.Lat, pickup.Lng, d.Driver.Lat, d.Driver.Lng)))
-            .Where(d => d.Metres <= DriverSearchRadius)
+            .Where(d => Matches(d.Driver, ride, d.Metres))
             .OrderBy(d => d.Metres)
             .Select(d => d.Driver)
             .FirstOrDefault();

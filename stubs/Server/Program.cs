@@ -34,6 +34,7 @@ backend.MapPayments(app);
 backend.MapMaps(app);
 backend.MapRides(app);
 backend.MapDispatch(app);
+backend.MapShifts(app);
 
 _ = Task.Run(async () =>
 {
