@@ -35,6 +35,7 @@ backend.MapMaps(app);
 backend.MapRides(app);
 backend.MapDispatch(app);
 backend.MapShifts(app);
+backend.MapDriverHistory(app);
 
 _ = Task.Run(async () =>
 {
