@@ -418,7 +418,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetService<IAccountApi>().ResendPhoneNumberConfirmation(requestId);
+                var result = await GetServiceAuthorized<IAccountApi>().ResendPhoneNumberConfirmation(requestId);
 
                 return JsonConvert.DeserializeObject<string>(result);
             }

@@ -36,6 +36,7 @@ backend.MapRides(app);
 backend.MapDispatch(app);
 backend.MapShifts(app);
 backend.MapDriverHistory(app);
+backend.MapCodes(app);
 
 _ = Task.Run(async () =>
 {
