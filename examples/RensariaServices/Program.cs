@@ -1,6 +1,7 @@
 // The example of Rensaria.Services: signs in through IAuthenticationService with the phone number
 // and password on its command line, then runs the calls of the library's interfaces typed on
-// standard input, one a line: the interface's method and its arguments as a JSON array, e.g.
+// standard input, one a line: the interface's method and its arguments as a JSON array (a file
+// as its path), e.g.
 //     IDriverService.UpdateAvailability [{"Available": true, "Position": {"Lat": 37.9755, "Lng": 23.7348}}]
 //     IClientService.GetTorrizoBookingStatus [1005]
 // and prints each result as JSON ("ok" for a call that returns nothing), or the exception the
@@ -66,7 +67,8 @@ async Task<string> RunAsync(string call)
             return $"no method {call[..(space < 0 ? call.Length : space)]} taking {arguments.Count} arguments";
         }
         var values = method.GetParameters()
-            .Select((p, i) => i < arguments.Count ? arguments[i].ToObject(p.ParameterType, serializer) : p.DefaultValue)
+            .Select((p, i) => i >= arguments.Count ? p.DefaultValue
+                : p.ParameterType == typeof(FileInfo) ? new FileInfo((string)arguments[i]) : arguments[i].ToObject(p.ParameterType, serializer))
             .ToArray();
         var result = method.Invoke(api, values);
         if (result is Task task)
