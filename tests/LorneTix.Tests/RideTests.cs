@@ -165,7 +165,7 @@ namespace LorneTix.Tests
             new TorrizoLocationViewModel { Name = address, Address = address, Geography = new LatLng { Lat = lat, Lng = lng } };
 
         /// <summary>A request from Syntagma to Piraeus in Econ, for now or for the given minutes ahead.</summary>
-        private static TorrizoDriverBookingRequestForClientBindingModel Request(PaymentMethodExtended payment, int? minutesAhead = null) =>
+        internal static TorrizoDriverBookingRequestForClientBindingModel Request(PaymentMethodExtended payment, int? minutesAhead = null) =>
             new TorrizoDriverBookingRequestForClientBindingModel
             {
                 PickupLocation = Syntagma, DropoffLocation = Piraeus, BookingMode = TorrizoBookingMode.Auto, TorrizoCategoryId = 1,
@@ -174,7 +174,7 @@ namespace LorneTix.Tests
             };
 
         /// <summary>The driver accepts the one request offered, and gets its booking id.</summary>
-        private static async Task<long> Accept(IDriverService driver)
+        internal static async Task<long> Accept(IDriverService driver)
         {
             var offer = Assert.Single(await driver.GetPendingTorrizoDriverBooking());
             return long.Parse(await driver.AcceptBookingRequest(new AcceptBooking { AssignedBookingRequestId = offer.BookingId }));
@@ -202,7 +202,7 @@ namespace LorneTix.Tests
             });
 
         /// <summary>The backend stand-in on a free loopback port, with a copy of its seed data.</summary>
-        private sealed class StandIn : IDisposable
+        internal sealed class StandIn : IDisposable
         {
             private readonly string _folder = Path.Combine(Path.GetTempPath(), "lornetix-rides-" + Guid.NewGuid().ToString("N"));
             private readonly StringBuilder _output = new StringBuilder();
@@ -293,7 +293,7 @@ namespace LorneTix.Tests
                 Assert.Contains(answer, Output);
             }
 
-            private string Output { get { lock (_output) return _output.ToString(); } }
+            internal string Output { get { lock (_output) return _output.ToString(); } }
 
             public void Dispose()
             {
