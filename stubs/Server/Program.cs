@@ -34,6 +34,9 @@ backend.MapPayments(app);
 backend.MapMaps(app);
 backend.MapRides(app);
 backend.MapDispatch(app);
+backend.MapShifts(app);
+backend.MapDriverHistory(app);
+backend.MapCodes(app);
 
 _ = Task.Run(async () =>
 {
