@@ -59,7 +59,7 @@ partial class Backend
         return new
         {
             UserId = user.Id, userName = user.Identifier, access_token = user.AccessToken, refresh_token = user.RefreshToken,
-            PhoneNumberConfirmed = "True", EmailConfirmed = "False", Roles = user.Role, ClientHasAcceptedTC = "True",
+            PhoneNumberConfirmed = user.Profile.PhoneNumberConfirmed.ToString(), EmailConfirmed = "False", Roles = user.Role, ClientHasAcceptedTC = "True",
             TorrizoDriverHasAcceptedTC = "True", IsSystemActive = "True", HasAcceptedTC = "True", ChangePassword = false,
             token_type = "bearer"
         };
@@ -80,6 +80,7 @@ partial class Backend
     /// <summary>Queues a push for the user's device: Type, Data (a JSON string) and the stamps.</summary>
     public void Push(User user, string type, object data = null)
     {
+        Record(user, type, data);
         if (string.IsNullOrEmpty(user.DeviceToken))
         {
             return;

@@ -231,6 +231,9 @@ namespace LorneTix.Tests
             await passenger.LogExternal("map opened twice");
             await Assert.ThrowsAsync<ClientException>(() => passenger.LogExternal(" "));
             await ServerSays(server, "log from +306900000001: map opened twice");
+            var pending = await passenger.GetPendingNotification(AppType.Passenger, "Android", DateTime.UtcNow.AddHours(-1));
+            Assert.Equal(new[] { "AssignedTorrizoDriverBooking", "TextMessage", "StartJourney", "CompletedTorrizoBooking" }, pending.Select(n => n.Type).Where(t => t != "DriverArriving"));
+            Assert.Empty(await passenger.GetPendingNotification(AppType.Passenger, "Android", DateTime.UtcNow.AddHours(1)));
         }
 
         /// <summary>A cash ride from Syntagma to Piraeus, requested, accepted and dropped off: its booking id and fare.</summary>
