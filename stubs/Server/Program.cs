@@ -31,6 +31,7 @@ backend.MapAccounts(app);
 backend.MapClients(app);
 backend.MapPayments(app);
 backend.MapProfiles(app);
+backend.MapPromo(app);
 
 _ = Task.Run(async () =>
 {
