@@ -234,9 +234,9 @@ namespace LorneTix.Passenger.ViewModels
             // sanitize
             apiKey = apiKey.TrimStart('"').TrimEnd('"');
 
-            // This sets the global Stripe key, so it must happen before TokenService is created
-            // and used.
-            StripeConfiguration.SetApiKey(apiKey);
+            // This sets the global Stripe client, with the key and the API base of the "StripeUrl"
+            // setting, so it must happen before TokenService is created and used.
+            StripeConfiguration.StripeClient = new StripeClient(apiKey, apiBase: SettingsService.GetValueOrDefault("StripeUrl", StripeClient.DefaultApiBase));
 
             var options = new TokenCreateOptions
             {
