@@ -321,8 +321,8 @@ namespace LorneTix.Passenger.ViewModels
             ChangePhotoCommand = new DelegateCommand(async () => await ChangePhoto(), () => !IsBusy && IsInEditMode)
                 .ObservesProperty(() => IsBusy)
                 .ObservesProperty(() => IsInEditMode);
-            ApplyChangesCommand = new DelegateCommand(async () => await SafeExecuteAsync(ApplyChangesAsync), () => !IsBusy)
-                .ObservesProperty(() => IsBusy);
+            ApplyChangesCommand = new DelegateCommand(async () => await SafeExecuteAsync(ApplyChangesAsync), () => !IsBusy && IsDirty)
+                .ObservesProperty(() => IsBusy).ObservesProperty(() => IsDirty);
             GoBackCommand = new DelegateCommand(async () => await SafeExecuteAsync(GoBackAsync));
             FocusCommand = new DelegateCommand<View>(view => view?.Focus());
             TogglePasswordVisibilityCommand = new DelegateCommand(() => ShowPassword = !ShowPassword);
@@ -342,6 +342,10 @@ namespace LorneTix.Passenger.ViewModels
             EmailRule = EmailValidationService.Add(e => new CustomEmailRule(nameof(Email)));
             NameNullRule = EmailValidationService.Add(e => new IsNotNullOrEmptyRule(nameof(FirstName)));
             SurnameNullRule = EmailValidationService.Add(e => new IsNotNullOrEmptyRule(nameof(LastName)));
+            // The rules are checked after the setters raise IsDirty, so it is raised again when
+            // their result changes.
+            PasswordValidationService.PropertyChanged += (s, e) => RaisePropertyChanged(nameof(IsDirty));
+            EmailValidationService.PropertyChanged += (s, e) => RaisePropertyChanged(nameof(IsDirty));
         }
 
         /// <summary>
