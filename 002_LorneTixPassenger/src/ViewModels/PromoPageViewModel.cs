@@ -75,13 +75,13 @@ namespace LorneTix.Passenger.ViewModels
         public string Promo
         {
             get => _promo;
-            set => SetProperty(ref _promo, value);
+            set => SetProperty(ref _promo, value, () => RaisePropertyChanged(nameof(IsErrorVisible)));
         }
 
         public bool IsPromoCodeValid
         {
             get => _isPromoCodeValid;
-            set => SetProperty(ref _isPromoCodeValid, value);
+            set => SetProperty(ref _isPromoCodeValid, value, () => RaisePropertyChanged(nameof(IsErrorVisible)));
         }
 
         /// <summary>
