@@ -190,6 +190,8 @@ namespace LorneTix.Device
                     return "button: " + (string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File : button.Text) + tag + disabled;
                 case ImageButton image:
                     return "button: " + (image.Source as FileImageSource)?.File + tag + disabled;
+                case FFImageLoading.Forms.CachedImage picture when Picture(picture) != null:
+                    return "image: " + Picture(picture) + (picture.HasError ? " (error)" : picture.IsLoading ? " (loading)" : string.Empty);
                 case Entry entry:
                     return "entry" + tag + ": \"" + entry.Text + "\"" + (string.IsNullOrEmpty(entry.Placeholder) ? string.Empty : " (" + entry.Placeholder + ")") + disabled;
                 case Editor editor:
@@ -215,6 +217,22 @@ namespace LorneTix.Device
                 case ViewCell viewCell:
                     var texts = Texts(viewCell.View).ToList();
                     return texts.Count == 0 ? null : "row: " + string.Join(" | ", texts);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>What a cached image shows: its URL, file or the file name of its embedded resource.</summary>
+        private static string Picture(FFImageLoading.Forms.CachedImage image)
+        {
+            switch (image.Source)
+            {
+                case UriImageSource uri:
+                    return uri.Uri?.ToString();
+                case FileImageSource file:
+                    return file.File;
+                case FFImageLoading.Forms.EmbeddedResourceImageSource resource:
+                    return string.Join(".", resource.ResourceName.Split('.').TakeLast(2));
                 default:
                     return null;
             }
@@ -311,6 +329,9 @@ namespace LorneTix.Device
                     break;
                 case ImageButton image:
                     text = (image.Source as FileImageSource)?.File;
+                    break;
+                case FFImageLoading.Forms.CachedImage picture:
+                    text = Picture(picture);
                     break;
                 case CheckBox _:
                     text = "check";
