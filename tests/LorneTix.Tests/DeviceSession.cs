@@ -30,7 +30,8 @@ namespace LorneTix.Tests
         public string ServerUrl { get; }
         public string Screen { get; private set; }
 
-        public DeviceSession(Action<string> prepareServerData = null)
+        /// <param name="deviceOptions">More options of the device program, e.g. "--gps off".</param>
+        public DeviceSession(Action<string> prepareServerData = null, string deviceOptions = null)
         {
             var port = FreePort();
             ServerUrl = $"http://127.0.0.1:{port}";
@@ -45,8 +46,8 @@ namespace LorneTix.Tests
 
             var prefs = Path.Combine(Folder, "prefs.json");
             File.WriteAllText(prefs, "{ \"ServerUrl\": \"" + ServerUrl + "/\", \"LocalEnvironmentUrl\": \"" + ServerUrl + "/\", " +
-                "\"AssetsUrl\": \"" + ServerUrl + "/passengerappassets\", \"GoogleMapsUrl\": \"" + ServerUrl + "/maps\" }");
-            _deviceArguments = $"--folder \"{Path.Combine(Folder, "device")}\" --prefs \"{prefs}\" --server {ServerUrl} --location 37.9838,23.7275";
+                "\"AssetsUrl\": \"" + ServerUrl + "/passengerappassets\", \"GoogleMapsUrl\": \"" + ServerUrl + "/maps\", \"StripeUrl\": \"" + ServerUrl + "\" }");
+            _deviceArguments = $"--folder \"{Path.Combine(Folder, "device")}\" --prefs \"{prefs}\" --server {ServerUrl} --location 37.9838,23.7275 " + deviceOptions;
             _device = Start(Build("stubs/Device", "LorneTix.Device.dll"), _deviceArguments);
             Screen = ReadScreen();
         }
