@@ -37,6 +37,8 @@ backend.MapDispatch(app);
 backend.MapShifts(app);
 backend.MapDriverHistory(app);
 backend.MapCodes(app);
+backend.MapProfiles(app);
+backend.MapPromo(app);
 
 _ = Task.Run(async () =>
 {
