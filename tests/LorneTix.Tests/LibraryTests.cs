@@ -236,6 +236,32 @@ namespace LorneTix.Tests
             Assert.Empty(await passenger.GetPendingNotification(AppType.Passenger, "Android", DateTime.UtcNow.AddHours(1)));
         }
 
+        [Fact]
+        public async Task Cards_added_through_Stripe_s_tokens_are_listed_one_is_made_the_default_and_PayPal_s_account_is_read()
+        {
+            using var server = new RideTests.StandIn();
+            IAccountService account = await server.SignIn("+306900000001", "secret1");
+            async Task<string> Token(string number)
+            {
+                server.Http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", (await account.GetPublishableApiKey()).Trim('"'));
+                var reply = await server.Http.PostAsync(server.Url + "/v1/tokens", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    ["card[number]"] = number, ["card[exp_month]"] = "12", ["card[exp_year]"] = "2030", ["card[cvc]"] = "123"
+                }));
+                return Newtonsoft.Json.Linq.JObject.Parse(await reply.Content.ReadAsStringAsync())["id"].ToString();
+            }
+
+            await account.AddCard(await Token("4242424242424242"));
+            var second = await account.AddCard(await Token("5555555555554444"));
+            await account.UpdateDefaultCard(second.Id);
+            await Assert.ThrowsAsync<ClientException>(() => account.UpdateDefaultCard("card_unknown"));
+
+            Assert.Equal(new[] { ("4242", false), ("4444", true) }, (await account.GetCards()).Select(c => (c.Last4, c.IsDefault)));
+            await Assert.ThrowsAsync<ClientException>(() => account.GetPayPalUserInfo());
+            await account.SetPayPalToken("consent-code");
+            Assert.Contains("eleni@example.com", await account.GetPayPalUserInfo());
+        }
+
         /// <summary>A cash ride from Syntagma to Piraeus, requested, accepted and dropped off: its booking id and fare.</summary>
         private static async Task<(long BookingId, decimal Fare)> Ride(IClientService client, IDriverService driver, decimal extraFees = 0)
         {
