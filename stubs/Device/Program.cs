@@ -214,6 +214,8 @@ namespace LorneTix.Device
                     return Screen.Back();
                 case "map":
                     return Screen.MoveMap(rest);
+                case "scroll":
+                    return Screen.Scroll();
                 case "answer":
                     return Screen.Answer(Dialogs, rest);
                 default:

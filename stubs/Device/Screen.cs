@@ -520,6 +520,22 @@ namespace LorneTix.Device
             return "no field: " + rest;
         }
 
+        /// <summary>The finger scrolls each list on screen to its end, so its last row appears.</summary>
+        public static string Scroll()
+        {
+            var lists = TopLayer().OfType<ListView>().ToList();
+            foreach (var list in lists)
+            {
+                var last = Rows(list).LastOrDefault();
+                if (last.Cell != null)
+                {
+                    ((IListViewController)list).SendCellAppearing(last.Cell);
+                }
+            }
+
+            return lists.Count == 0 ? "no list to scroll" : null;
+        }
+
         /// <summary>The finger moves the map until its centre is at "lat,lng".</summary>
         public static string MoveMap(string rest)
         {

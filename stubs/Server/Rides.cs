@@ -171,7 +171,7 @@ partial class Backend
         {
             BookingId = ride.BookingId != 0 ? ride.BookingId : ride.RequestId, BookingRequestId = ride.RequestId,
             PickupDateTime = ride.PickupTime, PickupLocation = ride.Pickup, DropoffLocation = ride.Dropoff,
-            DriverImageUrl = driver?.Profile.PhotoUrl, TorrizoCategory = Family(ride.CategoryId)?.Name, Price = ride.Price ?? 0,
+            DriverImageUrl = driver?.Profile.PhotoUrl, TorrizoCategory = Family(ride.CategoryId)?.Name, Price = ride.Price ?? ride.EstimatedPrice,
             EstimatedPrice = ride.EstimatedPrice, FixedPrice = true, DriverName = driver?.Profile.FirstName, DriverCarTypeMake = car?[0],
             DriverCarTypeModel = car?.ElementAtOrDefault(1), DriverCarCategoryName = family?.Name, DriverCarCategoryDescription = family?.Description,
             DriverCarLicenseNumber = driver?.Driver.RegistrationNo, Notes = ride.Notes
