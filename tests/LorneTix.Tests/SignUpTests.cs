@@ -23,7 +23,7 @@ namespace LorneTix.Tests
             return device.Send("tap rightArrowWhite.png");
         }
 
-        private static string SignIn(DeviceSession device, string phone, string password)
+        internal static string SignIn(DeviceSession device, string phone, string password)
         {
             device.WaitFor("page: WelcomePage");
             device.Send("type PhoneNumberEntry " + phone);

@@ -260,7 +260,8 @@ namespace LorneTix.Passenger.ViewModels
 
                 // Background clicks are off, so the popup can only close through Yes or No, the
                 // paths that clear UpcomingRideIsBusy.
-                var popup = new ConfirmationPopup
+                ConfirmationPopup popup = null;
+                popup = new ConfirmationPopup
                 {
                     CloseWhenBackgroundIsClicked = false,
                     Text = message,
@@ -299,9 +300,10 @@ namespace LorneTix.Passenger.ViewModels
                         {
                             try
                             {
-                                // The popup is popped whether the cancellation worked or failed.
-                                // The inner finally still clears both flags if PopAsync throws.
-                                await PopupNavigation.Instance.PopAsync();
+                                // The popup is removed whether the cancellation worked or failed,
+                                // under an error dialog shown above it. The inner finally still
+                                // clears both flags if RemovePageAsync throws.
+                                await PopupNavigation.Instance.RemovePageAsync(popup);
                             }
                             finally
                             {
