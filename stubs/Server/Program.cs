@@ -30,6 +30,7 @@ app.MapGet("/push/{token}", (string token) => Backend.Json(backend.TakePushes(to
 backend.MapAccounts(app);
 backend.MapClients(app);
 backend.MapPayments(app);
+backend.MapOffers(app);
 
 _ = Task.Run(async () =>
 {
