@@ -119,12 +119,12 @@ namespace LorneTix.Device
             }
         }
 
-        /// <summary>The children shown on screen: list rows from their templates, else the logical children.</summary>
+        /// <summary>The children shown on screen: a list's header, rows from their templates and footer, else the logical children.</summary>
         private static IEnumerable<Element> Children(Element element)
         {
             if (element is ListView list)
             {
-                return Cells(list);
+                return new[] { list.Header }.OfType<View>().Concat(Cells(list)).Concat(new[] { list.Footer }.OfType<View>());
             }
 
             if (element is ViewCell cell)
@@ -187,8 +187,8 @@ namespace LorneTix.Device
                     return string.IsNullOrWhiteSpace(text) ? null : "label: " + text + tag;
                 case Button button:
                     return "button: " + button.Text + tag + disabled;
-                case ImageButton _:
-                    return "button:" + tag + disabled;
+                case ImageButton imageButton:
+                    return "button:" + ImageText(imageButton) + tag + disabled;
                 case Entry entry:
                     return "entry" + tag + ": \"" + entry.Text + "\"" + (string.IsNullOrEmpty(entry.Placeholder) ? string.Empty : " (" + entry.Placeholder + ")") + disabled;
                 case Editor editor:
@@ -214,6 +214,10 @@ namespace LorneTix.Device
                     return null;
             }
         }
+
+        /// <summary>An image button's picture file, which is what the user tells it by.</summary>
+        private static string ImageText(ImageButton button) =>
+            button.Source is FileImageSource file && !string.IsNullOrEmpty(file.File) ? " " + file.File : string.Empty;
 
         private static IEnumerable<string> Texts(Element element)
         {
@@ -298,6 +302,9 @@ namespace LorneTix.Device
                     break;
                 case Label label:
                     text = label.FormattedText?.ToString() ?? label.Text;
+                    break;
+                case ImageButton imageButton:
+                    text = ImageText(imageButton).Trim();
                     break;
                 case Entry entry:
                     text = entry.Placeholder;
