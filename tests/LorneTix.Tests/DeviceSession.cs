@@ -29,7 +29,7 @@ namespace LorneTix.Tests
         public string ServerUrl { get; }
         public string Screen { get; private set; }
 
-        public DeviceSession(Action<string> prepareServerData = null)
+        public DeviceSession(Action<string> prepareServerData = null, string deviceOptions = null)
         {
             var port = FreePort();
             ServerUrl = $"http://127.0.0.1:{port}";
@@ -46,7 +46,7 @@ namespace LorneTix.Tests
             File.WriteAllText(prefs, "{ \"ServerUrl\": \"" + ServerUrl + "/\", \"LocalEnvironmentUrl\": \"" + ServerUrl + "/\", " +
                 "\"AssetsUrl\": \"" + ServerUrl + "/passengerappassets\", \"GoogleMapsUrl\": \"" + ServerUrl + "/maps\" }");
             _device = Start(Build("stubs/Device", "LorneTix.Device.dll"),
-                $"--folder \"{Path.Combine(Folder, "device")}\" --prefs \"{prefs}\" --server {ServerUrl} --location 37.9838,23.7275");
+                $"--folder \"{Path.Combine(Folder, "device")}\" --prefs \"{prefs}\" --server {ServerUrl} --location 37.9838,23.7275 {deviceOptions}");
             Screen = ReadScreen();
         }
 
