@@ -120,12 +120,12 @@ namespace LorneTix.Device
             }
         }
 
-        /// <summary>The children shown on screen: list rows from their templates, else the logical children.</summary>
+        /// <summary>The children shown on screen: a list's header, rows from their templates and footer, else the logical children.</summary>
         private static IEnumerable<Element> Children(Element element)
         {
             if (element is ListView list)
             {
-                return Cells(list);
+                return new[] { list.Header }.OfType<View>().Concat(Cells(list)).Concat(new[] { list.Footer }.OfType<View>());
             }
 
             if (element is ViewCell cell)

@@ -39,6 +39,7 @@ backend.MapDriverHistory(app);
 backend.MapCodes(app);
 backend.MapProfiles(app);
 backend.MapPromo(app);
+backend.MapOffers(app);
 
 _ = Task.Run(async () =>
 {
