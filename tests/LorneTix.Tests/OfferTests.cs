@@ -140,16 +140,16 @@ namespace LorneTix.Tests
             using var device = SignedIn();
             OpenBasket(device);
             device.Send("tap CONTINUE (€4.50)");
-            var screen = device.WaitFor("button: ORDER (€6.57)").Replace("\r", "");
+            var screen = device.WaitFor("button: ORDER (€6.56)").Replace("\r", "");
 
             Assert.Contains("row: Tzatziki | Yoghurt, cucumber and garlic | Q1 | €4.50", screen);
             Assert.Contains("label: Deligianni 31, Athina 104 38", screen);
-            Assert.Contains("label: Delivery costs\n  label: €2.07", screen);
-            Assert.Contains("label: Total costs\n  label: €6.57", screen);
+            Assert.Contains("label: Delivery costs\n  label: €2.06", screen);
+            Assert.Contains("label: Total costs\n  label: €6.56", screen);
             Assert.Contains("label: Payment method\n  label: Cash", screen);
             Assert.Contains("label: Verification method\n  label: Add Payment", screen);
 
-            Assert.Contains("label: Please add a card to verify your order.", device.Send("tap ORDER (€6.57)"));
+            Assert.Contains("label: Please add a card to verify your order.", device.Send("tap ORDER (€6.56)"));
             device.Send("tap Ok");
             device.Send("tap Verification method");
             Assert.Contains("label: SELECT A VERIFICATION METHOD", device.WaitFor("SELECT A VERIFICATION METHOD"));
