@@ -121,6 +121,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 _app.DescendantAdded -= OnDescendantAdded;
                 _app.DescendantRemoved -= OnDescendantRemoved;
+                _app.PropertyChanged -= OnAppPropertyChanged;
             }
 
             _app = app;
@@ -128,6 +129,7 @@ namespace Xamarin.Forms.Platform.Android
             FocusedElement = null;
             app.DescendantAdded += OnDescendantAdded;
             app.DescendantRemoved += OnDescendantRemoved;
+            app.PropertyChanged += OnAppPropertyChanged;
             Track(app);
         }
 
@@ -190,6 +192,15 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         private static void OnDescendantAdded(object sender, ElementEventArgs e) => Track(e.Element);
+
+        /// <summary>A new main page is not announced as a descendant: it is taken in here.</summary>
+        private static void OnAppPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Application.MainPage) && _app.MainPage != null)
+            {
+                Track(_app.MainPage);
+            }
+        }
 
         private static void OnDescendantRemoved(object sender, ElementEventArgs e)
         {

@@ -207,7 +207,8 @@ namespace LorneTix.Device
                 case Xamarin.Forms.GoogleMaps.Map map:
                     var centre = map.CameraPosition?.Target;
                     return "map: " + (centre == null ? "-" : string.Format(CultureInfo.InvariantCulture, "{0:0.####},{1:0.####}", centre.Value.Latitude, centre.Value.Longitude))
-                        + string.Concat(map.Pins.Where(p => p.IsVisible).Select(p => string.Format(CultureInfo.InvariantCulture, " | pin {0} {1:0.####},{2:0.####}", p.Label, p.Position.Latitude, p.Position.Longitude)));
+                        + string.Concat(map.Pins.Where(p => p.IsVisible).Select(p => string.Format(CultureInfo.InvariantCulture, " | pin {0} {1:0.####},{2:0.####}", p.Label, p.Position.Latitude, p.Position.Longitude) + PinText(p)))
+                        + string.Concat(map.Polylines.Select(l => " | route of " + l.Positions.Count + " points"));
                 case ActivityIndicator busy when busy.IsRunning:
                     return "busy";
                 case TextCell textCell:
@@ -218,6 +219,13 @@ namespace LorneTix.Device
                 default:
                     return null;
             }
+        }
+
+        /// <summary>The texts drawn in a pin's icon, e.g. " (3 | Syntagma Square)"; empty without any.</summary>
+        private static string PinText(Xamarin.Forms.GoogleMaps.Pin pin)
+        {
+            var texts = pin.Icon?.View == null ? new List<string>() : Texts(pin.Icon.View).ToList();
+            return texts.Count == 0 ? string.Empty : " (" + string.Join(" | ", texts) + ")";
         }
 
         private static IEnumerable<string> Texts(Element element)

@@ -138,14 +138,25 @@ namespace LorneTix.Passenger.Controls
 
         /// <summary>
         /// Width of text in the app font read through the asset helper, so the bitmap made from the
-        /// pin is as wide as its text; 0 without a helper, leaving the label to measure itself.
+        /// pin is as wide as its text; 0 without a helper or without the font among the app's assets,
+        /// leaving the label to measure itself.
         /// </summary>
         private static double MeasureText(IAssetHelper assetHelper, string fontAsset, string text, double fontSize)
         {
             if (assetHelper == null || string.IsNullOrEmpty(text))
                 return 0;
 
-            using (var typeface = assetHelper.GetSkiaTypefaceFromAssetFont(fontAsset))
+            SKTypeface font;
+            try
+            {
+                font = assetHelper.GetSkiaTypefaceFromAssetFont(fontAsset);
+            }
+            catch (System.Exception)
+            {
+                return 0;
+            }
+
+            using (var typeface = font)
             using (var paint = new SKPaint { Typeface = typeface, TextSize = (float)fontSize })
             {
                 return paint.MeasureText(text);
