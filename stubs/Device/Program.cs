@@ -1,6 +1,6 @@
 // Stand-in for the phone's screen and finger: reads the app's AndroidManifest.xml, starts the
 // launcher activity on the main thread as Android does, then takes commands on standard input
-// (tap, type, back, answer, screen, wait, quit) and prints the screen after each.
+// (tap, type, map, swipe, open, back, answer, screen, wait, quit) and prints the screen after each.
 // Options: --folder <device folder> --prefs <preferences JSON to seed> --location <lat,lng>
 //          --gps off --server <backend URL> --photo <picture the gallery offers> --manifest <file>
 using System;
@@ -216,6 +216,10 @@ namespace LorneTix.Device
                     return Screen.MoveMap(rest);
                 case "answer":
                     return Screen.Answer(Dialogs, rest);
+                case "swipe":
+                    return Screen.Swipe(rest);
+                case "open":
+                    return Screen.Open(rest);
                 default:
                     return "unknown command: " + verb;
             }

@@ -1,15 +1,21 @@
 // Stand-in for the phone's screen: what the running app shows (the current page, the popups and
-// dialogs above it) as text, and the finger's taps, typing and the back button on it.
+// dialogs above it) as text, and the finger's taps, typing, swipes and the back button on it; a web
+// view shows its address, and its page once opened.
 using System;
 using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -211,15 +217,23 @@ namespace LorneTix.Device
                         + string.Concat(map.Polylines.Select(l => " | route of " + l.Positions.Count + " points"));
                 case ActivityIndicator busy when busy.IsRunning:
                     return "busy";
+                case WebView web:
+                    return "web: " + WebUrl(web) + string.Concat(WebPage(WebUrl(web), false).Select(t => " | " + t));
                 case TextCell textCell:
                     return "row: " + textCell.Text + (string.IsNullOrEmpty(textCell.Detail) ? string.Empty : " | " + textCell.Detail);
                 case ViewCell viewCell:
                     var texts = Texts(viewCell.View).ToList();
                     return texts.Count == 0 ? null : "row: " + string.Join(" | ", texts);
                 default:
-                    return null;
+                    var file = TappableImage(element);
+                    return file == null ? null : "image: " + file + tag;
             }
         }
+
+        /// <summary>The file of an image that answers a tap (a star of a rating, say), else null.</summary>
+        private static string TappableImage(Element element) =>
+            element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                && view.GetType().GetProperty("Source")?.GetValue(view) is FileImageSource file ? file.File : null;
 
         /// <summary>The texts drawn in a pin's icon, e.g. " (3 | Syntagma Square)"; empty without any.</summary>
         private static string PinText(Xamarin.Forms.GoogleMaps.Pin pin)
@@ -336,7 +350,8 @@ namespace LorneTix.Device
                     text = string.Join(" | ", Texts(cell.View));
                     break;
                 default:
-                    return false;
+                    text = TappableImage(element);
+                    break;
             }
 
             if (string.IsNullOrWhiteSpace(text))
@@ -519,6 +534,86 @@ namespace LorneTix.Device
             }
 
             map.MoveToRegion(Xamarin.Forms.GoogleMaps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.GoogleMaps.Position(lat, lng), new Xamarin.Forms.GoogleMaps.Distance(1000)));
+            return null;
+        }
+
+        /// <summary>
+        /// The finger drags half the width of the top layer's touch canvas (a carousel, say) to the
+        /// left or to the right, in one move.
+        /// </summary>
+        public static string Swipe(string direction)
+        {
+            var canvas = TopLayer().OfType<SKCanvasView>().FirstOrDefault(c => c.EnableTouchEvents);
+            if (canvas == null || (direction != "left" && direction != "right"))
+            {
+                return "nothing to swipe " + direction;
+            }
+
+            var size = canvas.CanvasSize;
+            var from = new SKPoint(size.Width / 2, size.Height / 2);
+            var to = new SKPoint(from.X + (direction == "left" ? -1 : 1) * size.Width / 2, from.Y);
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, from));
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Moved, to));
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Released, to));
+            return null;
+        }
+
+        private static readonly Dictionary<string, string> WebPages = new Dictionary<string, string>();
+        private static readonly HttpClient Web = new HttpClient();
+
+        private static string WebUrl(WebView web) => (web.Source as UrlWebViewSource)?.Url;
+
+        /// <summary>
+        /// The texts of the page at the address, "link X" for each of its links, once the page was
+        /// opened (or opened now, when <paramref name="load"/>).
+        /// </summary>
+        private static IEnumerable<string> WebPage(string url, bool load)
+        {
+            if (url == null || (!WebPages.ContainsKey(url) && !load))
+            {
+                return Enumerable.Empty<string>();
+            }
+
+            if (!WebPages.TryGetValue(url, out var html))
+            {
+                html = WebPages[url] = Web.GetStringAsync(url).Result;
+            }
+
+            var text = Regex.Replace(Regex.Replace(html, "<a [^>]*>(.*?)</a>", "\nlink $1\n"), "<[^>]+>", "\n");
+            return text.Split('\n').Select(t => WebUtility.HtmlDecode(t).Trim()).Where(t => t.Length > 0);
+        }
+
+        /// <summary>
+        /// "open": the web view loads its page; "open X": it follows the page's link X, unless the
+        /// app cancels that navigation.
+        /// </summary>
+        public static string Open(string link)
+        {
+            var web = TopLayer().OfType<WebView>().FirstOrDefault();
+            var url = web == null ? null : WebUrl(web);
+            if (url == null)
+            {
+                return "no web page to open";
+            }
+
+            WebPage(url, true).ToList();
+            var anchor = Regex.Matches(WebPages[url], "<a [^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>")
+                .FirstOrDefault(m => string.Equals(WebUtility.HtmlDecode(m.Groups[2].Value).Trim(), link, StringComparison.OrdinalIgnoreCase));
+            if (link.Length == 0 || anchor == null)
+            {
+                return link.Length == 0 ? null : "no link " + link;
+            }
+
+            var target = new Uri(new Uri(url), WebUtility.HtmlDecode(anchor.Groups[1].Value)).ToString();
+            var source = new UrlWebViewSource { Url = target };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, target);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+            {
+                web.Source = source;
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, target, WebNavigationResult.Success));
+            }
+
             return null;
         }
 
