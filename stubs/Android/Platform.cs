@@ -246,7 +246,15 @@ namespace Xamarin.Forms.Platform.Android
 
                 if (visual is Page page && page.Parent is Application)
                 {
-                    page.Layout(new Rectangle(0, 0, Forms.ScreenSize.Width / Forms.ScreenDensity, Forms.ScreenSize.Height / Forms.ScreenDensity));
+                    var screen = new Rectangle(0, 0, Forms.ScreenSize.Width / Forms.ScreenDensity, Forms.ScreenSize.Height / Forms.ScreenDensity);
+                    if (page is MasterDetailPage master)
+                    {
+                        // The platform gives the menu and the detail their room, as the phone's drawer does.
+                        ((IMasterDetailPageController)master).MasterBounds = screen;
+                        ((IMasterDetailPageController)master).DetailBounds = screen;
+                    }
+
+                    page.Layout(screen);
                 }
             }
 

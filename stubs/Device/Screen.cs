@@ -206,6 +206,8 @@ namespace LorneTix.Device
                     return "picker" + tag + ": " + (picker.SelectedItem ?? picker.Title);
                 case DatePicker date:
                     return "date" + tag + ": " + date.Date.ToString("yyyy-MM-dd");
+                case Slider slider:
+                    return string.Format(CultureInfo.InvariantCulture, "slider{0}: {1} ({2}..{3})", tag, slider.Value, slider.Minimum, slider.Maximum);
                 case Switch toggle:
                     return "switch" + tag + ": " + (toggle.IsToggled ? "on" : "off");
                 case CheckBox check:
@@ -508,10 +510,17 @@ namespace LorneTix.Device
                 return null;
             }
 
-            // A field with neither name nor placeholder is found by the label shown above it.
+            // A field with neither name nor placeholder is found by the label shown above it; a
+            // slider is moved to the value typed.
             var layer = TopLayer().ToList();
             var caption = layer.OfType<Label>().Where(l => !string.IsNullOrEmpty(l.Text) && rest.StartsWith(l.Text + " ", StringComparison.Ordinal))
                 .OrderByDescending(l => l.Text.Length).FirstOrDefault();
+            if (caption != null && layer.Skip(layer.IndexOf(caption)).FirstOrDefault(e => e is InputView || e is Slider) is Slider bar)
+            {
+                bar.Value = double.Parse(rest.Substring(caption.Text.Length + 1), CultureInfo.InvariantCulture);
+                return null;
+            }
+
             if (caption != null && layer.Skip(layer.IndexOf(caption)).OfType<InputView>().FirstOrDefault() is InputView field)
             {
                 field.Focus();

@@ -154,6 +154,9 @@ namespace LorneTix.Passenger.ViewModels
             {
                 if (PickUpDateTime < RoundUp(DateTime.Now.AddHours(ConstraintHours)).AddMinutes(-_step))
                 {
+                    // The earliest time moved on while the passenger chose: the slider starts there now.
+                    MinBookDateTime = RoundUp(DateTime.Now.AddHours(ConstraintHours));
+                    UpdateTimeRange();
                     await DialogPopup.ShowWarning("PICKUP TIME", $"please choose a time after {MinBookDateTime:dddd d/M HH:mm}");
                     return;
                 }
