@@ -247,11 +247,11 @@ namespace Xamarin.Forms.Platform.Android
                 if (visual is Page page && page.Parent is Application)
                 {
                     var screen = new Rectangle(0, 0, Forms.ScreenSize.Width / Forms.ScreenDensity, Forms.ScreenSize.Height / Forms.ScreenDensity);
-                    if (page is MasterDetailPage master)
+                    if (page is FlyoutPage flyout)
                     {
                         // The platform gives the menu and the detail their room, as the phone's drawer does.
-                        ((IMasterDetailPageController)master).MasterBounds = screen;
-                        ((IMasterDetailPageController)master).DetailBounds = screen;
+                        ((IFlyoutPageController)flyout).FlyoutBounds = screen;
+                        ((IFlyoutPageController)flyout).DetailBounds = screen;
                     }
 
                     page.Layout(screen);

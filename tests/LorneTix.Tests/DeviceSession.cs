@@ -30,7 +30,8 @@ namespace LorneTix.Tests
         public string ServerUrl { get; }
         public string Screen { get; private set; }
 
-        public DeviceSession(Action<string> prepareServerData = null)
+        /// <param name="serverArguments">More options for the backend stand-in, e.g. "--search-seconds 3".</param>
+        public DeviceSession(Action<string> prepareServerData = null, string serverArguments = null)
         {
             var port = FreePort();
             ServerUrl = $"http://127.0.0.1:{port}";
@@ -38,7 +39,7 @@ namespace LorneTix.Tests
             CopyFolder(Path.Combine(Root, "stubs", "Server", "data"), data);
             prepareServerData?.Invoke(data);
 
-            _server = Start(Build("stubs/Server", "LorneTix.Server.dll"), $"--urls {ServerUrl} --data \"{data}\"");
+            _server = Start(Build("stubs/Server", "LorneTix.Server.dll"), $"--urls {ServerUrl} --data \"{data}\" {serverArguments}");
             _server.OutputDataReceived += (s, e) => { lock (_serverOutput) _serverOutput.AppendLine(e.Data); };
             _server.BeginOutputReadLine();
             WaitForServer();
