@@ -1,6 +1,6 @@
 // Stand-in for the phone's screen: what the running app shows (the current page, the popups and
 // dialogs above it) as text, and the finger's taps, typing, swipes and the back button on it; a web
-// view shows its address, and its page once opened.
+// view shows its address, and its page once opened (or the text of the HTML it was given).
 using System;
 using System.Globalization;
 using System.Collections;
@@ -219,6 +219,8 @@ namespace LorneTix.Device
                         + string.Concat(map.Polylines.Select(l => " | route of " + l.Positions.Count + " points"));
                 case ActivityIndicator busy when busy.IsRunning:
                     return "busy";
+                case WebView web when web.Source is HtmlWebViewSource html:
+                    return "web: " + string.Join(" | ", HtmlTexts(html.Html ?? string.Empty));
                 case WebView web:
                     return "web: " + WebUrl(web) + string.Concat(WebPage(WebUrl(web), false).Select(t => " | " + t));
                 case TextCell textCell:
@@ -588,6 +590,11 @@ namespace LorneTix.Device
                 html = WebPages[url] = Web.GetStringAsync(url).Result;
             }
 
+            return HtmlTexts(html);
+        }
+
+        private static IEnumerable<string> HtmlTexts(string html)
+        {
             var text = Regex.Replace(Regex.Replace(html, "<a [^>]*>(.*?)</a>", "\nlink $1\n"), "<[^>]+>", "\n");
             return text.Split('\n').Select(t => WebUtility.HtmlDecode(t).Trim()).Where(t => t.Length > 0);
         }

@@ -309,16 +309,20 @@ partial class Backend
             var dropoff = QueryLocation(request.Query, "DropoffLocation");
             return pickup == null || dropoff == null ? NoLocations() : Json(Cars(pickup, dropoff));
         });
+        // A ride for now is offered in the families that have a driver free near the pickup.
         app.MapGet("/api/v2/Web/GetTransferServiceAvailableCars", (HttpRequest request) =>
         {
             var pickup = QueryLocation(request.Query, "PickupLocation");
             var dropoff = QueryLocation(request.Query, "DropoffLocation");
+            var later = bool.TryParse(request.Query["IsBookLater"], out var bookLater) && bookLater;
             return pickup == null || dropoff == null
                 ? NoLocations()
                 : Json(new GetTransferServiceAvailableCarsViewModel
                 {
                     HasBoatService = NearPort(pickup) && NearPort(dropoff), BookLaterMinimumBookingHours = Fares.BookLaterMinimumBookingHours,
-                    AllowElectronicPayments = Configuration.AllowElectronicPayments, CarViewModelForTransfers = Cars(pickup, dropoff)
+                    AllowElectronicPayments = Configuration.AllowElectronicPayments,
+                    CarViewModelForTransfers = Cars(pickup, dropoff).Where(c => later || Drivers.Any(d => d.Driver.Available && !Busy(d)
+                        && d.Driver.CategoryId == c.Id && Metres(pickup.Geography, new LatLng { Lat = d.Driver.Lat, Lng = d.Driver.Lng }) <= DriverSearchRadius)).ToList()
                 });
         });
 

@@ -8,7 +8,9 @@ using LorneTix.Passenger.Views;
 using LorneTix.Passenger.Views.Popups;
 using Prism.Commands;
 using Prism.Navigation;
+using LorneTix.Passenger.Controls;
 using Rensaria.Services.Abstractions.Models;
+using Rg.Plugins.Popup.Services;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
@@ -359,6 +361,21 @@ namespace LorneTix.Passenger.ViewModels
 
                 await Model.UpdateDriversEstimatedTimesAsync();
                 OnCarCategoryChanged();
+
+                // With one category on offer now, the passenger takes it or leaves the booking.
+                if (categories.Count == 1 && !categories[0].IsBoat && Model.BookMode == BookMode.BookNow)
+                {
+                    await PopupNavigation.Instance.PushAsync(new VehicleCategoryConfirmationPopup
+                    {
+                        BindingContext = this,
+                        AcceptCommand = new DelegateCommand(async () => await PopupNavigation.Instance.SafePopAllAsync()),
+                        DeclineCommand = new DelegateCommand(async () =>
+                        {
+                            await PopupNavigation.Instance.SafePopAllAsync();
+                            await Model.GoToState(InitialMainPageState.Instance);
+                        })
+                    });
+                }
             }
             finally
             {
