@@ -2406,7 +2406,7 @@ namespace LorneTix.Passenger.ViewModels
                         foreach (var driverPin in pinsToUpdate)
                         {
                             var ctx = (PinContext)driverPin.Tag;
-                            driverPin.IsVisible = true;
+                            driverPin.IsVisible = _showDrivers;
 
                             driverPin.Position = new Position(ctx.Driver.LatLng.Lat, ctx.Driver.LatLng.Lng);
                         }
@@ -2422,6 +2422,7 @@ namespace LorneTix.Passenger.ViewModels
                                 driverPin = new Pin
                                 {
                                     Label = "DRIVER",
+                                    IsVisible = _showDrivers,
                                     Position = new Position(driver.LatLng.Lat, driver.LatLng.Lng),
                                     Icon = BitmapDescriptorFactory.FromView(new CarPinView(InactiveCarImage, DriverImageSize.Width, DriverImageSize.Height, Color.Transparent)),
                                     Tag = new PinContext { Type = PinType.Driver, Driver = driver }
@@ -2435,7 +2436,7 @@ namespace LorneTix.Passenger.ViewModels
                                 ctx.Type = PinType.Driver;
                                 ctx.Driver = driver;
 
-                                driverPin.IsVisible = true;
+                                driverPin.IsVisible = _showDrivers;
                                 driverPin.Position = new Position(driver.LatLng.Lat, driver.LatLng.Lng);
                                 driverPin.Icon = BitmapDescriptorFactory.FromView(new CarPinView(InactiveCarImage, DriverImageSize.Width, DriverImageSize.Height, Color.Transparent));
                             }
