@@ -121,6 +121,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 _app.DescendantAdded -= OnDescendantAdded;
                 _app.DescendantRemoved -= OnDescendantRemoved;
+                _app.PropertyChanged -= OnAppPropertyChanged;
             }
 
             _app = app;
@@ -128,6 +129,7 @@ namespace Xamarin.Forms.Platform.Android
             FocusedElement = null;
             app.DescendantAdded += OnDescendantAdded;
             app.DescendantRemoved += OnDescendantRemoved;
+            app.PropertyChanged += OnAppPropertyChanged;
             Track(app);
         }
 
@@ -191,6 +193,15 @@ namespace Xamarin.Forms.Platform.Android
 
         private static void OnDescendantAdded(object sender, ElementEventArgs e) => Track(e.Element);
 
+        /// <summary>A new main page is not announced as a descendant: it is taken in here.</summary>
+        private static void OnAppPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Application.MainPage) && _app.MainPage != null)
+            {
+                Track(_app.MainPage);
+            }
+        }
+
         private static void OnDescendantRemoved(object sender, ElementEventArgs e)
         {
             if (!(e.Element is VisualElement visual) || !_tracked.TryGetValue(visual, out var tracked))
@@ -235,7 +246,15 @@ namespace Xamarin.Forms.Platform.Android
 
                 if (visual is Page page && page.Parent is Application)
                 {
-                    page.Layout(new Rectangle(0, 0, Forms.ScreenSize.Width / Forms.ScreenDensity, Forms.ScreenSize.Height / Forms.ScreenDensity));
+                    var screen = new Rectangle(0, 0, Forms.ScreenSize.Width / Forms.ScreenDensity, Forms.ScreenSize.Height / Forms.ScreenDensity);
+                    if (page is FlyoutPage flyout)
+                    {
+                        // The platform gives the menu and the detail their room, as the phone's drawer does.
+                        ((IFlyoutPageController)flyout).FlyoutBounds = screen;
+                        ((IFlyoutPageController)flyout).DetailBounds = screen;
+                    }
+
+                    page.Layout(screen);
                 }
             }
 

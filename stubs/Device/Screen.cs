@@ -1,15 +1,21 @@
 // Stand-in for the phone's screen: what the running app shows (the current page, the popups and
-// dialogs above it) as text, and the finger's taps, typing and the back button on it.
+// dialogs above it) as text, and the finger's taps, typing, swipes and the back button on it; a web
+// view shows its address, and its page once opened (or the text of the HTML it was given).
 using System;
 using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -202,6 +208,8 @@ namespace LorneTix.Device
                     return "picker" + tag + ": " + (picker.SelectedItem ?? picker.Title);
                 case DatePicker date:
                     return "date" + tag + ": " + date.Date.ToString("yyyy-MM-dd");
+                case Slider slider:
+                    return string.Format(CultureInfo.InvariantCulture, "slider{0}: {1} ({2}..{3})", tag, slider.Value, slider.Minimum, slider.Maximum);
                 case Switch toggle:
                     return "switch" + tag + ": " + (toggle.IsToggled ? "on" : "off");
                 case CheckBox check:
@@ -209,16 +217,22 @@ namespace LorneTix.Device
                 case Xamarin.Forms.GoogleMaps.Map map:
                     var centre = map.CameraPosition?.Target;
                     return "map: " + (centre == null ? "-" : string.Format(CultureInfo.InvariantCulture, "{0:0.####},{1:0.####}", centre.Value.Latitude, centre.Value.Longitude))
-                        + string.Concat(map.Pins.Where(p => p.IsVisible).Select(p => string.Format(CultureInfo.InvariantCulture, " | pin {0} {1:0.####},{2:0.####}", p.Label, p.Position.Latitude, p.Position.Longitude)));
+                        + string.Concat(map.Pins.Where(p => p.IsVisible).Select(p => string.Format(CultureInfo.InvariantCulture, " | pin {0} {1:0.####},{2:0.####}", p.Label, p.Position.Latitude, p.Position.Longitude) + PinText(p)))
+                        + string.Concat(map.Polylines.Select(l => " | route of " + l.Positions.Count + " points"));
                 case ActivityIndicator busy when busy.IsRunning:
                     return "busy";
+                case WebView web when web.Source is HtmlWebViewSource html:
+                    return "web: " + string.Join(" | ", HtmlTexts(html.Html ?? string.Empty));
+                case WebView web:
+                    return "web: " + WebUrl(web) + string.Concat(WebPage(WebUrl(web), false).Select(t => " | " + t));
                 case TextCell textCell:
                     return "row: " + textCell.Text + (string.IsNullOrEmpty(textCell.Detail) ? string.Empty : " | " + textCell.Detail);
                 case ViewCell viewCell:
                     var texts = Texts(viewCell.View).ToList();
                     return texts.Count == 0 ? null : "row: " + string.Join(" | ", texts);
                 default:
-                    return null;
+                    var file = TappableImage(element);
+                    return file == null ? null : "image: " + file + tag;
             }
         }
 
@@ -236,6 +250,18 @@ namespace LorneTix.Device
                 default:
                     return null;
             }
+        }
+
+        /// <summary>The file of an image that answers a tap (a star of a rating, say), else null.</summary>
+        private static string TappableImage(Element element) =>
+            element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                && view.GetType().GetProperty("Source")?.GetValue(view) is FileImageSource file ? file.File : null;
+
+        /// <summary>The texts drawn in a pin's icon, e.g. " (3 | Syntagma Square)"; empty without any.</summary>
+        private static string PinText(Xamarin.Forms.GoogleMaps.Pin pin)
+        {
+            var texts = pin.Icon?.View == null ? new List<string>() : Texts(pin.Icon.View).ToList();
+            return texts.Count == 0 ? string.Empty : " (" + string.Join(" | ", texts) + ")";
         }
 
         private static IEnumerable<string> Texts(Element element)
@@ -349,7 +375,8 @@ namespace LorneTix.Device
                     text = string.Join(" | ", Texts(cell.View));
                     break;
                 default:
-                    return false;
+                    text = TappableImage(element);
+                    break;
             }
 
             if (string.IsNullOrWhiteSpace(text))
@@ -506,10 +533,17 @@ namespace LorneTix.Device
                 return null;
             }
 
-            // A field with neither name nor placeholder is found by the label shown above it.
+            // A field with neither name nor placeholder is found by the label shown above it; a
+            // slider is moved to the value typed.
             var layer = TopLayer().ToList();
             var caption = layer.OfType<Label>().Where(l => !string.IsNullOrEmpty(l.Text) && rest.StartsWith(l.Text + " ", StringComparison.Ordinal))
                 .OrderByDescending(l => l.Text.Length).FirstOrDefault();
+            if (caption != null && layer.Skip(layer.IndexOf(caption)).FirstOrDefault(e => e is InputView || e is Slider) is Slider bar)
+            {
+                bar.Value = double.Parse(rest.Substring(caption.Text.Length + 1), CultureInfo.InvariantCulture);
+                return null;
+            }
+
             if (caption != null && layer.Skip(layer.IndexOf(caption)).OfType<InputView>().FirstOrDefault() is InputView field)
             {
                 field.Focus();
@@ -548,6 +582,91 @@ namespace LorneTix.Device
             }
 
             map.MoveToRegion(Xamarin.Forms.GoogleMaps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.GoogleMaps.Position(lat, lng), new Xamarin.Forms.GoogleMaps.Distance(1000)));
+            return null;
+        }
+
+        /// <summary>
+        /// The finger drags half the width of the top layer's touch canvas (a carousel, say) to the
+        /// left or to the right, in one move.
+        /// </summary>
+        public static string Swipe(string direction)
+        {
+            var canvas = TopLayer().OfType<SKCanvasView>().FirstOrDefault(c => c.EnableTouchEvents);
+            if (canvas == null || (direction != "left" && direction != "right"))
+            {
+                return "nothing to swipe " + direction;
+            }
+
+            var size = canvas.CanvasSize;
+            var from = new SKPoint(size.Width / 2, size.Height / 2);
+            var to = new SKPoint(from.X + (direction == "left" ? -1 : 1) * size.Width / 2, from.Y);
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, from));
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Moved, to));
+            canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Released, to));
+            return null;
+        }
+
+        private static readonly Dictionary<string, string> WebPages = new Dictionary<string, string>();
+        private static readonly HttpClient Web = new HttpClient();
+
+        private static string WebUrl(WebView web) => (web.Source as UrlWebViewSource)?.Url;
+
+        /// <summary>
+        /// The texts of the page at the address, "link X" for each of its links, once the page was
+        /// opened (or opened now, when <paramref name="load"/>).
+        /// </summary>
+        private static IEnumerable<string> WebPage(string url, bool load)
+        {
+            if (url == null || (!WebPages.ContainsKey(url) && !load))
+            {
+                return Enumerable.Empty<string>();
+            }
+
+            if (!WebPages.TryGetValue(url, out var html))
+            {
+                html = WebPages[url] = Web.GetStringAsync(url).Result;
+            }
+
+            return HtmlTexts(html);
+        }
+
+        private static IEnumerable<string> HtmlTexts(string html)
+        {
+            var text = Regex.Replace(Regex.Replace(html, "<a [^>]*>(.*?)</a>", "\nlink $1\n"), "<[^>]+>", "\n");
+            return text.Split('\n').Select(t => WebUtility.HtmlDecode(t).Trim()).Where(t => t.Length > 0);
+        }
+
+        /// <summary>
+        /// "open": the web view loads its page; "open X": it follows the page's link X, unless the
+        /// app cancels that navigation.
+        /// </summary>
+        public static string Open(string link)
+        {
+            var web = TopLayer().OfType<WebView>().FirstOrDefault();
+            var url = web == null ? null : WebUrl(web);
+            if (url == null)
+            {
+                return "no web page to open";
+            }
+
+            WebPage(url, true).ToList();
+            var anchor = Regex.Matches(WebPages[url], "<a [^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>")
+                .FirstOrDefault(m => string.Equals(WebUtility.HtmlDecode(m.Groups[2].Value).Trim(), link, StringComparison.OrdinalIgnoreCase));
+            if (link.Length == 0 || anchor == null)
+            {
+                return link.Length == 0 ? null : "no link " + link;
+            }
+
+            var target = new Uri(new Uri(url), WebUtility.HtmlDecode(anchor.Groups[1].Value)).ToString();
+            var source = new UrlWebViewSource { Url = target };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, target);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+            {
+                web.Source = source;
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, target, WebNavigationResult.Success));
+            }
+
             return null;
         }
 

@@ -31,7 +31,8 @@ namespace LorneTix.Tests
         public string Screen { get; private set; }
 
         /// <param name="deviceOptions">More options of the device program, e.g. "--gps off".</param>
-        public DeviceSession(Action<string> prepareServerData = null, string deviceOptions = null)
+        /// <param name="serverArguments">More options for the backend stand-in, e.g. "--search-seconds 3".</param>
+        public DeviceSession(Action<string> prepareServerData = null, string deviceOptions = null, string serverArguments = null)
         {
             var port = FreePort();
             ServerUrl = $"http://127.0.0.1:{port}";
@@ -39,7 +40,7 @@ namespace LorneTix.Tests
             CopyFolder(Path.Combine(Root, "stubs", "Server", "data"), data);
             prepareServerData?.Invoke(data);
 
-            _server = Start(Build("stubs/Server", "LorneTix.Server.dll"), $"--urls {ServerUrl} --data \"{data}\"");
+            _server = Start(Build("stubs/Server", "LorneTix.Server.dll"), $"--urls {ServerUrl} --data \"{data}\" {serverArguments}");
             _server.OutputDataReceived += (s, e) => { lock (_serverOutput) _serverOutput.AppendLine(e.Data); };
             _server.BeginOutputReadLine();
             WaitForServer();
