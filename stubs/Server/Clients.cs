@@ -49,7 +49,7 @@ partial class Backend
                     CategoryDescription = families.FirstOrDefault(f => f.Id == d.Driver.Driver.CategoryId)?.Description,
                     LatLng = new LatLng { Lat = d.Driver.Driver.Lat, Lng = d.Driver.Driver.Lng },
                     BearingInfo = d.Driver.Driver.Bearing.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                    TorrizoCategoryPromotions = new List<TorrizoCategoryPromotionViewModel>(),
+                    TorrizoCategoryPromotions = new List<TorrizoCategoryPromotionViewModel> { new TorrizoCategoryPromotionViewModel { RequestedId = d.Driver.Driver.CategoryId, Active = true } },
                     EstimatedTimeToPickup = Math.Round(d.Metres / CitySpeed)
                 }));
         });
