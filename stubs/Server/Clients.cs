@@ -49,7 +49,8 @@ partial class Backend
                     CategoryDescription = families.FirstOrDefault(f => f.Id == d.Driver.Driver.CategoryId)?.Description,
                     LatLng = new LatLng { Lat = d.Driver.Driver.Lat, Lng = d.Driver.Driver.Lng },
                     BearingInfo = d.Driver.Driver.Bearing.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                    TorrizoCategoryPromotions = new List<TorrizoCategoryPromotionViewModel> { new TorrizoCategoryPromotionViewModel { RequestedId = d.Driver.Driver.CategoryId, Active = true } },
+                    TorrizoCategoryPromotions = d.Driver.Driver.Promotions.Prepend(d.Driver.Driver.CategoryId)
+                        .Select(c => new TorrizoCategoryPromotionViewModel { RequestedId = c, Active = true }).ToList(),
                     EstimatedTimeToPickup = Math.Round(d.Metres / CitySpeed)
                 }));
         });
@@ -120,4 +121,6 @@ class DriverState
     public double Lng { get; set; }
     public double Bearing { get; set; }
     public bool Available { get; set; }
+    /// <summary>The other categories whose requests this driver may take, in a better car.</summary>
+    public List<long> Promotions { get; set; } = new List<long>();
 }

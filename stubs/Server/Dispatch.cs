@@ -1,5 +1,6 @@
 // Stand-in for the backend's dispatch and its driver routes (/api/TorrizoDriver/…): a request is
-// offered to the nearest available, free driver of its category who has not declined it; the
+// offered to the nearest available, free driver of its category who has not declined it, else to
+// one whose better car is promoted to that category (the passenger then accepts or declines it); the
 // driver (played through Rensaria.Services' IDriverService) goes online, accepts or declines,
 // arrives, picks up, tracks and drops off, and each step is pushed to the passenger. A request for
 // now that no driver accepts within the search time (setting search-seconds, 180 by default) ends
@@ -23,10 +24,12 @@ partial class Backend
     {
         var pickup = ride.Pickup.Geography;
         ride.OfferedTo = Drivers
-            .Where(d => d.Driver.Available && d.Driver.CategoryId == ride.CategoryId && !ride.Declined.Contains(d) && !Busy(d))
+            .Where(d => d.Driver.Available && (d.Driver.CategoryId == ride.CategoryId || d.Driver.Promotions.Contains(ride.CategoryId))
+                && !ride.Declined.Contains(d) && !Busy(d))
             .Select(d => (Driver: d, Metres: Distance(pickup.Lat, pickup.Lng, d.Driver.Lat, d.Driver.Lng)))
             .Where(d => Matches(d.Driver, ride, d.Metres))
-            .OrderBy(d => d.Metres)
+            .OrderBy(d => d.Driver.Driver.CategoryId != ride.CategoryId)
+            .ThenBy(d => d.Metres)
             .Select(d => d.Driver)
             .FirstOrDefault();
         ride.OfferId = ride.OfferedTo == null ? ride.OfferId : NextId();

@@ -322,7 +322,7 @@ partial class Backend
                     HasBoatService = NearPort(pickup) && NearPort(dropoff), BookLaterMinimumBookingHours = Fares.BookLaterMinimumBookingHours,
                     AllowElectronicPayments = Configuration.AllowElectronicPayments,
                     CarViewModelForTransfers = Cars(pickup, dropoff).Where(c => later || Drivers.Any(d => d.Driver.Available && !Busy(d)
-                        && d.Driver.CategoryId == c.Id && Metres(pickup.Geography, new LatLng { Lat = d.Driver.Lat, Lng = d.Driver.Lng }) <= DriverSearchRadius)).ToList()
+                        && (d.Driver.CategoryId == c.Id || d.Driver.Promotions.Contains(c.Id)) && Metres(pickup.Geography, new LatLng { Lat = d.Driver.Lat, Lng = d.Driver.Lng }) <= DriverSearchRadius)).ToList()
                 });
         });
 

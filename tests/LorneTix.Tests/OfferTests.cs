@@ -86,9 +86,22 @@ namespace LorneTix.Tests
         public void Without_a_location_the_offers_page_says_so_and_shows_the_error_placeholder()
         {
             using var device = SignedIn("--gps off");
-            device.Send("tap OK");
-            SkipWalkthrough(device);
-            device.Send("tap OK");
+            // Each layout of the home screen recenters the map, and each recenter warns once.
+            void Dismiss()
+            {
+                for (var i = 0; i < 10 && device.WaitFor("Your GPS seems to be disabled", 2).Contains("Your GPS seems to be disabled"); i++)
+                {
+                    device.Send("tap OK");
+                }
+            }
+            Dismiss();
+            device.Send("tap menu_food.png");
+            for (var i = 0; i < 4; i++)
+            {
+                device.Send("tap SKIP");
+            }
+            device.Send("tap GOT IT");
+            Dismiss();
 
             device.Send("tap af_history.png");
             var screen = device.WaitFor("popup: DialogPopup");
