@@ -1,6 +1,7 @@
 // Stand-in for the backend's dispatch and its driver routes (/api/TorrizoDriver/…): a request is
 // offered to the nearest available, free driver of its category who has not declined it, else to
-// one whose better car is promoted to that category (the passenger then accepts or declines it); the
+// one whose better car is promoted to that category (the passenger then accepts or declines it); a
+// ride its driver cancels is searched for again, and its next driver replaces him; the
 // driver (played through Rensaria.Services' IDriverService) goes online, accepts or declines,
 // arrives, picks up, tracks and drops off, and each step is pushed to the passenger. A request for
 // now that no driver accepts within the search time (setting search-seconds, 180 by default) ends
@@ -173,7 +174,7 @@ partial class Backend
             ride.Accepted = DateTime.UtcNow;
             ride.Status = ride.BookLater ? TorrizoBookingStatus.Created : TorrizoBookingStatus.Started;
             Track(ride);
-            Push(ride.Passenger, "AssignedTorrizoDriverBooking", BookingData(ride));
+            Push(ride.Passenger, ride.Rescheduled && ride.BookLater ? "ChangedDriver" : "AssignedTorrizoDriverBooking", BookingData(ride));
             return Json(ride.BookingId.ToString(CultureInfo.InvariantCulture));
         });
         drivers.MapPut("DeclineBookingRequest", (HttpContext context, long assignedBookingRequestId) =>
@@ -265,13 +266,17 @@ partial class Backend
             {
                 return InvalidStatus(ride);
             }
-            ride.Status = TorrizoBookingStatus.CancelledByDriver;
-            Track(ride);
+            // The request is searched for again without this driver; its next driver replaces him.
             Push(ride.Passenger, "CanceledTorrizoBooking", new CanceledTorrizoBookingModel
             {
                 UserId = ride.Passenger.Id, DriverName = driver.Profile.FirstName, BookingId = ride.BookingId, BookingRequestId = ride.RequestId,
-                BookLater = ride.BookLater, BookingStatus = ride.Status.ToString(), BookingRequestStatus = ride.Status.ToString()
+                Rescheduled = true, BookLater = ride.BookLater, BookingStatus = TorrizoBookingStatus.CancelledByDriver.ToString(),
+                BookingRequestStatus = TorrizoBookingStatus.Created.ToString()
             });
+            ride.Declined.Add(driver);
+            (ride.Driver, ride.BookingId, ride.Status, ride.Requested, ride.Rescheduled) = (null, 0, TorrizoBookingStatus.Created, DateTime.UtcNow, true);
+            Track(ride);
+            Offer(ride);
             OfferWaiting();
             return Results.Ok();
         });

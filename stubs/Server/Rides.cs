@@ -647,6 +647,8 @@ class Ride
     public decimal? Price { get; set; }
     public string Notes { get; set; }
     public bool PromotionAccepted { get; set; }
+    /// <summary>Searched for again after its driver cancelled it.</summary>
+    public bool Rescheduled { get; set; }
     /// <summary>The passenger's rating of the driver, and the driver's of the passenger.</summary>
     public int? DriverRating { get; set; }
     public int? ClientRating { get; set; }

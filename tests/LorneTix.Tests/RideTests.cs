@@ -129,6 +129,29 @@ namespace LorneTix.Tests
         }
 
         [Fact]
+        public async Task A_driver_s_cancellation_sends_the_ride_on_to_a_better_car_promoted_to_its_category()
+        {
+            using var server = new StandIn();
+            IClientService client = await server.SignIn("+306900000001", "secret1", "passenger");
+            IDriverService econ = await server.SignIn("+306910000001", "driver1");
+            IDriverService luxury = await server.SignIn("+306910000002", "driver2");
+            await client.AddTorrizoDriverBookingRequest(Request(PaymentMethodExtended.Cash, 180));
+            Assert.Empty(await luxury.GetPendingTorrizoDriverBooking());
+
+            await econ.CancelTorrizoBooking(new CancellationBindingModel { BookingId = await Accept(econ) });
+            var second = await Accept(luxury);
+            var status = await client.GetTorrizoBookingStatus(second);
+            Assert.Equal((1L, 2L, false), (status.RequestedTorrizoCategoryId, status.DispatchedTorrizoCategoryId, status.UserHasAcceptedTorrizoCategoryPromotedCar));
+            await client.AcceptTorrizoCategoryPromotion(second);
+            Assert.True((await client.GetTorrizoBookingStatus(second)).UserHasAcceptedTorrizoCategoryPromotedCar);
+
+            var pushes = await server.Pushes("passenger");
+            Assert.Equal(new[] { "AssignedTorrizoDriverBooking", "CanceledTorrizoBooking", "ChangedDriver" }, pushes.Select(p => p.Type));
+            Assert.True((bool)pushes[1].Data["Rescheduled"]);
+            Assert.Equal(second, (long)pushes[2].Data["DriverBookingId"]);
+        }
+
+        [Fact]
         public async Task Cancellations_follow_the_status_and_the_configured_periods()
         {
             using var server = new StandIn(prepareData: data => Edit(data, "configuration.json", c => c["ClientBookingCancelationPeriodInMinutesForBookLater"] = 180));
