@@ -52,7 +52,7 @@ namespace LorneTix.Tests
         [Fact]
         public async Task A_ride_booked_for_later_is_offered_as_the_driver_chooses_and_starts_with_a_push_to_the_passenger()
         {
-            using var server = new RideTests.StandIn();
+            using var server = new RideTests.StandIn(prepareData: WithoutPromotions);
             IClientService client = await server.SignIn("+306900000001", "secret1", "passenger");
             IDriverService driver = await server.SignIn("+306910000001", "driver1");
             await driver.UpdateAssignBookLaterRides(false);
@@ -136,7 +136,7 @@ namespace LorneTix.Tests
         [Fact]
         public async Task Dispatch_offers_a_driver_only_requests_within_the_driver_s_matching_radius()
         {
-            using var server = new RideTests.StandIn();
+            using var server = new RideTests.StandIn(prepareData: WithoutPromotions);
             IClientService client = await server.SignIn("+306900000001", "secret1");
             IDriverService driver = await server.SignIn("+306910000001", "driver1");
             Assert.Equal("3.2.0", await driver.GetDriverAppVersion());
@@ -261,6 +261,10 @@ namespace LorneTix.Tests
             await account.SetPayPalToken("consent-code");
             Assert.Contains("eleni@example.com", await account.GetPayPalUserInfo());
         }
+
+        /// <summary>Only drivers of a request's own category take it, so one driver's choices decide.</summary>
+        private static void WithoutPromotions(string data) =>
+            RideTests.Edit(data, "users.json", users => users.Select(u => u["Driver"]).OfType<Newtonsoft.Json.Linq.JObject>().ToList().ForEach(d => d.Remove("Promotions")));
 
         /// <summary>A cash ride from Syntagma to Piraeus, requested, accepted and dropped off: its booking id and fare.</summary>
         private static async Task<(long BookingId, decimal Fare)> Ride(IClientService client, IDriverService driver, decimal extraFees = 0)

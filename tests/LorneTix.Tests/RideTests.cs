@@ -203,7 +203,7 @@ namespace LorneTix.Tests
             return long.Parse(await driver.AcceptBookingRequest(new AcceptBooking { AssignedBookingRequestId = offer.BookingId }));
         }
 
-        private static void Edit(string data, string file, Action<JToken> change)
+        internal static void Edit(string data, string file, Action<JToken> change)
         {
             var json = JToken.Parse(File.ReadAllText(Path.Combine(data, file)));
             change(json);
