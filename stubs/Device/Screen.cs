@@ -409,6 +409,14 @@ namespace LorneTix.Device
             var within = target.IndexOf(" in ", StringComparison.Ordinal);
             var row = within > 0 ? TopLayer().OfType<Cell>().FirstOrDefault(c => Texts(c).Contains(target.Substring(within + 4))) : null;
             var element = row == null ? Find(target) : Find(target.Substring(0, within), row);
+            // "tap X after Y": the first X shown after the label Y.
+            var after = target.IndexOf(" after ", StringComparison.Ordinal);
+            if (element == null && after > 0)
+            {
+                var layer = TopLayer().ToList();
+                var caption = layer.OfType<Label>().FirstOrDefault(l => l.Text == target.Substring(after + 7));
+                element = caption == null ? null : layer.Skip(layer.IndexOf(caption)).FirstOrDefault(e => Matches(e, target.Substring(0, after), true));
+            }
             var pin = TopLayer().OfType<Xamarin.Forms.GoogleMaps.Map>().SelectMany(m => m.Pins.Where(p => p.IsVisible && p.Label == target).Select(p => (Map: m, Pin: p))).FirstOrDefault();
             if (element == null && pin.Pin != null)
             {
