@@ -93,8 +93,8 @@ static string Describe(Exception exception) => exception switch
     _ => $"{exception.GetType().Name}: {exception.Message}"
 };
 
-/// <summary>The settings the library keeps (token, user, environment), in memory for one run.</summary>
-class MemorySettings : ISettingsService
+/// <summary>The settings the library keeps (token, user, environment), in memory for one run; the tests use them too.</summary>
+public class MemorySettings : ISettingsService
 {
     readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
