@@ -107,21 +107,34 @@ partial class Backend
         return queue;
     }
 
-    /// <summary>Console commands: "delete +30…" deletes that user's account.</summary>
+    /// <summary>
+    /// Console commands of the operator: "delete +30…" deletes that user's account, "block +30…"
+    /// and "unblock +30…" tell the user so, "promo +30… Title | Message" sends a promotion.
+    /// </summary>
     public void RunCommand(string line)
     {
-        var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        var user = words.Length == 2 ? Users.FirstOrDefault(u => u.Identifier == words[1] && !u.Deleted) : null;
-        if (words.Length == 2 && words[0] == "delete" && user != null)
+        var words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        var user = words.Length >= 2 ? Users.FirstOrDefault(u => u.Identifier == words[1] && !u.Deleted) : null;
+        var promo = words.Length == 3 ? words[2].Split('|', 2) : new string[0];
+        if (user != null && words.Length == 2 && words[0] == "delete")
         {
             user.Deleted = true;
             Push(user, "DeletedClient");
-            Console.WriteLine($"deleted {user.Identifier}");
+        }
+        else if (user != null && words.Length == 2 && (words[0] == "block" || words[0] == "unblock"))
+        {
+            Push(user, "BlockedClient", new { Blocked = words[0] == "block" });
+        }
+        else if (user != null && words[0] == "promo" && promo.Length == 2)
+        {
+            Push(user, "PromoMessage", new { Title = promo[0].Trim(), Message = promo[1].Trim() });
         }
         else
         {
             Console.WriteLine($"unknown: {line}");
+            return;
         }
+        Console.WriteLine($"{words[0]}: {user.Identifier}");
     }
 }
 

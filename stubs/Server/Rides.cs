@@ -284,20 +284,30 @@ partial class Backend
         return Results.File(png.ToArray(), "image/png");
     }
 
-    /// <summary>Console command "pay &lt;bookingId&gt;": the billing stand-in takes that booking's charges from now on.</summary>
+    /// <summary>
+    /// Console commands: "pay &lt;bookingId&gt;": the billing stand-in takes that booking's charges from
+    /// now on; "cancel &lt;bookingId&gt;": the dispatcher cancels that ride.
+    /// </summary>
     public bool RunRideCommand(string line)
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length != 2 || words[0] != "pay" || !long.TryParse(words[1], out var id))
+        if (words.Length != 2 || (words[0] != "pay" && words[0] != "cancel") || !long.TryParse(words[1], out var id))
         {
             return false;
         }
         var ride = Rides.FirstOrDefault(r => r.BookingId == id);
-        if (ride != null)
+        if (ride != null && words[0] == "pay")
         {
             ride.Chargeable = true;
         }
-        Console.WriteLine(ride == null ? $"no booking {id}" : $"card charges of booking {id} now go through");
+        else if (ride != null && ride.Status >= TorrizoBookingStatus.Created && ride.Status <= TorrizoBookingStatus.OnRide)
+        {
+            ride.Status = TorrizoBookingStatus.CancelledByDispatch;
+            Track(ride);
+            Push(ride.Passenger, "CancelledByDispatch", StepData(ride));
+            OfferWaiting();
+        }
+        Console.WriteLine(ride == null ? $"no booking {id}" : words[0] == "pay" ? $"card charges of booking {id} now go through" : $"cancelled booking {id}");
         return true;
     }
 
