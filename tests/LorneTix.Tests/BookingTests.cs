@@ -132,6 +132,22 @@ namespace LorneTix.Tests
         }
 
         [Fact]
+        public async Task The_operator_s_promotion_and_the_dispatcher_s_cancellation_reach_the_home_screen()
+        {
+            using var device = new DeviceSession();
+            BookNow(device);
+            device.ServerCommand("promo +306900000001 Summer offer | 20% off to the airport");
+            Assert.Contains("label: 20% off to the airport", device.WaitFor("Summer offer"));
+            device.Send("tap Ok");
+
+            var bookingId = await Accept(await Library(device, "+306910000001", "driver1"));
+            device.WaitFor("label: Your Driver");
+            device.ServerCommand($"cancel {bookingId}");
+            Assert.Contains("label: was cancelled", device.WaitFor("YOUR RIDE"));
+            Assert.Contains("label: Where to?", device.Screen);
+        }
+
+        [Fact]
         public void A_ride_no_driver_takes_within_the_search_time_ends_in_driver_not_found()
         {
             using var device = new DeviceSession(serverArguments: "--search-seconds 3");
