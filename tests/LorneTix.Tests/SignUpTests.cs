@@ -10,8 +10,17 @@ namespace LorneTix.Tests
     /// </summary>
     public class SignUpTests
     {
-        private static string LastCode(DeviceSession device, string phone) =>
-            Regex.Matches(device.ServerOutput, @"SMS to \+30" + phone + @": your code is (\d{6})").Last().Groups[1].Value;
+        /// <summary>The last code the backend's console shows for the number, once it shows one.</summary>
+        private static string LastCode(DeviceSession device, string phone)
+        {
+            var sms = @"SMS to \+30" + phone + @": your code is (\d{6})";
+            for (var i = 0; i < 50 && !Regex.IsMatch(device.ServerOutput, sms); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
+            return Regex.Matches(device.ServerOutput, sms).Last().Groups[1].Value;
+        }
 
         private static string EnterCode(DeviceSession device, string code)
         {
