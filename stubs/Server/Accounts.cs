@@ -79,17 +79,9 @@ partial class Backend
             var codeRequest = _codeRequests.FirstOrDefault(r => r.Id == model.RequestId && !r.Closed && r.Reason == model.Reason);
             if (codeRequest == null)
             {
-                return Business("NEXMO_6", "The verification request could not be found");
+                return NoCodeRequest();
             }
-            if (codeRequest.Code != model.Code)
-            {
-                codeRequest.Closed = ++codeRequest.WrongCodes >= MaxWrongCodes;
-                return codeRequest.Closed
-                    ? Business("NEXMO_17", "The wrong code was provided too many times")
-                    : Business("NEXMO_16", "The code provided does not match the expected value");
-            }
-            codeRequest.Verified = true;
-            return Results.Ok();
+            return WrongCode(codeRequest, model.Code) is { } wrong ? Business(wrong.Code, wrong.Message) : Results.Ok();
         });
         account.MapPost("ClientRegistrationEnd", async (HttpRequest request) =>
         {
