@@ -136,13 +136,13 @@ namespace LorneTix.Tests
         {
             using var device = new DeviceSession();
             BookNow(device);
-            device.ServerCommand("promo +306900000001 Summer offer | 20% off to the airport");
+            device.ServerCommand("promo +306900000001 Summer offer | 20% off to the airport", "promo: +306900000001");
             Assert.Contains("label: 20% off to the airport", device.WaitFor("Summer offer"));
             device.Send("tap Ok");
 
             var bookingId = await Accept(await Library(device, "+306910000001", "driver1"));
             device.WaitFor("label: Your Driver");
-            device.ServerCommand($"cancel {bookingId}");
+            device.ServerCommand($"cancel {bookingId}", $"cancelled booking {bookingId}");
             Assert.Contains("label: was cancelled", device.WaitFor("YOUR RIDE"));
             Assert.Contains("label: Where to?", device.Screen);
         }
@@ -150,7 +150,7 @@ namespace LorneTix.Tests
         [Fact]
         public void A_ride_no_driver_takes_within_the_search_time_ends_in_driver_not_found()
         {
-            using var device = new DeviceSession(serverArguments: "--search-seconds 3");
+            using var device = new DeviceSession(searchSeconds: 3);
             BookNow(device);
 
             Assert.Contains("label: Choose Vehicle", device.WaitFor("DRIVER NOT FOUND"));

@@ -21,29 +21,19 @@ namespace LorneTix.Tests
         private static readonly string Root = FindRoot();
         private static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
 
-        private readonly Process _server;
+        private readonly RideTests.StandIn _server;
         private readonly string _deviceArguments;
         private Process _device;
-        private readonly StringBuilder _serverOutput = new StringBuilder();
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "lornetix-test-" + Guid.NewGuid().ToString("N"));
-        public string ServerUrl { get; }
+        public string ServerUrl => _server.Url;
         public string Screen { get; private set; }
 
         /// <param name="deviceOptions">More options of the device program, e.g. "--gps off".</param>
-        /// <param name="serverArguments">More options for the backend stand-in, e.g. "--search-seconds 3".</param>
-        public DeviceSession(Action<string> prepareServerData = null, string deviceOptions = null, string serverArguments = null)
+        /// <param name="searchSeconds">How long the backend stand-in searches for a driver.</param>
+        public DeviceSession(Action<string> prepareServerData = null, string deviceOptions = null, int searchSeconds = 180)
         {
-            var port = FreePort();
-            ServerUrl = $"http://127.0.0.1:{port}";
-            var data = Path.Combine(Folder, "server-data");
-            CopyFolder(Path.Combine(Root, "stubs", "Server", "data"), data);
-            prepareServerData?.Invoke(data);
-
-            _server = Start(Build("stubs/Server", "LorneTix.Server.dll"), $"--urls {ServerUrl} --data \"{data}\" {serverArguments}");
-            _server.OutputDataReceived += (s, e) => { lock (_serverOutput) _serverOutput.AppendLine(e.Data); };
-            _server.BeginOutputReadLine();
-            WaitForServer();
+            _server = new RideTests.StandIn(searchSeconds, prepareServerData);
 
             var prefs = Path.Combine(Folder, "prefs.json");
             File.WriteAllText(prefs, "{ \"ServerUrl\": \"" + ServerUrl + "/\", \"LocalEnvironmentUrl\": \"" + ServerUrl + "/\", " +
@@ -62,17 +52,13 @@ namespace LorneTix.Tests
             return Screen = ReadScreen();
         }
 
-        /// <summary>A line typed on the backend's console.</summary>
-        public void ServerCommand(string line)
-        {
-            _server.StandardInput.WriteLine(line);
-            _server.StandardInput.Flush();
-        }
+        /// <summary>A line typed on the backend's console, once it gives its answer.</summary>
+        public void ServerCommand(string line, string answer) => _server.Command(line, answer);
 
         public string DeviceFolder => Path.Combine(Folder, "device");
 
         /// <summary>What the backend stand-in printed: SMS codes and the like.</summary>
-        public string ServerOutput { get { lock (_serverOutput) return _serverOutput.ToString(); } }
+        public string ServerOutput => _server.Output;
 
         public bool HasExited => _device.WaitForExit(0);
 
@@ -127,42 +113,6 @@ namespace LorneTix.Tests
 
         private static string Build(string project, string dll) => Path.Combine(Root, project, "bin", Configuration, "net10.0", dll);
 
-        private void WaitForServer()
-        {
-            using var client = new System.Net.Http.HttpClient();
-            for (var i = 0; i < 100; i++)
-            {
-                try
-                {
-                    client.GetAsync(ServerUrl + "/").Wait();
-                    return;
-                }
-                catch (AggregateException)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private static void CopyFolder(string from, string to)
-        {
-            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(to, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-        }
-
         private static string FindRoot()
         {
             var folder = new DirectoryInfo(AppContext.BaseDirectory);
@@ -176,19 +126,18 @@ namespace LorneTix.Tests
 
         public void Dispose()
         {
-            foreach (var process in new[] { _device, _server })
+            try
             {
-                try
+                if (!_device.HasExited)
                 {
-                    if (!process.HasExited)
-                    {
-                        process.Kill(true);
-                    }
-                }
-                catch (InvalidOperationException)
-                {
+                    _device.Kill(true);
                 }
             }
+            catch (InvalidOperationException)
+            {
+            }
+
+            _server.Dispose();
 
             try
             {

@@ -112,7 +112,7 @@ namespace LorneTix.Tests
             Assert.Contains("page: MainPage", device.Send("tap SIGN IN"));
 
             Assert.Contains("page: MainPage", device.Restart() + device.WaitFor("page: MainPage"));
-            device.ServerCommand("delete +306900000001");
+            device.ServerCommand("delete +306900000001", "delete: +306900000001");
             device.Restart();
             Assert.Contains("page: WelcomePage", device.WaitFor("page: WelcomePage"));
         }
