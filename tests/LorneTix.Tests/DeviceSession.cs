@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -35,6 +33,7 @@ namespace LorneTix.Tests
         {
             _server = new RideTests.StandIn(searchSeconds, prepareServerData);
 
+            Directory.CreateDirectory(Folder);
             var prefs = Path.Combine(Folder, "prefs.json");
             File.WriteAllText(prefs, "{ \"ServerUrl\": \"" + ServerUrl + "/\", \"LocalEnvironmentUrl\": \"" + ServerUrl + "/\", " +
                 "\"AssetsUrl\": \"" + ServerUrl + "/passengerappassets\", \"GoogleMapsUrl\": \"" + ServerUrl + "/maps\", \"StripeUrl\": \"" + ServerUrl + "\" }");
