@@ -477,6 +477,7 @@ partial class Backend
             }
             ride.Dropoff = new TorrizoLocationViewModel { PlaceId = model.PlaceId, Name = model.Address, Address = model.Address, Geography = model.Location };
             ride.EstimatedPrice = Estimate(ride.CategoryId, ride.Pickup, ride.Dropoff);
+            Track(ride);
             return Results.Ok();
         });
         client.MapPost("AcceptTorrizoCategoryPromotion", (HttpContext context, long bookingId) =>

@@ -92,7 +92,7 @@ namespace LorneTix.Tests
         }
 
         [Fact]
-        public async Task A_cash_ride_goes_from_the_driver_found_to_the_rating()
+        public async Task A_cash_ride_goes_from_the_driver_found_to_the_rating_and_keeps_a_drop_off_changed_on_the_way()
         {
             using var device = new DeviceSession();
             BookNow(device);
@@ -119,6 +119,10 @@ namespace LorneTix.Tests
             });
             Assert.Contains("label: Port of Piraeus", device.WaitFor("pin THE_DRIVER 37.96,23.7"));
             Assert.Contains("label: On Trip", device.Screen);
+            device.Send("tap Change after Port of Piraeus");
+            Assert.Contains("label: Larissis Station", device.Send("tap Larissis Station"));
+            device.Restart();
+            Assert.Contains("label: Deligianni 31, Athina 104 38", device.WaitFor("label: On Trip"));
 
             await ride.ClientDropoff(new ClientDropoffBindingModel { BookingId = bookingId });
             device.WaitFor("page: RatingPage");
@@ -157,7 +161,7 @@ namespace LorneTix.Tests
         }
 
         [Fact]
-        public async Task A_card_ride_left_unpaid_asks_for_3D_Secure_then_shows_the_payment_failed_page()
+        public async Task A_card_ride_left_unpaid_asks_for_3D_Secure_then_shows_the_payment_failed_page_which_retries_in_cash()
         {
             using var device = new DeviceSession();
             SignIn(device);
@@ -183,6 +187,15 @@ namespace LorneTix.Tests
             Assert.Contains("page: PaymentFailedPage", screen);
             Assert.Contains("button: Retry Payment (disabled)", screen);
             Assert.Contains("label: Payment failed!", device.WaitFor("Payment failed!"));
+            device.Send("tap OK");
+
+            // A block on this page is shown there, and the page keeps the ride it retries.
+            device.ServerCommand("block +306900000001", "block: +306900000001");
+            Assert.Contains("page: PaymentFailedPage", device.WaitFor("YOUR ACCOUNT WAS BLOCKED"));
+            device.Send("tap Ok");
+            device.Send("tap Payment Methods");
+            device.Send("tap Cash");
+            Assert.Contains("page: RatingPage", device.Send("tap Retry Payment") + device.WaitFor("page: RatingPage"));
         }
     }
 }

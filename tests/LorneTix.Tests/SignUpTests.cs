@@ -102,7 +102,7 @@ namespace LorneTix.Tests
         }
 
         [Fact]
-        public void A_known_number_signs_in_with_its_password_restarts_at_home_and_leaves_when_deleted()
+        public void A_known_number_signs_in_with_its_password_restarts_at_home_hears_of_a_block_and_leaves_when_deleted()
         {
             using var device = new DeviceSession();
 
@@ -112,7 +112,14 @@ namespace LorneTix.Tests
             Assert.Contains("page: MainPage", device.Send("tap SIGN IN"));
 
             Assert.Contains("page: MainPage", device.Restart() + device.WaitFor("page: MainPage"));
+            device.ServerCommand("block +306900000001", "block: +306900000001");
+            Assert.Contains("label: please contact us", device.WaitFor("YOUR ACCOUNT WAS BLOCKED"));
+            device.Send("tap Ok");
+            device.ServerCommand("unblock +306900000001", "unblock: +306900000001");
+            Assert.Contains("page: MainPage", device.WaitFor("YOUR ACCOUNT WAS UN-BLOCKED"));
+            device.Send("tap Ok");
             device.ServerCommand("delete +306900000001", "delete: +306900000001");
+            Assert.Contains("label: YOUR ACCOUNT WAS DELETED", device.WaitFor("YOUR ACCOUNT WAS DELETED"));
             device.Restart();
             Assert.Contains("page: WelcomePage", device.WaitFor("page: WelcomePage"));
         }

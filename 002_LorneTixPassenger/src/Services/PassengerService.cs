@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Newtonsoft.Json.Linq;
 using Plugin.FirebasePushNotification;
 using Prism.Navigation;
 using Rensaria.Services;
@@ -92,36 +91,12 @@ namespace LorneTix.Passenger.Services
         }
 
         /// <summary>
-        /// A deleted account, or a block (not an un-block), ends the session, so such a push replaces
-        /// the normal start-up.
+        /// A deleted account ends the session, so its push replaces the normal start-up.
         /// </summary>
         public bool IsNotificationBlocking(IDictionary<string, object> data)
         {
-            if (data == null || !data.TryGetValue(Notifications.Key.Type, out var value))
-            {
-                return false;
-            }
-
-            var type = value as string;
-            if (type == Notifications.Type.DeletedClient)
-            {
-                return true;
-            }
-
-            if (type != Notifications.Type.BlockedClient)
-            {
-                return false;
-            }
-
-            try
-            {
-                data.TryGetValue(Notifications.Key.Data, out var payload);
-                return JObject.Parse(payload as string ?? "{}").Value<bool?>("Blocked") ?? false;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            return data != null && data.TryGetValue(Notifications.Key.Type, out var value)
+                && value as string == Notifications.Type.DeletedClient;
         }
 
         /// <summary>

@@ -99,13 +99,18 @@ namespace LorneTix.Passenger.ViewModels
 
                 var notificationType = (string)data["Type"];
                 // Assigns the field directly, so no property-changed event is raised here; the
-                // navigation below reads it back through Model.
-                _clientRatingViewModel = Newtonsoft.Json.JsonConvert.DeserializeObject<ClientRatingViewModel>((string)data["Data"]);
+                // navigation below reads it back through Model. A block push carries no ride, so
+                // the page keeps the ride it retries.
+                var model = Newtonsoft.Json.JsonConvert.DeserializeObject<ClientRatingViewModel>((string)data["Data"]);
+                if (string.CompareOrdinal(notificationType, "BlockedClient") != 0)
+                {
+                    _clientRatingViewModel = model;
+                }
 
                 // A notification carrying both a return URL and a payment intent id needs 3-D
                 // Secure, so it opens the verification screen and the type-specific alerts below
                 // are skipped.
-                if (!string.IsNullOrEmpty(_clientRatingViewModel.ReturnUrl) && !string.IsNullOrEmpty(_clientRatingViewModel.PaymentIdentId))
+                if (!string.IsNullOrEmpty(model.ReturnUrl) && !string.IsNullOrEmpty(model.PaymentIdentId))
                 {                  
                     // Popups and navigation must run on the UI thread; this is queued, so
                     // ProcessNotification returns before the screen changes.
