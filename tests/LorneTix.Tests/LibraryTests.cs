@@ -241,18 +241,9 @@ namespace LorneTix.Tests
         {
             using var server = new RideTests.StandIn();
             IAccountService account = await server.SignIn("+306900000001", "secret1");
-            async Task<string> Token(string number)
-            {
-                server.Http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", (await account.GetPublishableApiKey()).Trim('"'));
-                var reply = await server.Http.PostAsync(server.Url + "/v1/tokens", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    ["card[number]"] = number, ["card[exp_month]"] = "12", ["card[exp_year]"] = "2030", ["card[cvc]"] = "123"
-                }));
-                return Newtonsoft.Json.Linq.JObject.Parse(await reply.Content.ReadAsStringAsync())["id"].ToString();
-            }
 
-            await account.AddCard(await Token("4242424242424242"));
-            var second = await account.AddCard(await Token("5555555555554444"));
+            await account.AddCard(await CardToken(server.Url, account, "4242424242424242"));
+            var second = await account.AddCard(await CardToken(server.Url, account, "5555555555554444"));
             await account.UpdateDefaultCard(second.Id);
             await Assert.ThrowsAsync<ClientException>(() => account.UpdateDefaultCard("card_unknown"));
 
@@ -263,6 +254,18 @@ namespace LorneTix.Tests
         }
 
         /// <summary>Only drivers of a request's own category take it, so one driver's choices decide.</summary>
+        /// <summary>A one-use token of the stand-in's Stripe for a card, asked for with the publishable key.</summary>
+        internal static async Task<string> CardToken(string serverUrl, IAccountService account, string number)
+        {
+            using var http = new System.Net.Http.HttpClient();
+            http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", (await account.GetPublishableApiKey()).Trim('"'));
+            var reply = await http.PostAsync(serverUrl + "/v1/tokens", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["card[number]"] = number, ["card[exp_month]"] = "12", ["card[exp_year]"] = "2030", ["card[cvc]"] = "123"
+            }));
+            return Newtonsoft.Json.Linq.JObject.Parse(await reply.Content.ReadAsStringAsync())["id"].ToString();
+        }
+
         private static void WithoutPromotions(string data) =>
             RideTests.Edit(data, "users.json", users => users.Select(u => u["Driver"]).OfType<Newtonsoft.Json.Linq.JObject>().ToList().ForEach(d => d.Remove("Promotions")));
 

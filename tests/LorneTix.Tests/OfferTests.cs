@@ -175,6 +175,7 @@ namespace LorneTix.Tests
             using var device = SignedIn();
             var api = new ApiServices(new MemorySettings()) { ServerUrl = device.ServerUrl + "/" };
             await api.Login("+306900000001", "secret1");
+            await api.AddCard(await LibraryTests.CardToken(device.ServerUrl, api, "5555555555554444"));
 
             var error = await Assert.ThrowsAsync<ClientException>(() => Order(api, 2, new List<Tuple<int, int>>(), PaymentMethodExtended.Cash));
             Assert.Contains("No items chosen.", error.Message);
@@ -195,6 +196,8 @@ namespace LorneTix.Tests
             var screen = device.WaitFor("row: Pork souvlaki");
             Assert.Contains("row: Pork souvlaki | Pita, tomato, onion, tzatziki | Q2 | €6.40", screen);
             Assert.Contains("button: PENDING (disabled)", screen);
+            // A cash order carries no card, and a placed order shows none.
+            Assert.Contains("label: Verification method\n  label: Add Payment", device.Send("wait 2"));
 
             using var http = new HttpClient();
             (await http.PostAsync($"{device.ServerUrl}/billing/offer-orders/{card.Id}/paid", null)).EnsureSuccessStatusCode();

@@ -176,11 +176,12 @@ namespace LorneTix.Passenger.ViewModels
                 .Select(x => x.item != null ? new OrderDetail(x.item) { Quantity = x.detail.Quantity } : x.detail)
                 .ToList());
 
-            VerificationMethod = await GetVerificationMethodAsync(parameters.GetValue<string>("stripeCardId"));
+            // The card the order carries, or none: a placed order takes no default card.
+            VerificationMethod = await GetVerificationMethodAsync(parameters.GetValue<string>("stripeCardId") ?? string.Empty);
         }
 
         /// <summary>
-        /// The card with the given id; without one, the default card, else the first card.
+        /// The card with the given id; without one (a new order), the default card, else the first card.
         /// </summary>
         private async Task<PaymentMethodViewModel> GetVerificationMethodAsync(string stripeCardId)
         {
