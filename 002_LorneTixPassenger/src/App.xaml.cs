@@ -149,7 +149,6 @@ namespace LorneTix.Passenger
             containerRegistry.RegisterForNavigation<OrderPage>();
             containerRegistry.RegisterForNavigation<OrderSummaryPage, OrderSummaryViewModel>("OrderSummary");
             containerRegistry.RegisterForNavigation<OfferDeliveryLocationPage, OfferDeliveryLocationViewModel>();
-            containerRegistry.RegisterForNavigation<OffersPastOrdersPage>();
         }
     }
 }
