@@ -210,6 +210,8 @@ namespace LorneTix.Device
                     return "date" + tag + ": " + date.Date.ToString("yyyy-MM-dd");
                 case Slider slider:
                     return string.Format(CultureInfo.InvariantCulture, "slider{0}: {1} ({2}..{3})", tag, slider.Value, slider.Minimum, slider.Maximum);
+                case Stepper stepper:
+                    return string.Format(CultureInfo.InvariantCulture, "stepper{0}: {1} ({2}..{3})", tag, stepper.Value, stepper.Minimum, stepper.Maximum);
                 case Switch toggle:
                     return "switch" + tag + ": " + (toggle.IsToggled ? "on" : "off");
                 case CheckBox check:
@@ -362,6 +364,9 @@ namespace LorneTix.Device
                 case CheckBox _:
                     text = "check";
                     break;
+                case Switch _:
+                    text = "switch";
+                    break;
                 case Entry entry:
                     text = entry.Placeholder;
                     break;
@@ -447,6 +452,9 @@ namespace LorneTix.Device
                     return null;
                 case CheckBox check:
                     check.IsChecked = !check.IsChecked;
+                    return null;
+                case Switch toggle:
+                    toggle.IsToggled = !toggle.IsToggled;
                     return null;
                 case Cell cell:
                     return TapRow(cell);
@@ -542,13 +550,20 @@ namespace LorneTix.Device
             }
 
             // A field with neither name nor placeholder is found by the label shown above it; a
-            // slider is moved to the value typed.
+            // slider or a stepper is moved to the value typed.
             var layer = TopLayer().ToList();
             var caption = layer.OfType<Label>().Where(l => !string.IsNullOrEmpty(l.Text) && rest.StartsWith(l.Text + " ", StringComparison.Ordinal))
                 .OrderByDescending(l => l.Text.Length).FirstOrDefault();
-            if (caption != null && layer.Skip(layer.IndexOf(caption)).FirstOrDefault(e => e is InputView || e is Slider) is Slider bar)
+            var control = caption == null ? null : layer.Skip(layer.IndexOf(caption)).FirstOrDefault(e => e is InputView || e is Slider || e is Stepper);
+            if (control is Slider bar)
             {
                 bar.Value = double.Parse(rest.Substring(caption.Text.Length + 1), CultureInfo.InvariantCulture);
+                return null;
+            }
+
+            if (control is Stepper stepper)
+            {
+                stepper.Value = double.Parse(rest.Substring(caption.Text.Length + 1), CultureInfo.InvariantCulture);
                 return null;
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace LorneTix.Tests
@@ -115,11 +116,11 @@ namespace LorneTix.Tests
             device.WaitFor("button: ACTIVATE\n");
             screen = device.Send("tap ACTIVATE");
             Assert.Contains("label: Times used / maximum uses:\n  label: 0\n  label: /\n  label: 3", screen);
-            Assert.Contains("label: 31/12/2030", screen);
+            Assert.Contains("label: 31/12/2030 23:59", screen);
         }
 
         [Fact]
-        public void Settings_in_the_dev_environment_reset_the_push_token_and_contact_and_legal_leave_the_app()
+        public void Settings_in_the_dev_environment_reset_the_push_token_and_set_the_ride_times_and_contact_and_legal_leave_the_app()
         {
             using var device = new DeviceSession();
             Assert.DoesNotContain("button: Settings", SignIn(device));
@@ -131,8 +132,20 @@ namespace LorneTix.Tests
             var before = File.ReadAllText(tokens);
             device.Send("tap Reset Firebase Token");
             Assert.NotEqual(before, File.ReadAllText(tokens));
+            device.Send("type Schedule Ride time step in minutes 15");
+            Assert.Contains("switch: off", device.Send("tap switch after Schedule Ride time constraint"));
 
+            // The time slider of a scheduled ride steps by a quarter, from now rather than two hours ahead.
             device.Send("back");
+            device.Send("tap burger_onmap.png");
+            device.Send("tap Schedule Ride");
+            device.Send("type Dropoff: Type address or place Piraeus");
+            device.WaitFor("row: [general_location_li.png] | Port of Piraeus");
+            device.Send("tap Port of Piraeus");
+            var slider = Regex.Match(device.Send("tap SCHEDULE RIDE"), @"slider: \d+ \((\d+)\.\.95\)");
+            Assert.True(slider.Success);
+            Assert.True(int.Parse(slider.Groups[1].Value) * 15 < DateTime.Now.TimeOfDay.TotalMinutes + 60);
+            device.Send("tap Cancel");
             device.Send("tap burger_onmap.png");
             device.Send("tap Contact us");
             device.Send("type NameEntry Eleni");
