@@ -13,11 +13,7 @@ namespace LorneTix.Tests
     {
         private static string SignIn(DeviceSession device, string phone = "6900000001", string password = "secret1")
         {
-            device.WaitFor("page: WelcomePage");
-            device.Send("type PhoneNumberEntry " + phone);
-            device.Send("tap NEXT");
-            device.Send("type PasswordEntry " + password);
-            Assert.Contains("page: MainPage", device.Send("tap SIGN IN"));
+            Assert.Contains("page: MainPage", SignUpTests.SignIn(device, phone, password));
             return device.Send("tap burger_onmap.png");
         }
 
@@ -139,9 +135,7 @@ namespace LorneTix.Tests
             device.Send("back");
             device.Send("tap burger_onmap.png");
             device.Send("tap Schedule Ride");
-            device.Send("type Dropoff: Type address or place Piraeus");
-            device.WaitFor("row: [general_location_li.png] | Port of Piraeus");
-            device.Send("tap Port of Piraeus");
+            BookingTests.ToPiraeus(device);
             var slider = Regex.Match(device.Send("tap SCHEDULE RIDE"), @"slider: \d+ \((\d+)\.\.95\)");
             Assert.True(slider.Success);
             Assert.True(int.Parse(slider.Groups[1].Value) * 15 < DateTime.Now.TimeOfDay.TotalMinutes + 60);

@@ -23,16 +23,12 @@ namespace LorneTix.Tests
 
         private static void SignIn(DeviceSession device)
         {
-            device.WaitFor("page: WelcomePage");
-            device.Send("type PhoneNumberEntry 6900000001");
-            device.Send("tap NEXT");
-            device.Send("type PasswordEntry secret1");
-            device.Send("tap SIGN IN");
+            SignUpTests.SignIn(device, "6900000001", "secret1");
             device.WaitFor("label: Where to?");
         }
 
         /// <summary>Chooses the Port of Piraeus as drop-off by search, from wherever the locations are chosen.</summary>
-        private static string ToPiraeus(DeviceSession device)
+        internal static string ToPiraeus(DeviceSession device)
         {
             device.Send("type Dropoff: Type address or place Piraeus");
             device.WaitFor("row: [general_location_li.png] | Port of Piraeus");

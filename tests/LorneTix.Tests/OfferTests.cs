@@ -210,12 +210,7 @@ namespace LorneTix.Tests
         private static DeviceSession SignedIn(string deviceOptions = null)
         {
             var device = new DeviceSession(deviceOptions: deviceOptions);
-            device.WaitFor("page: WelcomePage");
-            device.Send("type PhoneNumberEntry 6900000001");
-            device.Send("tap NEXT");
-            device.WaitFor("page: WelcomeBackPage");
-            device.Send("type PasswordEntry secret1");
-            device.Send("tap SIGN IN");
+            SignUpTests.SignIn(device, "6900000001", "secret1");
             device.WaitFor("button: menu_food.png");
             return device;
         }

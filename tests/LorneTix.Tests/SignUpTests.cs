@@ -36,7 +36,8 @@ namespace LorneTix.Tests
         {
             device.WaitFor("page: WelcomePage");
             device.Send("type PhoneNumberEntry " + phone);
-            Assert.Contains("page: WelcomeBackPage", device.Send("tap NEXT"));
+            device.Send("tap NEXT");
+            Assert.Contains("page: WelcomeBackPage", device.WaitFor("page: WelcomeBackPage"));
             device.Send("type PasswordEntry " + password);
             return device.Send("tap SIGN IN");
         }
