@@ -310,17 +310,10 @@ partial class Backend
             var model = await Read<TorrizoRatingModel>(context.Request);
             var driver = Caller(context);
             var ride = Rides.FirstOrDefault(r => r.Driver == driver && r.BookingId == model.BookingId);
-            if (ride == null)
+            var refused = RatingRefused(ride, model);
+            if (refused != null)
             {
-                return NoRide();
-            }
-            if (ride.DroppedOff == null)
-            {
-                return InvalidStatus(ride);
-            }
-            if (model.Rating < 1 || model.Rating > 5)
-            {
-                return BadRequest("A rating is from 1 to 5.");
+                return refused;
             }
             ride.ClientRating = model.Rating;
             ride.Passenger.Profile.ClientProfile = new ClientProfileViewModel

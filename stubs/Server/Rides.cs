@@ -85,6 +85,13 @@ partial class Backend
 
     static IResult InvalidStatus(Ride ride) => Business("INVALID_STATUS", $"The ride is {ride.Status}.");
 
+    /// <summary>Why a ride's rating is refused (no such ride, not dropped off yet, not 1 to 5), or null.</summary>
+    static IResult RatingRefused(Ride ride, TorrizoRatingModel model) =>
+        ride == null ? NoRide()
+        : ride.DroppedOff == null ? InvalidStatus(ride)
+        : model.Rating < 1 || model.Rating > 5 ? BadRequest("A rating is from 1 to 5.")
+        : null;
+
     Ride NewRide(User passenger, TorrizoLocationViewModel pickup, TorrizoLocationViewModel dropoff, long categoryId, bool bookLater, DateTime pickupTime)
     {
         var ride = new Ride
@@ -426,17 +433,10 @@ partial class Backend
         {
             var model = await Read<TorrizoRatingModel>(context.Request);
             var ride = RideOf(context, model.BookingId);
-            if (ride?.Driver == null)
+            var refused = RatingRefused(ride?.Driver == null ? null : ride, model);
+            if (refused != null)
             {
-                return NoRide();
-            }
-            if (ride.DroppedOff == null)
-            {
-                return InvalidStatus(ride);
-            }
-            if (model.Rating < 1 || model.Rating > 5)
-            {
-                return BadRequest("A rating is from 1 to 5.");
+                return refused;
             }
             ride.DriverRating = model.Rating;
             if (ride.Record != null)
