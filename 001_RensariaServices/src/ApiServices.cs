@@ -576,7 +576,7 @@ namespace Rensaria.Services
         /// </summary>
         public async Task<ClientRegistrationBindingModel> VerifyCode(ClientRegistrationBindingModel model)
         {
-            var registrationResponse = await GetService<IAccountApi>().ClientRegistrationConfirm(model);
+            using var registrationResponse = await GetService<IAccountApi>().ClientRegistrationConfirm(model);
 
             if (registrationResponse.IsSuccessStatusCode)
             {
@@ -595,7 +595,7 @@ namespace Rensaria.Services
                 throw new BusinessException(reasonPhrase, content);
             }
 
-            throw new Exception(await GetContentAs<string>(registrationResponse));
+            throw new Exception(await registrationResponse.Content.ReadAsStringAsync().ConfigureAwait(false));
         }
 
         /// <summary>
@@ -723,7 +723,7 @@ namespace Rensaria.Services
                     throw new BusinessException(reasonPhrase, content);
                 }
 
-                throw new Exception(await exception.GetContentAsAsync<string>(), exception);
+                throw new Exception(exception.Content, exception);
             }
         }
 
@@ -1947,8 +1947,8 @@ namespace Rensaria.Services
                     FleetLocationId = 0,
                     PickupDateTime = new TorrizoDateTimeViewModel()
                     {
-                        Date = bookDateTime.ToString("yyyy-MM-dd"),
-                        Time = bookDateTime.ToString("HH:mm"),
+                        Date = bookDateTime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                        Time = bookDateTime.ToString("HH:mm", CultureInfo.InvariantCulture),
                     },
                     PickupLocation = pickupLocation,
                     DropoffLocation = dropoffLocation
@@ -1966,8 +1966,8 @@ namespace Rensaria.Services
                     FleetLocationId = 0,
                     PickupDateTime = new TorrizoDateTimeViewModel()
                     {
-                        Date = bookDateTime.ToString("yyyy-MM-dd"),
-                        Time = bookDateTime.ToString("HH:mm"),
+                        Date = bookDateTime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                        Time = bookDateTime.ToString("HH:mm", CultureInfo.InvariantCulture),
                     },
                     PickupLocation = pickupLocation,
                     DropoffLocation = dropoffLocation,

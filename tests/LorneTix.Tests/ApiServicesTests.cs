@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Rensaria.Services;
+using Rensaria.Services.Abstractions.Models;
 using Rensaria.Services.Exceptions;
 using Xunit;
 
@@ -77,6 +79,41 @@ namespace LorneTix.Tests
             var other = await Assert.ThrowsAsync<Exception>(() => _api.GetClientStatus());
             Assert.Equal("server down", other.Message);
             Assert.IsType<Refit.ApiException>(other.InnerException);
+        }
+
+        [Fact]
+        public async Task Pickup_dates_and_times_are_written_in_the_invariant_calendar_whatever_the_device_culture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                var pickup = new DateTime(2026, 12, 13, 18, 5, 0);
+                _server.Answer(200, "{}");
+                await _api.GetAvailableServicesV2(pickup, new TorrizoLocationViewModel(), new TorrizoLocationViewModel(), true);
+
+                Assert.Contains("Date=2026-12-13&PickupDateTime.Time=18:05", _server.Requests.Single().Query);
+                var written = TorrizoDateTimeViewModel.FromDateTime(pickup);
+                Assert.Equal(("2026-12-13", "18:05"), (written.Date, written.Time));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void Timed_positions_decode_as_they_were_encoded()
+        {
+            var positions = new[]
+            {
+                new TimedPosition { Lat = 37.97551, Lng = 23.73482, DateTime = new DateTimeOffset(2026, 12, 13, 18, 5, 0, TimeSpan.FromHours(2)), Accuracy = 12 },
+                new TimedPosition { Lat = 37.98102, Lng = 23.73101, DateTime = new DateTimeOffset(2026, 12, 13, 18, 5, 30, TimeSpan.FromHours(2)), Accuracy = 5 }
+            };
+
+            var decoded = GoogleMapsHelpers.DecodeWithTimestamps(GoogleMapsHelpers.EncodeCoordinates(positions)).ToList();
+
+            Assert.Equal(positions.Select(p => (p.Lat, p.Lng, p.DateTime, p.Accuracy)), decoded.Select(p => (p.Lat, p.Lng, p.DateTime, p.Accuracy)));
         }
     }
 }

@@ -14,7 +14,7 @@ namespace LorneTix.Tests
     /// </summary>
     public sealed class LoopbackServer : IDisposable
     {
-        public record Request(string Method, string Path, string Body, string Authorization);
+        public record Request(string Method, string Path, string Body, string Authorization, string Query);
 
         private readonly HttpListener _listener = new HttpListener();
         private readonly ConcurrentQueue<(int Status, string Body)> _answers = new ConcurrentQueue<(int, string)>();
@@ -46,7 +46,7 @@ namespace LorneTix.Tests
                 using (var reader = new StreamReader(context.Request.InputStream))
                 {
                     Requests.Enqueue(new Request(context.Request.HttpMethod, context.Request.Url.AbsolutePath,
-                        await reader.ReadToEndAsync(), context.Request.Headers["Authorization"]));
+                        await reader.ReadToEndAsync(), context.Request.Headers["Authorization"], Uri.UnescapeDataString(context.Request.Url.Query)));
                 }
                 var (status, body) = _answers.TryDequeue(out var answer) ? answer : (404, "");
                 var bytes = Encoding.UTF8.GetBytes(body);

@@ -61,9 +61,8 @@ namespace Rensaria.Services
                 int lat = (int) (location.Lat * PolylineAlgorithmPrecision);
                 int lng = (int) (location.Lng * PolylineAlgorithmPrecision);
 
-                // DateTimeOffset.Ticks counts clock time in the value's own offset, so the offset
-                // itself is not stored.
-                long dateTimeTicks = location.DateTime.Ticks;
+                // DateTimeOffset.UtcTicks counts UTC time, so the offset itself is not stored.
+                long dateTimeTicks = location.DateTime.UtcTicks;
 
                 // Accuracy is truncated to whole units and written as is, not as a delta.
                 int accuracy = (int) location.Accuracy;
@@ -135,7 +134,8 @@ namespace Rensaria.Services
             }
 
             var polylineChars = encodedPoints.ToCharArray();
-            var index = 0;
+            // The timed encoder's "V2=>" prefix is skipped.
+            var index = encodedPoints.StartsWith("V2=>") ? 4 : 0;
 
             var currentLat = 0L;
             var currentLng = 0L;
@@ -190,19 +190,34 @@ namespace Rensaria.Services
                     shifter += 5;
                 } while (next5Bits >= 32 && index < polylineChars.Length);
 
-                if (index >= polylineChars.Length && next5Bits >= 32)
+                // A timestamp that ends on the last character yields no point.
+                if (index >= polylineChars.Length)
                     break;
 
                 // The time deltas add up to the absolute tick count.
                 currentTimestamp += (sum & 1) == 1 ? ~(sum >> 1) : sum >> 1;
 
-                // Ticks are read back with a zero offset. Dividing by 100000 undoes the encoder's
-                // scaling.
+                // Read accuracy, written as is and not as a delta
+                sum = 0;
+                shifter = 0;
+                do
+                {
+                    next5Bits = polylineChars[index++] - 63;
+                    sum |= (next5Bits & 31) << shifter;
+                    shifter += 5;
+                } while (next5Bits >= 32 && index < polylineChars.Length);
+
+                if (index >= polylineChars.Length && next5Bits >= 32)
+                    break;
+
+                // UTC ticks are read back with a zero offset. Dividing by 100000 undoes the
+                // encoder's scaling.
                 yield return new TimedPosition()
                 {
                     Lat = Convert.ToDouble(currentLat) / 100000,
                     Lng = Convert.ToDouble(currentLng) / 100000,
                     DateTime = new DateTimeOffset(currentTimestamp, TimeSpan.Zero),
+                    Accuracy = (sum & 1) == 1 ? ~(sum >> 1) : sum >> 1,
                 };
             }
         }

@@ -21,8 +21,8 @@ namespace Rensaria.Services.Abstractions.Models
         {
             return new TorrizoDateTimeViewModel
             {
-                Date = dateTime.ToString("yyyy-MM-dd"),
-                Time = dateTime.ToString("HH:mm")
+                Date = dateTime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                Time = dateTime.ToString("HH:mm", CultureInfo.InvariantCulture)
             };
         }
 
