@@ -20,7 +20,8 @@ partial class Backend
         }
         foreach (var seed in data.Orders)
         {
-            seed.Order.Offer = data.Offers.First(o => o.Offer.Id == seed.Order.Offer.Id).Offer;
+            // An order whose offer is gone (or has none) keeps no offer.
+            seed.Order.Offer = data.Offers.FirstOrDefault(o => o.Offer.Id == seed.Order.Offer?.Id)?.Offer;
             Users.First(u => u.Id == seed.UserId).OfferOrders.Add(seed.Order);
         }
 

@@ -26,7 +26,12 @@ namespace LorneTix.Tests
             var photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
             File.WriteAllBytes(photo, Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAIAAACQkWg2AAAAFklEQVR4nGM4Y2xMEmIY1TCqYfhqAABHizIQlvhFxwAAAABJRU5ErkJggg=="));
-            using var device = new DeviceSession(Seed("\"FirstName\": \"Nikos\",", "\"FirstName\": \"Nikos\", \"Email\": \"nikos@example.com\","),
+            // Eleni's profile has no calling code on record.
+            using var device = new DeviceSession(data =>
+                {
+                    Seed("\"FirstName\": \"Nikos\",", "\"FirstName\": \"Nikos\", \"Email\": \"nikos@example.com\",")(data);
+                    Seed("\"PhoneNumberCountryCode\": \"+30\", \"PhoneNumber\": \"6900000001\"", "\"PhoneNumberCountryCode\": \"\", \"PhoneNumber\": \"6900000001\"")(data);
+                },
                 "--photo \"" + photo + "\"");
             SignIn(device);
             device.Send("tap Eleni");
@@ -54,6 +59,13 @@ namespace LorneTix.Tests
             var screen = device.Send("tap SAVE");
             Assert.Contains("entry [FirstNameEntry]: \"Elena\" (disabled)", screen);
             Assert.Matches(avatar + @"\S+\.png\n", screen);
+            // Back from an edit asks once before the changes are dropped.
+            device.Send("tap Edit");
+            device.Send("type FirstNameEntry Helen");
+            Assert.Contains("Changes will be lost", device.Send("tap back.png"));
+            screen = device.Send("answer Yes");
+            Assert.DoesNotContain("Changes will be lost", screen);
+            Assert.Contains("entry [FirstNameEntry]: \"Elena\" (disabled)", device.WaitFor("(disabled)"));
             device.Send("tap back.png");
             Assert.Contains(avatar, device.Send("tap burger_onmap.png"));
 
@@ -75,6 +87,7 @@ namespace LorneTix.Tests
             Assert.Contains("page: AddPaymentMethodPage", screen);
 
             device.Send("tap Credit Card");
+            Assert.Contains("label: Invalid card number", device.Send("type CardNumberEntry 5555 5555 5555.4444"));
             device.Send("type CardNumberEntry 5555 5555 5555 4444");
             device.Send("type ExpDateEntry 13/30");
             device.Send("type CvvEntry 1");
@@ -143,9 +156,9 @@ namespace LorneTix.Tests
             device.Send("tap burger_onmap.png");
             device.Send("tap Contact us");
             device.Send("type NameEntry Eleni");
-            device.Send("type SubjectEntry Lost umbrella");
-            device.Send("type MessageEditor Left in the car.");
-            Assert.Contains("device: browser: mailto:contact@rides.example?subject=Lost umbrella from Eleni&body=Left in the car.", device.Send("tap EMAIL US"));
+            device.Send("type SubjectEntry Lost umbrella & hat");
+            device.Send("type MessageEditor Left in car #3.");
+            Assert.Contains("device: browser: mailto:contact@rides.example?subject=Lost umbrella %26 hat from Eleni&body=Left in car %233.", device.Send("tap EMAIL US"));
             Assert.Contains("device: dial: +302105550100", device.Send("tap +30 210 555 0100"));
             device.Send("tap Legal");
             Assert.Contains("device: browser: https://www.rides.example/terms", device.Send("tap Terms and Conditions"));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -72,7 +73,10 @@ namespace LorneTix.Tests
         [Fact]
         public void The_offers_page_shows_placeholders_for_empty_lists_and_the_past_orders()
         {
-            using var device = SignedIn();
+            // A past order whose offer is gone is left out, and the others still show.
+            using var device = SignedIn(prepareServerData: data => File.WriteAllText(Path.Combine(data, "offers.json"),
+                File.ReadAllText(Path.Combine(data, "offers.json")).Replace("\"Orders\": [", "\"Orders\": [ { \"UserId\": \"c0000001-0000-0000-0000-000000000001\", " +
+                    "\"Order\": { \"Id\": 9, \"Code\": \"AF0009\", \"OrderStatus\": \"Done\", \"DateOfOrder\": \"2026-11-21T12:00:00Z\", \"OfferOrderDetails\": [] } },")));
             var screen = OpenOffers(device, "Athens International Airport", "no available offers");
 
             Assert.Contains("row: There are no available offers in your area.", screen);
@@ -207,9 +211,9 @@ namespace LorneTix.Tests
         private static Task<OfferOrderViewModel> Order(ApiServices api, long offerId, List<Tuple<int, int>> items, PaymentMethodExtended payment, string cardId = null) =>
             api.CreateOfferOrderFromClientApp(offerId, DateTime.UtcNow, Larissis, Larissis.Address, items, payment, cardId, null, null);
 
-        private static DeviceSession SignedIn(string deviceOptions = null)
+        private static DeviceSession SignedIn(string deviceOptions = null, Action<string> prepareServerData = null)
         {
-            var device = new DeviceSession(deviceOptions: deviceOptions);
+            var device = new DeviceSession(prepareServerData, deviceOptions);
             SignUpTests.SignIn(device, "6900000001", "secret1");
             device.WaitFor("button: menu_food.png");
             return device;

@@ -207,7 +207,7 @@ namespace LorneTix.Passenger.Controls
                         // item towards the centre. A zero diff takes the else branch.
                         if (diff > 0)
                         {
-                            if (--selectedIndex >= 0)
+                            if (--selectedIndex >= 0 && selectedIndex < _entries.Count)
                             {
                                 var entry = _entries[selectedIndex];
                                 var center = _x + (entry.Left + entry.Right) * 0.5f;
@@ -286,8 +286,12 @@ namespace LorneTix.Passenger.Controls
 
         private void Invalidate()
         {
+            // With no entries there is nothing to lay out, but a repaint clears what was shown.
             if (_entries.Count == 0)
+            {
+                InvalidateSurface();
                 return;
+            }
 
             _invalidate = true;
 

@@ -71,21 +71,21 @@ namespace LorneTix.Passenger.Controls
                 svg.Load(stream);
             }
 
-            var backgroundPain = new SKPaint
+            using var backgroundPain = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = Color.FromHex("FFCFCFCF").ToSKColor(),
                 IsAntialias = true
             };
 
-            var backEnvelopPain = new SKPaint
+            using var backEnvelopPain = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = Color.White.ToSKColor(),
                 IsAntialias = true
             };
 
-            var frontEnvelopPain = new SKPaint
+            using var frontEnvelopPain = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = Color.FromHex("FF47B7DF").ToSKColor(),
@@ -108,7 +108,7 @@ namespace LorneTix.Passenger.Controls
             canvas.DrawRoundRect(new SKRoundRect(rect, ToPixels(_rX, xscale), ToPixels(_rY, yscale)), frontEnvelopPain);
 
 
-            var backEnvelopPath = new SKPath();
+            using var backEnvelopPath = new SKPath();
             backEnvelopPath.MoveTo(0, yCenter);
             backEnvelopPath.LineTo(0, info.Height);
             backEnvelopPath.LineTo(info.Width, info.Height);

@@ -78,10 +78,9 @@ namespace LorneTix.Passenger.Services
 
         public async Task RemoveFavoriteAddress(long remoteId)
         {
-            // SingleOrDefault throws if two rows share this RemoteId, which AddFavoriteAddress can
+            // Every row with this RemoteId goes, including the duplicates AddFavoriteAddress can
             // produce.
-            var favoriteAddressEntity = (await _dbConnection.Table<FavoriteAddressEntity>().Where(x => x.RemoteId == remoteId).ToListAsync()).SingleOrDefault();
-            if (favoriteAddressEntity != null)
+            foreach (var favoriteAddressEntity in await _dbConnection.Table<FavoriteAddressEntity>().Where(x => x.RemoteId == remoteId).ToListAsync())
                 await _dbConnection.DeleteAsync<FavoriteAddressEntity>(favoriteAddressEntity.Id);
         }
 

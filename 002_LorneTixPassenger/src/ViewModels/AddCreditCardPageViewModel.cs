@@ -152,8 +152,9 @@ namespace LorneTix.Passenger.ViewModels
             // parse date
             var split = this.ExpDate.Split('/').Select(s => s.Trim()).ToArray();
             var monthStr = split[0];
-            // A two-digit year is widened to the 2000s, so "07/27" gives year 2027 and month 7.
-            var yearStr = "20" + split[1];
+            // A two-digit year is widened to the 2000s, so "07/27" gives year 2027 and month 7. A
+            // missing year, or one of another length, is invalid.
+            var yearStr = split.Length > 1 && split[1].Length == 2 ? "20" + split[1] : "";
 
             // validate month
             if (!int.TryParse(monthStr, out var month) || month < 1 || month > 12)
@@ -336,8 +337,8 @@ namespace LorneTix.Passenger.ViewModels
         /// <summary>
         /// Standard Luhn check: starting from the rightmost digit, every second digit is doubled
         /// and 9 is subtracted when the result passes 9. For example, "18" keeps 8 and doubles 1 to
-        /// 2, giving a total of 10, which passes. int.Parse throws on any character other than a
-        /// digit.
+        /// 2, giving a total of 10, which passes. Any character other than a digit fails the
+        /// check.
         /// </summary>
         private static bool PassesLuhnTest(string cardNumber)
         {
@@ -347,7 +348,8 @@ namespace LorneTix.Passenger.ViewModels
 
             for (int i = 0; i < cardNumber.Length; i++)
             {
-                ints[i] = int.Parse(cardNumber.Substring(i, 1));
+                if (!int.TryParse(cardNumber.Substring(i, 1), out ints[i]))
+                    return false;
             }
 
             int total = 0;

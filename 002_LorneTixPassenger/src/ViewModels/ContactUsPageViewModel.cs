@@ -120,8 +120,9 @@ namespace LorneTix.Passenger.ViewModels
             // For example, Subject "Refund" and Name "N" give the subject line "Refund from N".
             var subject = Subject + " from " + Name;
 
-            // Opens the platform mail app with the recipient, subject and body already filled in.
-            Device.OpenUri(new Uri("mailto:" + EMail + "?subject=" + subject + "&body=" + Message));
+            // Opens the platform mail app with the recipient, subject and body already filled in,
+            // escaped so that characters such as & or # stay in the text.
+            Device.OpenUri(new Uri("mailto:" + EMail + "?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(Message)));
 
             return Task.CompletedTask;
         }

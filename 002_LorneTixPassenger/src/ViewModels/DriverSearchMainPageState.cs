@@ -315,7 +315,7 @@ namespace LorneTix.Passenger.ViewModels
             {
                 await DialogPopup.ShowError(nex.Message, nex.InnerException?.Message);
             }
-            catch (BusinessException bex)
+            catch (BusinessException bex) when (bex.StatusCode == "INVALID_STATUS")
             {
                 if (bex.StatusCode == "INVALID_STATUS")
                 {

@@ -287,7 +287,7 @@ namespace LorneTix.Passenger.ViewModels
 
         private async Task<byte[]> DownloadImageAsync(string imageUrl)
         {
-            var client = new System.Net.Http.HttpClient()
+            using var client = new System.Net.Http.HttpClient()
             {
                 Timeout = TimeSpan.FromSeconds(60)
             };

@@ -1052,8 +1052,8 @@ namespace LorneTix.Passenger.ViewModels
             bookingData.UserHasAcceptedTorrizoCategoryPromotedCar = bookingStatus.UserHasAcceptedTorrizoCategoryPromotedCar;
             // bookingData is freshly built, so its own locations are always null here. The values
             // come from the current assignment and otherwise from the request.
-            bookingData.PickupLocation = bookingData.PickupLocation ?? AssignedBookingData.PickupLocation ?? BookingRequest.PickupLocationViewModel;
-            bookingData.DropoffLocation = bookingData.DropoffLocation ?? AssignedBookingData.DropoffLocation ?? BookingRequest.DropoffLocationViewModel;
+            bookingData.PickupLocation = bookingData.PickupLocation ?? AssignedBookingData?.PickupLocation ?? BookingRequest.PickupLocationViewModel;
+            bookingData.DropoffLocation = bookingData.DropoffLocation ?? AssignedBookingData?.DropoffLocation ?? BookingRequest.DropoffLocationViewModel;
             bookingData.PaymentMethod = bookingStatus.PaymentMethod;
             bookingData.StripeCardId = bookingStatus.StripeCardId;
             bookingData.PayPalClientMetadataId = bookingStatus.PayPalClientMetadataId;
@@ -1118,8 +1118,8 @@ namespace LorneTix.Passenger.ViewModels
             bookingData.CarDescription = bookingStatus.CarDescription;
             bookingData.RegistrationNo = bookingStatus.RegistrationNo;
             bookingData.DriverPhoneNumber = bookingStatus.PhoneNumber;
-            bookingData.PickupLocation = bookingData.PickupLocation ?? AssignedBookingData.PickupLocation ?? BookingRequest.PickupLocationViewModel;
-            bookingData.DropoffLocation = bookingData.DropoffLocation ?? AssignedBookingData.DropoffLocation ?? BookingRequest.DropoffLocationViewModel;
+            bookingData.PickupLocation = bookingData.PickupLocation ?? AssignedBookingData?.PickupLocation ?? BookingRequest.PickupLocationViewModel;
+            bookingData.DropoffLocation = bookingData.DropoffLocation ?? AssignedBookingData?.DropoffLocation ?? BookingRequest.DropoffLocationViewModel;
             bookingData.PaymentMethod = bookingStatus.PaymentMethod;
             bookingData.StripeCardId = bookingStatus.StripeCardId;
             bookingData.PayPalClientMetadataId = bookingStatus.PayPalClientMetadataId;
@@ -1334,7 +1334,7 @@ namespace LorneTix.Passenger.ViewModels
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
-            base.OnNavigatedTo(parameters);
+            base.OnNavigatedFrom(parameters);
             DisposeObservables();
             UIState?.OnNavigatedFrom(parameters);
         }
@@ -2306,13 +2306,14 @@ namespace LorneTix.Passenger.ViewModels
 
             // Only drivers without a time get directions, so times already filled by the server or
             // an earlier pass are kept. The value is the average across returned routes of each
-            // route's summed leg seconds. When directions come back null, the time stays null.
+            // route's summed leg seconds. When directions come back null or with no route, the time
+            // stays null.
             foreach(var driver in drivers.Where(x => !x.EstimatedTimeToPickup.HasValue))
             {
                 // Directions run from the pickup to the driver, one awaited request per driver, in
                 // sequence.
                 var directions = await GoogleMapsService.GetDirections(BookingRequest.PickupLocationViewModel.Geography, driver.LatLng);
-                driver.EstimatedTimeToPickup = directions?.Routes?.Average(r => r.Legs.Sum(l => l.Duration.Value));
+                driver.EstimatedTimeToPickup = directions?.Routes?.Average(r => (double?)r.Legs.Sum(l => l.Duration.Value));
             }
         }
 
@@ -2504,10 +2505,10 @@ namespace LorneTix.Passenger.ViewModels
 
             // The interval comes from the "RefreshIntervalInSeconds" setting, 10 seconds by
             // default. Ticks that arrive while a refresh is still running are dropped rather than
-            // queued.
+            // queued. Each refresh runs on the UI thread, where the map's pins change.
             _refreshDriversObservable = Observable.
                 Interval(TimeSpan.FromSeconds(SettingsService.GetValueOrDefault("RefreshIntervalInSeconds", 10)))
-                .Where(x => !_refreshingDrivers).Subscribe(async x => await RefreshDriversAsync(getCarCategory, updateHasDrivers));
+                .Where(x => !_refreshingDrivers).Subscribe(x => Device.BeginInvokeOnMainThread(async () => await RefreshDriversAsync(getCarCategory, updateHasDrivers)));
         }
 
         internal async Task RefreshRecentLocationsAsync()

@@ -111,7 +111,7 @@ namespace LorneTix.Passenger.ViewModels
 
         private async Task RefreshOfferItemsAsync()
         {
-            var offerItems = await _offerService.GetOfferItemsOfOffer(OfferModel.Offer.Id).ConfigureAwait(false);
+            var offerItems = await _offerService.GetOfferItemsOfOffer(OfferModel.Offer.Id);
             // Every reload builds fresh OrderDetail objects, so earlier quantities are dropped.
             OrderDetails.ReplaceRange(offerItems.Select(x => new OrderDetail(x)).ToArray());
         }

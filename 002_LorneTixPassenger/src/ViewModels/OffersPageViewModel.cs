@@ -285,16 +285,14 @@ namespace LorneTix.Passenger.ViewModels
             try
             {
                 IsRefreshingUpcoming = true;
-                var serviceResult = await _offerService.GetUpcomingOrders()
-                .ConfigureAwait(false);
+                var serviceResult = await _offerService.GetUpcomingOrders();
 
                 // An empty service result shows the single Empty placeholder. A non-empty result
                 // is filtered to "Aegean food", so if nothing matches the list ends up truly
-                // empty, with no placeholder. An order whose Offer is null throws here and falls
-                // into the Error handling.
+                // empty, with no placeholder. An order whose Offer is null is left out.
                 UpcomingOffers.ReplaceRange(
                     serviceResult.Count > 0
-                        ? serviceResult.Where(r => r.Offer.OfferCategory?.Display == "Aegean food")
+                        ? serviceResult.Where(r => r.Offer?.OfferCategory?.Display == "Aegean food")
                         : new[] { OfferOrderViewModelEx.Empty }
                 );
                 
@@ -309,8 +307,7 @@ namespace LorneTix.Passenger.ViewModels
                 foreach (var id in allOfferIds)
                 {
                     var serviceResult2 = await _offerService
-                    .GetOfferItemsOfOffer(id)
-                    .ConfigureAwait(false);
+                    .GetOfferItemsOfOffer(id);
                     
                     if (!offerItems.ContainsKey(id))
                     {
@@ -359,10 +356,10 @@ namespace LorneTix.Passenger.ViewModels
 
             _facebookEventService.LogContentView("ct_aegean_food", "cid_aegean_food_offers");
 
-            // The three loads are started on a worker thread and not awaited, so the tab selection
-            // below happens before any data arrives. Their ConfigureAwait(false) continuations
-            // update the bound collections and refresh flags off the UI thread.
-            Task.Run(async () => await Task.WhenAll(RefreshOffersAsync(), PastOrdersAsync(), UpcomingOrdersAsync()));
+            // The three loads are posted to the UI thread and not awaited, so the tab selection
+            // below happens before any data arrives, and the bound collections and refresh flags
+            // are updated on the UI thread.
+            Device.BeginInvokeOnMainThread(async () => await Task.WhenAll(RefreshOffersAsync(), PastOrdersAsync(), UpcomingOrdersAsync()));
 
             // "history" selects the third tab and "upcoming" the second. Any other value, or none,
             // leaves the index as it was (0 from the constructor). _useMode persists between
@@ -383,14 +380,13 @@ namespace LorneTix.Passenger.ViewModels
             try
             {
                 IsRefreshingPast = true;
-                var serviceResult = await _offerService.GetPastOrders()
-                    .ConfigureAwait(false);
+                var serviceResult = await _offerService.GetPastOrders();
 
                 pastOrders = serviceResult;
 
                 PastOffers.ReplaceRange(
                     pastOrders.Count > 0
-                        ? pastOrders.Where(r => r.Offer.OfferCategory?.Display == "Aegean food")
+                        ? pastOrders.Where(r => r.Offer?.OfferCategory?.Display == "Aegean food")
                         : new[] { OfferOrderViewModelEx.Empty }
                 );
 
@@ -410,8 +406,7 @@ namespace LorneTix.Passenger.ViewModels
                 foreach (var id in allOfferIds)
                 {
                     var serviceResult2 = await _offerService
-                        .GetOfferItemsOfOffer(id)
-                        .ConfigureAwait(false);
+                        .GetOfferItemsOfOffer(id);
                     
                     if (!offerItems.ContainsKey(id))
                     {
@@ -464,8 +459,7 @@ namespace LorneTix.Passenger.ViewModels
                     };
                 }
 
-                var serviceResult = await _offerService.GetAllValidOffers(requestModel)
-                    .ConfigureAwait(false);
+                var serviceResult = await _offerService.GetAllValidOffers(requestModel);
                 
                 // An empty result is replaced by a single Empty placeholder, so the list always
                 // shows something.

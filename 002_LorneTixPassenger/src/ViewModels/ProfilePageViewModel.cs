@@ -371,8 +371,10 @@ namespace LorneTix.Passenger.ViewModels
                     }
                 }
 
-                ToggleEditCommand.Execute();
+                // The discard was confirmed above, so edit mode is left without asking again.
+                IsInEditMode = false;
                 RefreshProfileCommand.Execute(true);
+                RaisePropertyChanged(nameof(IsImageVisible));
             }
             else
             {
@@ -472,11 +474,11 @@ namespace LorneTix.Passenger.ViewModels
 
                     if (Device.RuntimePlatform == Device.iOS)
                     {
-                       ProfileImage = "file:///" + fileName;
+                       ProfileImage = "file://" + file.Path;
                     }
                     else
                     {
-                        ProfileImage = fileName;
+                        ProfileImage = file.Path;
                     }
 
                     var url = await _accountService.UploadProfilePhoto(fs, fileName);
@@ -547,9 +549,8 @@ namespace LorneTix.Passenger.ViewModels
             PhoneNumber = _userProfile.PhoneNumber;
             CountryCode = _userProfile.PhoneNumberCountryCode;
             // The first character of the country code is dropped before looking up the country,
-            // e.g. "+44" gives "44". First throws when no country matches, and Substring throws on
-            // a null or empty code.
-            SelectedCountry = CountryPhoneCodes.Codes.First(x => x.PhoneCode == CountryCode.Substring(1));
+            // e.g. "+44" gives "44". A null, empty or unknown code leaves no country selected.
+            SelectedCountry = CountryPhoneCodes.Codes.FirstOrDefault(x => CountryCode?.Length > 0 && x.PhoneCode == CountryCode.Substring(1));
 
             // Raised once after all fields are set, because the comparison reads all of them.
             RaisePropertyChanged(nameof(IsDirty));

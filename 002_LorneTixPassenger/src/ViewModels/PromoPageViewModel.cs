@@ -8,6 +8,7 @@ using LorneTix.Passenger.ViewModels.Base;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
+using Xamarin.Forms;
 
 namespace LorneTix.Passenger.ViewModels
 {
@@ -48,12 +49,12 @@ namespace LorneTix.Passenger.ViewModels
             GetPromoCodeCommand = new DelegateCommand(async () => await SafeExecuteAsync(GetPromo), () => !IsBusy).ObservesProperty(() => IsBusy);
 
             // Throttle waits until Promo has been unchanged for one second, so the check runs once
-            // per pause rather than per keystroke. The callback runs on an Rx scheduler thread,
-            // not the UI thread.
+            // per pause rather than per keystroke. The callback is posted from the Rx scheduler
+            // thread to the UI thread.
             _throttledTyping = Observable.FromEventPattern<PropertyChangedEventArgs>(this, nameof(PropertyChanged))
                 .Where(e => e.EventArgs.PropertyName == nameof(Promo))
                 .Throttle(TimeSpan.FromSeconds(1))
-                .Subscribe(async x =>
+                .Subscribe(x => Device.BeginInvokeOnMainThread(async () =>
                 {
                     // Codes shorter than 8 characters are rejected locally, without a server call.
                     if (Promo.Length < 8)
@@ -63,7 +64,7 @@ namespace LorneTix.Passenger.ViewModels
                     }
 
                     await ValidatePromo();
-                });
+                }));
         }
 
         public DelegateCommand BackCommand { get; }

@@ -70,6 +70,8 @@ namespace LorneTix.Passenger.ViewModels
             // The cache key holds the ride id and the whole-pixel size, so a different layout size
             // gives a separate cache entry, e.g. "Id-42-320x180-final.png".
             var key = $"Id-{Model.Id}-{(int) TripImageSize.Value.Width}x{(int) TripImageSize.Value.Height}-final.png";
+            var id = Model.Id;
+            var size = TripImageSize.Value;
 
 
             TripImageSource = new StreamWithKeyImageSource
@@ -77,9 +79,8 @@ namespace LorneTix.Passenger.ViewModels
                 Key = key,
                 Stream = async (token) =>
                 {
-                    // Model and TripImageSize are read when the image loader runs the stream, not
-                    // when the source is built.
-                    return await GetStaticMapAsync(token, key, Model.Id, TripImageSize.Value);
+                    // The ride and size are those of the key, read when the source is built.
+                    return await GetStaticMapAsync(token, key, id, size);
                 }
             };
         }

@@ -12,6 +12,7 @@ using Matcha.Validation;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
+using Xamarin.Forms;
 using LorneTix.Passenger.ViewModels.Base;
 using LorneTix.Passenger.ViewModels.Registration;
 
@@ -89,10 +90,11 @@ namespace LorneTix.Passenger.ViewModels
             base.OnNavigatedTo(parameters);
 
             var navigationMode = parameters.GetNavigationMode();
-            // Coming back to this page keeps the existing account, timer and request. No new code
-            // is sent.
+            // Coming back to this page keeps the existing account and request, and the countdown
+            // starts again from them. No new code is sent.
             if (navigationMode == NavigationMode.Back)
             {
+                CreateTimerSubscription();
                 return;
             }
 
@@ -121,6 +123,9 @@ namespace LorneTix.Passenger.ViewModels
         {
             base.OnNavigatedFrom(parameters);
             var navigationMode = parameters.GetNavigationMode();
+            // The countdown stops while the page is left, and starts again on the way back.
+            _subscription?.Dispose();
+            _subscription = null;
         }
 
         private async Task SendCodeAsync()
@@ -162,9 +167,9 @@ namespace LorneTix.Passenger.ViewModels
                 _subscription = null;
             }
 
-            // Interval ticks arrive on a background scheduler, so these property changes are
-            // raised off the UI thread.
-            _subscription = Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(_ =>
+            // Interval ticks arrive on a background scheduler and are posted to the UI thread,
+            // where the subscription is also replaced.
+            _subscription = Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(_ => Device.BeginInvokeOnMainThread(() =>
             {
                 var utcNow = DateTimeOffset.UtcNow;
                 CanSendCode = CheckIfCanSendCode(utcNow);
@@ -181,10 +186,10 @@ namespace LorneTix.Passenger.ViewModels
                     ResendCodeText = RESEND_CODE;
                     // The timer stops itself once a resend is allowed, and a new one starts after
                     // the next send.
-                    _subscription.Dispose();
+                    _subscription?.Dispose();
                     _subscription = null;
                 }
-            });
+            }));
         }
 
         private bool CheckIfCanSendCode(DateTimeOffset utcNow)

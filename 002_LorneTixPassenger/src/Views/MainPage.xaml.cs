@@ -138,9 +138,10 @@ namespace LorneTix.Passenger.Views
 			// This places the bottom of the box at the bottom edge of the content row.
 			GoogleHidderCtrl.Margin = new Thickness(0, ctx.HeaderHeight + ctx.ContentHeight - GoogleHidderCtrl.HeightRequest, 0, 0);
 
-			// The content row is zero before the first real layout pass. The view model is told
-			// only once heights exist.
-			if (Math.Abs(ctx.ContentHeight) > Double.Epsilon)
+			// The content row is zero before the first real layout pass, and less than zero once
+			// the where-to panel's height is taken from it. The view model is told only once real
+			// heights exist.
+			if (ctx.ContentHeight > Double.Epsilon)
 			{
 				_viewModel?.OnLayoutChanged(ctx);
 			}
@@ -236,7 +237,7 @@ namespace LorneTix.Passenger.Views
 
 				if (_isRunning)
 				{
-					var path = new SKPath();
+					using var path = new SKPath();
 					path.AddCircle(cx, cy, radius);
 					// The difference clip paints white only outside the circle, so the page shows
 					// through the growing hole.

@@ -38,8 +38,8 @@ namespace LorneTix.Passenger.Droid.Services
         public void UpdatePoints(Xamarin.Forms.GoogleMaps.Polyline polyline, List<Position> points)
         {
             var nativePolyline = (Android.Gms.Maps.Model.Polyline) polyline.NativeObject;
-            // Replaces every native point with the Forms polyline's current Positions.
-            nativePolyline.Points = polyline.Positions
+            // Replaces every native point with the given points.
+            nativePolyline.Points = points
                 .Select(x => new LatLng(x.Latitude, x.Longitude))
                 .ToList();
         }

@@ -245,13 +245,13 @@ namespace LorneTix.Passenger.ViewModels.Offers
 
             // Fires SearchTextChangedAsync only after the search text has stopped changing for 700
             // ms, so each burst of typing makes one autocomplete request, for the last text. The
-            // timer runs on Scheduler.Default, so the handler runs on a thread-pool thread.
+            // timer runs on Scheduler.Default, and the handler is posted to the UI thread.
             // Disposing _throttledTyping stops the searches.
             _throttledTyping =
                 Observable.FromEventPattern<PropertyChangedEventArgs>(this, nameof(PropertyChanged))
                     .Where(e => e.EventArgs.PropertyName == nameof(DeliveryLocationAddress))
                     .Throttle(TimeSpan.FromMilliseconds(700), Scheduler.Default)
-                    .Subscribe(async x =>
+                    .Subscribe(x => Device.BeginInvokeOnMainThread(async () =>
                     {
                         var pickupLocation = DeliveryLocationAddress;
 
@@ -261,8 +261,8 @@ namespace LorneTix.Passenger.ViewModels.Offers
                         if (string.IsNullOrWhiteSpace(pickupLocation))
                             return;
 
-                        await SearchTextChangedAsync(pickupLocation).ConfigureAwait(false);
-                    });
+                        await SearchTextChangedAsync(pickupLocation);
+                    }));
 
             RecentLocations = new ObservableRangeCollection<AddressLink>();
             FavoriteLocations = new ObservableRangeCollection<AddressLink>();
@@ -475,9 +475,9 @@ namespace LorneTix.Passenger.ViewModels.Offers
                 // area.
                 IsPredictionsVisible = true;
 
-                // The continuation is not tied to the calling context, so the collection update
-                // below may run on a thread-pool thread.
-                var predictions = await GetPredictions(searchText).ConfigureAwait(false);
+                // The continuation stays on the calling (UI) context, where the collection is
+                // updated.
+                var predictions = await GetPredictions(searchText);
 
                 Predictions.ReplaceRange(predictions
                     .Select(x => new AddressLink()
@@ -703,10 +703,11 @@ namespace LorneTix.Passenger.ViewModels.Offers
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            // Runs the loading off the navigation call, which returns at once. Errors are only
-            // tracked. Each refresh catches its own errors, so this catch sees failures from the
-            // state instance, Initialize and the token refresh.
-            _ = Task.Run(async () =>
+            // Posts the loading to the UI thread, where the bound lists change, so the navigation
+            // call returns at once. Errors are only tracked. Each refresh catches its own errors,
+            // so this catch sees failures from the state instance, Initialize and the token
+            // refresh.
+            Device.BeginInvokeOnMainThread(async () =>
               {
                   try
                   {

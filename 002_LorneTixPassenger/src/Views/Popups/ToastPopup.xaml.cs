@@ -33,11 +33,11 @@ namespace LorneTix.Passenger.Views.Popups
 
             await Task.Delay(2000);
 
-            // A background tap may already have closed this toast; this check keeps the pop from
-            // removing another popup.
+            // A background tap may already have closed this toast, and another popup may lie on top
+            // of it; only this toast is removed.
             if (PopupNavigation.Instance.PopupStack.Contains(popup))
             {
-                await PopupNavigation.Instance.PopAsync(true);
+                await PopupNavigation.Instance.RemovePageAsync(popup, true);
             }
 
         }
