@@ -56,31 +56,31 @@ namespace LorneTix.Passenger.Droid.Renderers
         {
             try
             {
-                var extendedDatePicker = ((ExtendedDatePicker)Element);
+                var extendedDatePicker = (ExtendedDatePicker)Element;
                 // The text is overwritten on every update, so an untouched field keeps showing the
                 // placeholder even though a Date value is set.
-                if (!(extendedDatePicker).HasChanges)
+                if (!extendedDatePicker.HasChanges)
                 {
-                    ((TextView)Control).SetTextColor(Xamarin.Forms.Color.LightGray.ToAndroid());
-                    ((TextView)Control).Text = extendedDatePicker.Placeholder;
+                    Control.SetTextColor(Xamarin.Forms.Color.LightGray.ToAndroid());
+                    Control.Text = extendedDatePicker.Placeholder;
                 }
                 else
                 {
-                    ((TextView)Control).SetTextColor(Xamarin.Forms.Color.Black.ToAndroid());
-                    ((TextView)Control).Text = extendedDatePicker.Date.ToShortDateString();
+                    Control.SetTextColor(Xamarin.Forms.Color.Black.ToAndroid());
+                    Control.Text = extendedDatePicker.Date.ToShortDateString();
                 }
 
                 // This check runs after Control has already been used above, so it only guards the
                 // border styling.
                 if (Control != null)
                 {
-                    if (((ExtendedDatePicker)Element).HasFullBorder)
+                    if (extendedDatePicker.HasFullBorder)
                     {
                         Control.Background = new ColorDrawable(Android.Graphics.Color.Transparent);
                     }
                     else
                     {
-                        Control.Background.SetColorFilter(((ExtendedDatePicker)Element).IsValidBorderColor.ToAndroid(), PorterDuff.Mode.SrcAtop);
+                        Control.Background.SetColorFilter(extendedDatePicker.IsValidBorderColor.ToAndroid(), PorterDuff.Mode.SrcAtop);
                     }
                 }
             }

@@ -45,7 +45,7 @@ namespace LorneTix.Passenger.Droid.Renderers
             // numeric input type, and NumbersOnlyKeyboard alone has no effect.
             if (Element.Keyboard == Keyboard.Numeric && extendedEntry.NumbersOnlyKeyboard)
             {
-                ((TextView)Control).InputType = InputTypes.ClassNumber;
+                Control.InputType = InputTypes.ClassNumber;
             }
         }
 

@@ -15,7 +15,7 @@ namespace LorneTix.Passenger.Droid.Services
         /// The context must be an Activity, or the cast throws.
         /// </summary>
         public void CloseApp() {
-            ((Activity)(object)_ctx).FinishAffinity ();
+            ((Activity)_ctx).FinishAffinity ();
         }
     }
 }

@@ -13,7 +13,7 @@ namespace LorneTix.Passenger.Droid.Services
         /// <summary>
         /// Checks only the GPS provider. Network location being on does not count as enabled.
         /// </summary>
-        public bool IsEnabled => (_manager.IsProviderEnabled (LocationManager.GpsProvider));
+        public bool IsEnabled => _manager.IsProviderEnabled (LocationManager.GpsProvider);
 
         public void Start ()
         {

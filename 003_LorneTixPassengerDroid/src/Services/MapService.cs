@@ -22,7 +22,7 @@ namespace LorneTix.Passenger.Droid.Services
             // Runs half a second later. The marker and view calls must run on the main thread, so
             // they are posted there.
             Task.Delay(500)
-                .ContinueWith(args =>
+                .ContinueWith(task =>
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
