@@ -117,10 +117,10 @@ namespace Rensaria.Services
             {
                 // An unknown prefix such as "12#5551234" falls through to the no-prefix result,
                 // and Value keeps the '#' text.
-                var match2 = match.Groups["env"].Value;
-                if (NumToEnv.ContainsKey(match2))
+                var environmentDigits = match.Groups["env"].Value;
+                if (NumToEnv.ContainsKey(environmentDigits))
                 {
-                    return new EnvironmentAndValue(NumToEnv[match2], match.Groups["val"].Value);
+                    return new EnvironmentAndValue(NumToEnv[environmentDigits], match.Groups["val"].Value);
                 }
             }
 
@@ -278,10 +278,10 @@ namespace Rensaria.Services
             {
                 if (useLocal)
                 {
-                    var s = _settingsService.GetValueOrDefault("userProfile", string.Empty);
-                    if (!string.IsNullOrEmpty(s))
+                    var profileJson = _settingsService.GetValueOrDefault("userProfile", string.Empty);
+                    if (!string.IsNullOrEmpty(profileJson))
                     {
-                        return JsonConvert.DeserializeObject<UserProfileViewModel>(s);
+                        return JsonConvert.DeserializeObject<UserProfileViewModel>(profileJson);
                     }
                 }
                 var profile = await GetServiceAuthorized<IAccountApi>().GetUserProfile();
