@@ -2102,7 +2102,7 @@ namespace Rensaria.Services
         /// of item 7. A null list throws ArgumentNullException from Select, which this catch does
         /// not handle.
         /// </summary>
-        public async Task<OfferOrderViewModel> CreateOfferOrderFromClientApp(long offerId, DateTime dateOfOrder, TorrizoLocationViewModel droppoffLocation, string address, List<Tuple<int, int>> offerOrderDetails, PaymentMethodExtended paymentInfo, string stripeCardId, string paymentTransactionId, string notes)
+        public async Task<OfferOrderViewModel> CreateOfferOrderFromClientApp(long offerId, DateTime dateOfOrder, TorrizoLocationViewModel dropoffLocation, string address, List<Tuple<int, int>> offerOrderDetails, PaymentMethodExtended paymentInfo, string stripeCardId, string paymentTransactionId, string notes)
         {
             try
             {
@@ -2110,7 +2110,7 @@ namespace Rensaria.Services
                 {
                     Address = address,
                     DateOfOrder = dateOfOrder,
-                    DropoffLocation = droppoffLocation,
+                    DropoffLocation = dropoffLocation,
                     OfferId = offerId,
                     OfferOrderDetails = offerOrderDetails.Select(x => new OfferOrderDetailWithId { Id = x.Item1, Quantity = x.Item2 }).ToList(),
                     PaymentInfo = paymentInfo,
@@ -2130,7 +2130,7 @@ namespace Rensaria.Services
         /// <summary>
         /// Builds the same model as CreateOfferOrderFromClientApp but without notes.
         /// </summary>
-        public async Task<decimal> CalculateDeliveryCost(long offerId, DateTime dateOfOrder, TorrizoLocationViewModel droppoffLocation, string address, List<Tuple<int, int>> offerOrderDetails, PaymentMethodExtended paymentInfo, string stripeCardId, string paymentTransactionId)
+        public async Task<decimal> CalculateDeliveryCost(long offerId, DateTime dateOfOrder, TorrizoLocationViewModel dropoffLocation, string address, List<Tuple<int, int>> offerOrderDetails, PaymentMethodExtended paymentInfo, string stripeCardId, string paymentTransactionId)
         {
             try
             {
@@ -2138,7 +2138,7 @@ namespace Rensaria.Services
                 {
                     Address = address,
                     DateOfOrder = dateOfOrder,
-                    DropoffLocation = droppoffLocation,
+                    DropoffLocation = dropoffLocation,
                     OfferId = offerId,
                     OfferOrderDetails = offerOrderDetails.Select(x => new OfferOrderDetailWithId { Id = x.Item1, Quantity = x.Item2 }).ToList(),
                     PaymentInfo = paymentInfo,

@@ -51,7 +51,7 @@ namespace Rensaria.Services.Abstractions
         /// Without a category id the lookup is not narrowed to one category.
         /// </summary>
         Task<List<TorrizoDriverInfoViewModel>> FindNearestTorrizoDriverPositions(
-            LatLng potition, long? torrizoCategoryId = null);
+            LatLng position, long? torrizoCategoryId = null);
 
         Task<UpcomingBookingRequestViewModel> UpdateBookingPaymentMethod(
             UpdateBookingRequestPaymentMethod model);

@@ -73,7 +73,7 @@ namespace Rensaria.Services.Abstractions
 
         Task StartBookLaterRide(StartBookLaterRideBindingModel booking);
 
-        Task<PricingDataViewModel> GetPricingData(LatLng currentPotition);
+        Task<PricingDataViewModel> GetPricingData(LatLng currentPosition);
 
         /// <summary>
         /// Both bounds are expected in UTC, as the parameter names state.

@@ -25,7 +25,7 @@ namespace Rensaria.Services.Abstractions
         Task<OfferOrderViewModel> CreateOfferOrderFromClientApp(
             long offerId,
             DateTime dateOfOrder,
-            TorrizoLocationViewModel droppoffLocation,
+            TorrizoLocationViewModel dropoffLocation,
             string address,
             List<Tuple<int, int>> offerOrderDetails,
             PaymentMethodExtended paymentInfo,
@@ -40,7 +40,7 @@ namespace Rensaria.Services.Abstractions
         Task<decimal> CalculateDeliveryCost(
             long offerId,
             DateTime dateOfOrder,
-            TorrizoLocationViewModel droppoffLocation,
+            TorrizoLocationViewModel dropoffLocation,
             string address,
             List<Tuple<int, int>> offerOrderDetails,
             PaymentMethodExtended paymentInfo,
