@@ -984,7 +984,7 @@ namespace Rensaria.Services
         /// <summary>
         /// A null category is sent as 0.
         /// </summary>
-        public async Task<List<TorrizoDriverInfoViewModel>> FindNearestTorrizoDriverPositions(LatLng position, long? torrizoCategoryId = default(long?))
+        public async Task<List<TorrizoDriverInfoViewModel>> FindNearestTorrizoDriverPositions(LatLng position, long? torrizoCategoryId = null)
         {
             try
             {

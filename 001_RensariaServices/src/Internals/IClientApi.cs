@@ -32,7 +32,7 @@ namespace Rensaria.Services.Internals
         /// server sees no userId at all.
         /// </summary>
         [Get("/api/Client/GetTorrizoBookingStatus")]
-        Task<TorrizoDriverBookingStatusViewModel> GetTorrizoBookingStatus(long bookingId, string userId = default(string));
+        Task<TorrizoDriverBookingStatusViewModel> GetTorrizoBookingStatus(long bookingId, string userId = null);
 
         [Put("/api/Client/RateTorrizoBooking")]
         Task RateTorrizoBooking(TorrizoBookingRatingBindingModel model);
