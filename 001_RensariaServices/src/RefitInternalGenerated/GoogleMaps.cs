@@ -44,7 +44,7 @@ namespace Rensaria.Services
         {
             // Coordinates are scaled by 100000 to keep five decimals. The int cast truncates
             // toward zero, so 37.983815 becomes 3798381.
-            double PolylineAlgorithmPrecision = Convert.ToDouble(100000);
+            double PolylineAlgorithmPrecision = 100000;
 
             // Deltas start from zero, so the first point is written as its absolute value.
             var lastLat = 0;
@@ -94,7 +94,7 @@ namespace Rensaria.Services
         /// <returns>T he encoded polyline.</returns>
         public static string EncodeCoordinates(IEnumerable<Location> coordinates)
         {
-            double PolylineAlgorithmPrecision = Convert.ToDouble(100000);
+            double PolylineAlgorithmPrecision = 100000;
 
             var lastLat = 0;
             var lastLng = 0;
