@@ -617,8 +617,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IStripePayment>().GetPublishableApiKey();
-                return result;
+                return await GetServiceAuthorized<IStripePayment>().GetPublishableApiKey();
             }
             catch (ApiException exception)
             {
@@ -630,8 +629,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IStripePayment>().GetCards();
-                return result;
+                return await GetServiceAuthorized<IStripePayment>().GetCards();
             }
             catch (ApiException exception)
             {
@@ -643,8 +641,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IStripePayment>().GetCard(cardId);
-                return result;
+                return await GetServiceAuthorized<IStripePayment>().GetCard(cardId);
             }
             catch (ApiException exception)
             {
@@ -656,8 +653,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IStripePayment>().GetPaymentMethods();
-                return result;
+                return await GetServiceAuthorized<IStripePayment>().GetPaymentMethods();
             }
             catch (ApiException exception)
             {
@@ -669,11 +665,10 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IStripePayment>().AddCard(new StripeAddCardBindingModel()
+                return await GetServiceAuthorized<IStripePayment>().AddCard(new StripeAddCardBindingModel()
                 {
                     CardToken = stripeTokenId
                 });
-                return result;
             }
             catch (ApiException exception)
             {
@@ -731,8 +726,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var response = await GetServiceAuthorized<IStripePayment>().SetPayPalRefreshToken(authorizationCode);
-                return response;
+                return await GetServiceAuthorized<IStripePayment>().SetPayPalRefreshToken(authorizationCode);
             }
             catch (ApiException exception)
             {
@@ -744,8 +738,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var response = await GetServiceAuthorized<IStripePayment>().GetPayPalUserInfo();
-                return response;
+                return await GetServiceAuthorized<IStripePayment>().GetPayPalUserInfo();
             }
             catch (ApiException exception)
             {
@@ -988,12 +981,11 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().FindNearestTorrizoDriverPositions(new FindNearestTorrizoDriverPositionsBindingModel()
+                return await GetServiceAuthorized<IClientApi>().FindNearestTorrizoDriverPositions(new FindNearestTorrizoDriverPositionsBindingModel()
                 {
                     Position = position,
                     TorrizoCategoryId = torrizoCategoryId ?? 0
                 });
-                return result;
             }
             catch (ApiException exception)
             {
@@ -1005,8 +997,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().AddTorrizoDriverBookingRequest(model);
-                return result;
+                return await GetServiceAuthorized<IClientApi>().AddTorrizoDriverBookingRequest(model);
             }
             catch (ApiException exception)
             {
@@ -1018,8 +1009,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().GetCancellationFees(transferBookingRequestId);
-                return result;
+                return await GetServiceAuthorized<IClientApi>().GetCancellationFees(transferBookingRequestId);
             }
             catch (ApiException exception)
             {
@@ -1043,9 +1033,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var response = await GetServiceAuthorized<IClientApi>().UpdateBookingPaymentMethod(model);
-
-                return response;
+                return await GetServiceAuthorized<IClientApi>().UpdateBookingPaymentMethod(model);
             }
             catch (ApiException exception)
             {
@@ -1110,8 +1098,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().GetLastDropoffLocations();
-                return result;
+                return await GetServiceAuthorized<IClientApi>().GetLastDropoffLocations();
             }
             catch (ApiException exception)
             {
@@ -1127,8 +1114,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().GetUpcomingBookingRequests(skipCount, takeCount);
-                return result;
+                return await GetServiceAuthorized<IClientApi>().GetUpcomingBookingRequests(skipCount, takeCount);
             }
             catch (ApiException exception)
             {
@@ -1140,8 +1126,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().GetTorrizoBookingHistory(skipCount, takeCount);
-                return result;
+                return await GetServiceAuthorized<IClientApi>().GetTorrizoBookingHistory(skipCount, takeCount);
             }
             catch (ApiException exception)
             {
@@ -1153,8 +1138,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().GetTorrizoBookingRecentHistory(skipCount, takeCount);
-                return result;
+                return await GetServiceAuthorized<IClientApi>().GetTorrizoBookingRecentHistory(skipCount, takeCount);
             }
             catch (ApiException exception)
             {
@@ -1166,8 +1150,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().CreateFavoriteAddress(model);
-                return result;
+                return await GetServiceAuthorized<IClientApi>().CreateFavoriteAddress(model);
             }
             catch (ApiException exception)
             {
@@ -1203,8 +1186,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().GetFavoriteAddresses();
-                return result;
+                return await GetServiceAuthorized<IClientApi>().GetFavoriteAddresses();
             }
             catch (ApiException exception)
             {
@@ -1216,8 +1198,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().GetClientPromoCode();
-                return result;
+                return await GetServiceAuthorized<IClientApi>().GetClientPromoCode();
             }
             catch (ApiException exception)
             {
@@ -1229,8 +1210,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IClientApi>().IsValidPromoCode(code);
-                return result;
+                return await GetServiceAuthorized<IClientApi>().IsValidPromoCode(code);
             }
             catch (ApiException exception)
             {
@@ -1315,8 +1295,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetDriverAppVersion();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetDriverAppVersion();
             }
             catch (ApiException exception)
             {
@@ -1328,8 +1307,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().BeginShift(torrizoTaskId);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().BeginShift(torrizoTaskId);
             }
             catch (ApiException exception)
             {
@@ -1341,8 +1319,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().EndShift(torrizoTaskId);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().EndShift(torrizoTaskId);
             }
             catch (ApiException exception)
             {
@@ -1354,8 +1331,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().UpdateInspection(model);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().UpdateInspection(model);
             }
             catch (ApiException exception)
             {
@@ -1386,8 +1362,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetHoursOnline(taskId);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetHoursOnline(taskId);
             }
             catch (ApiException exception)
             {
@@ -1399,8 +1374,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetAvailableShiftCars();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetAvailableShiftCars();
             }
             catch (ApiException exception)
             {
@@ -1449,8 +1423,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetAcceptedTorrizoDriverBooking(assignedBookingRequestId);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetAcceptedTorrizoDriverBooking(assignedBookingRequestId);
             }
             catch (ApiException exception)
             {
@@ -1477,8 +1450,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().ClientPickup(model);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().ClientPickup(model);
             }
             catch (ApiException exception)
             {
@@ -1490,8 +1462,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().ClientDropoff(model);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().ClientDropoff(model);
             }
             catch (ApiException exception)
             {
@@ -1555,8 +1526,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetPendingTorrizoDriverBooking();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetPendingTorrizoDriverBooking();
             }
             catch (ApiException exception)
             {
@@ -1592,8 +1562,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetAvailableJobIssues();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetAvailableJobIssues();
             }
             catch (ApiException exception)
             {
@@ -1629,8 +1598,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetUpcomingTorrizoDriverBooking();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetUpcomingTorrizoDriverBooking();
             }
             catch (ApiException exception)
             {
@@ -1642,8 +1610,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetJobsHistory(skipCount, takeCount);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetJobsHistory(skipCount, takeCount);
             }
             catch (ApiException exception)
             {
@@ -1655,8 +1622,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetJobHistotyDetails(uid);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetJobHistotyDetails(uid);
             }
             catch (ApiException exception)
             {
@@ -1680,8 +1646,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetPricingData(currentPosition);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetPricingData(currentPosition);
             }
             catch (ApiException exception)
             {
@@ -1693,8 +1658,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetJobsSchedule(fromDateUtc, toDateUtc);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetJobsSchedule(fromDateUtc, toDateUtc);
             }
             catch (ApiException exception)
             {
@@ -1706,8 +1670,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetStatistics(weekId);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetStatistics(weekId);
             }
             catch (ApiException exception)
             {
@@ -1719,8 +1682,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetTodayStatistics();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetTodayStatistics();
             }
             catch (ApiException exception)
             {
@@ -1732,8 +1694,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetClientData(torrizoBookingId);
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetClientData(torrizoBookingId);
             }
             catch (ApiException exception)
             {
@@ -1773,8 +1734,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetDriverStatus();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetDriverStatus();
             }
             catch (ApiException exception)
             {
@@ -1786,8 +1746,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetUndecidedUpcomingTorrizoDriverBookingRequest();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetUndecidedUpcomingTorrizoDriverBookingRequest();
             }
             catch (ApiException exception)
             {
@@ -1811,8 +1770,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetAssignBookLaterRides();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetAssignBookLaterRides();
             }
             catch (ApiException exception)
             {
@@ -1824,8 +1782,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetTorrizoDriverSettigs();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetTorrizoDriverSettigs();
             }
             catch (ApiException exception)
             {
@@ -1837,8 +1794,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetMatchingRadius();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetMatchingRadius();
             }
             catch (ApiException exception)
             {
@@ -1862,8 +1818,7 @@ namespace Rensaria.Services
         {
             try
             {
-                var result = await GetServiceAuthorized<IDriverApi>().GetMaximumAllowedMatchingRadius();
-                return result;
+                return await GetServiceAuthorized<IDriverApi>().GetMaximumAllowedMatchingRadius();
             }
             catch (ApiException exception)
             {

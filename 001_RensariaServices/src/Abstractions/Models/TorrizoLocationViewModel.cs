@@ -29,7 +29,7 @@ namespace Rensaria.Services.Abstractions.Models
         /// </summary>
         public TorrizoLocationViewModel Clone()
         {
-            var result = new TorrizoLocationViewModel
+            return new TorrizoLocationViewModel
             {
                 PlaceId = this.PlaceId,
                 Name = this.Name,
@@ -41,7 +41,6 @@ namespace Rensaria.Services.Abstractions.Models
                 }
 
             };
-            return result;
         }
     }
 }
