@@ -12,11 +12,11 @@ namespace LorneTix.Passenger.ViewModels
     /// </summary>
     public class PhoneNumberCustomRule : ValidationRule<string>
     {
-        private readonly System.Func<string,bool> isCodeValid;
+        private readonly System.Func<string,bool> numberUtilCheck;
 
         public PhoneNumberCustomRule(System.Func<string,bool> numberUtilCheck, string propertyName) : base(propertyName)
         {
-            this.isCodeValid = numberUtilCheck;
+            this.numberUtilCheck = numberUtilCheck;
 
             if (DesignMode.IsDesignModeEnabled)
                 ValidationMessage = "Sample error message";
@@ -34,7 +34,7 @@ namespace LorneTix.Passenger.ViewModels
                     return false;
                 }
 
-                var isValid = isCodeValid(value);
+                var isValid = numberUtilCheck(value);
                 ValidationMessage = isValid ? string.Empty : "Wrong mobile number";
                 return isValid;
             }

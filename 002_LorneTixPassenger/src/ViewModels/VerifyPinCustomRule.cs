@@ -18,8 +18,8 @@ namespace LorneTix.Passenger.ViewModels
         /// </summary>
         protected override bool CheckValue(string value)
         {
-            var player = funcVerified();
-            return value?.Length == 6 && (player == null || (bool) player);
+            var verified = funcVerified();
+            return value?.Length == 6 && (verified == null || (bool) verified);
         }
     }
 }
