@@ -271,7 +271,7 @@ namespace LorneTix.Passenger.ViewModels
                 return;
             }
 
-            var card0 = await _accountService.AddCard(stripeToken.Id);
+            var addedCard = await _accountService.AddCard(stripeToken.Id);
 
             if (!string.IsNullOrWhiteSpace(this._useMode) && (this._useMode.StartsWith("selectPaymentMethod") || this._useMode.StartsWith("selectVerificationMethod") || this._useMode.StartsWith("selectElectronicPaymentMethod")))
             {
@@ -284,7 +284,7 @@ namespace LorneTix.Passenger.ViewModels
                     {
                         { "useMode", this._useMode },
                         { "forceAllowElectronicPayments", this._forceAllowElectronicPayments },
-                        { "PaymentMethodViewModel", Models.PaymentMethodViewModel.FromCardViewModel(card0) }
+                        { "PaymentMethodViewModel", Models.PaymentMethodViewModel.FromCardViewModel(addedCard) }
                     });
             }
             else

@@ -293,10 +293,10 @@ namespace LorneTix.Passenger.ViewModels
                     {
                         // The result is true when the rider picks "Yes", so false keeps the
                         // current mode and the edits.
-                        var error = await PageDialogService.DisplayAlertAsync("Profile", "Changes will be lost. Do you want to continue ?",
+                        var proceed = await PageDialogService.DisplayAlertAsync("Profile", "Changes will be lost. Do you want to continue ?",
                             "Yes", "No");
 
-                        if (!error)
+                        if (!proceed)
                         {
                             return;
                         }
@@ -362,10 +362,10 @@ namespace LorneTix.Passenger.ViewModels
             {
                 if (IsDirty)
                 {
-                    var error = await PageDialogService.DisplayAlertAsync("Profile", "Changes will be lost. Do you want to continue ?",
+                    var proceed = await PageDialogService.DisplayAlertAsync("Profile", "Changes will be lost. Do you want to continue ?",
                         "Yes", "No");
 
-                    if (!error)
+                    if (!proceed)
                     {
                         return;
                     }

@@ -17,7 +17,7 @@ namespace LorneTix.Passenger.ViewModels
     public class RegistrationPersonalDataPageViewModel : RegistrationWithTermsPageViewModelBase
     {
         private bool _isAccepted;
-        private string _id;
+        private string _identification;
 
         private bool _askPassportAtRegistration = true;
         private bool _askSexAtRegistration = true;
@@ -62,7 +62,7 @@ namespace LorneTix.Passenger.ViewModels
         public bool AskDepartureDateAtRegistration { get => _askDepartureDateAtRegistration; set => SetProperty(ref _askDepartureDateAtRegistration, value); }
 
         public bool IsAccepted { get => _isAccepted; set => SetProperty(ref _isAccepted, value); }
-        public string Identification { get => _id; set => SetProperty(ref _id, value); }
+        public string Identification { get => _identification; set => SetProperty(ref _identification, value); }
 
         public DelegateCommand ProceedCommand { get; }
 
