@@ -85,13 +85,13 @@ namespace LorneTix.Passenger.ViewModels
                         var address = placeMark?.Thoroughfare + (placeMark?.SubThoroughfare != null ? " " + placeMark?.SubThoroughfare : "" )
                                       + ", " + placeMark?.Locality + ", " + placeMark?.CountryName;
 
-                        var position = new TorrizoLocationViewModel()
+                        var locationViewModel = new TorrizoLocationViewModel()
                         {
                             Address = address,
                             Geography = new LatLng() { Lat = location.Latitude, Lng = location.Longitude }
                         };
 
-                        navigationParams.Add("Location", position);
+                        navigationParams.Add("Location", locationViewModel);
                     }
 
                     await NavigationService.NavigateToViewModelAsync<OffersPageViewModel>(navigationParams);

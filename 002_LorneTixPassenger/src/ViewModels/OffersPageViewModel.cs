@@ -306,12 +306,12 @@ namespace LorneTix.Passenger.ViewModels
                 
                 foreach (var id in allOfferIds)
                 {
-                    var serviceResult2 = await _offerService
+                    var items = await _offerService
                     .GetOfferItemsOfOffer(id);
                     
                     if (!offerItems.ContainsKey(id))
                     {
-                        offerItems.Add(id, serviceResult2);
+                        offerItems.Add(id, items);
                     }
                 }
             }
@@ -405,12 +405,12 @@ namespace LorneTix.Passenger.ViewModels
 
                 foreach (var id in allOfferIds)
                 {
-                    var serviceResult2 = await _offerService
+                    var items = await _offerService
                         .GetOfferItemsOfOffer(id);
                     
                     if (!offerItems.ContainsKey(id))
                     {
-                        offerItems.Add(id, serviceResult2);
+                        offerItems.Add(id, items);
                     }
                 }
             }

@@ -253,15 +253,15 @@ namespace LorneTix.Passenger.ViewModels.Offers
                     .Throttle(TimeSpan.FromMilliseconds(700), Scheduler.Default)
                     .Subscribe(x => Device.BeginInvokeOnMainThread(async () =>
                     {
-                        var pickupLocation = DeliveryLocationAddress;
+                        var searchText = DeliveryLocationAddress;
 
                         // A blank or whitespace text is ignored here, so clearing the box leaves
                         // the old predictions in place. ClearDeliverySearchCommand is what empties
                         // and hides them.
-                        if (string.IsNullOrWhiteSpace(pickupLocation))
+                        if (string.IsNullOrWhiteSpace(searchText))
                             return;
 
-                        await SearchTextChangedAsync(pickupLocation);
+                        await SearchTextChangedAsync(searchText);
                     }));
 
             RecentLocations = new ObservableRangeCollection<AddressLink>();
@@ -297,13 +297,13 @@ namespace LorneTix.Passenger.ViewModels.Offers
         private async Task ProccedWithCurrentLocation()
         {
             var currentCoordinates = await CrossGeolocator.Current.GetPositionAsync();
-            var currentPositions = await CrossGeolocator.Current.GetAddressesForPositionAsync(currentCoordinates);
+            var currentAddresses = await CrossGeolocator.Current.GetAddressesForPositionAsync(currentCoordinates);
             // Only the first reverse-geocoded address is used. With none, every part is null and
             // Address becomes " , , ". The coordinates still come from the position fix.
-            var currentPosition = currentPositions.ToList().FirstOrDefault();
+            var currentAddress = currentAddresses.ToList().FirstOrDefault();
             var currentLocationVm = new TorrizoLocationViewModel()
             {
-                Address = currentPosition?.Thoroughfare + " " + currentPosition?.FeatureName + ", " + currentPosition?.Locality + ", " + currentPosition?.CountryName,
+                Address = currentAddress?.Thoroughfare + " " + currentAddress?.FeatureName + ", " + currentAddress?.Locality + ", " + currentAddress?.CountryName,
                 Geography = new LatLng()
                 {
                     Lat = currentCoordinates.Latitude,
@@ -372,13 +372,13 @@ namespace LorneTix.Passenger.ViewModels.Offers
                     // formatted address. Those are fetched from place details before saving.
                     if (addressLink.RefreshParentName == nameof(RefreshPointsOfInterestAsync))
                     {
-                        var location = (await _googleMapsService.GetDetails(addressLink.PlaceId)).Item;
+                        var place = (await _googleMapsService.GetDetails(addressLink.PlaceId)).Item;
                         addressLink.Location = new LatLng()
                         {
-                            Lat = location.Geometry.Location.Latitude,
-                            Lng = location.Geometry.Location.Longitude
+                            Lat = place.Geometry.Location.Latitude,
+                            Lng = place.Geometry.Location.Longitude
                         };
-                        addressLink.Address = location.FormattedAddress;
+                        addressLink.Address = place.FormattedAddress;
                     }
 
                     addressLink.Id = await _passengerService.AddFavoriteAddress(new FavoriteAddressViewModel()
