@@ -274,7 +274,7 @@ namespace LorneTix.Passenger.ViewModels.Offers
                 await RefreshFavoriteLocationsAsync(x));
             RefreshPointsOfInterestCommand = new DelegateCommand(async () => await RefreshPointsOfInterestAsync());
             ProceedWithCurrentLocationCommand = new DelegateCommand(async () =>
-                await SafeExecuteAsync(async () => await ProccedWithCurrentLocation()));
+                await SafeExecuteAsync(async () => await ProceedWithCurrentLocation()));
             LocationTappedCommand = new DelegateCommand<AddressLink>(
                 async x => await SafeExecuteAsync(async () => await LocationTappedAsync(x)));
             ToggleFavoriteAddressCommand = new DelegateCommand<AddressLink>(async x =>
@@ -294,7 +294,7 @@ namespace LorneTix.Passenger.ViewModels.Offers
         #endregion CONSTRUCTORS
         #region METHODS
 
-        private async Task ProccedWithCurrentLocation()
+        private async Task ProceedWithCurrentLocation()
         {
             var currentCoordinates = await CrossGeolocator.Current.GetPositionAsync();
             var currentAddresses = await CrossGeolocator.Current.GetAddressesForPositionAsync(currentCoordinates);
