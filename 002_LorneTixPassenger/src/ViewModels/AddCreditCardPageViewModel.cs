@@ -182,10 +182,9 @@ namespace LorneTix.Passenger.ViewModels
             // becomes the 1st of March, and one month later the 1st of April is the first expired
             // moment.
             var expirationDate = new DateTime(year, month, 1);
-            var currDate = now;
 
             // check that card not expired
-            if (expirationDate.AddMonths(1) <= currDate)
+            if (expirationDate.AddMonths(1) <= now)
             {
                 await DialogPopup.ShowWarning(
                     "Card expired",

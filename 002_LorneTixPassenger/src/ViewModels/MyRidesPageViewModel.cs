@@ -391,7 +391,7 @@ namespace LorneTix.Passenger.ViewModels
         /// </summary>
         private MyRideModel Map(TorrizoBookingViewModel model)
         {
-            var ride = new MyRideModel
+            return new MyRideModel
             {
                 Id = model.TransferBookingRequestId,
                 Status = model.Status,
@@ -409,7 +409,6 @@ namespace LorneTix.Passenger.ViewModels
                 PaymentMethod = MapPaymentMethod(model),
                 RideImageSource = GetRideImage(model.TransferBookingRequestId, _tripImageSize, true)
             };
-            return ride;
         }
 
         /// <summary>
@@ -417,7 +416,7 @@ namespace LorneTix.Passenger.ViewModels
         /// </summary>
         private MyUpcomingRideModel Map(UpcomingBookingRequestViewModel model)
         {
-            var ride = new MyUpcomingRideModel
+            return new MyUpcomingRideModel
             {
                 Id = model.BookingId,
                 BookingRequestId = model.BookingRequestId,
@@ -441,7 +440,6 @@ namespace LorneTix.Passenger.ViewModels
                 DriverCarLicenseNumber = model.DriverCarLicenseNumber,
                 RideImageSource = GetRideImage(model.BookingId, _tripImageSize, false)
             };
-            return ride;
         }
 
         private string MapPaymentMethod(TorrizoBookingViewModel model)

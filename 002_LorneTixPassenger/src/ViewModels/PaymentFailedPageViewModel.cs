@@ -182,8 +182,7 @@ namespace LorneTix.Passenger.ViewModels
             // mode, so it also applies when navigating back to this page.
             if (parameters.GetValue<string>("useMode") == "ProceedWithPayment")
             {
-                var clientRatingViewModel = parameters.GetValue<ClientRatingViewModel>("ClientRatingViewModel");
-                Model = clientRatingViewModel;
+                Model = parameters.GetValue<ClientRatingViewModel>("ClientRatingViewModel");
                 if (Model == null)
                 {
                     throw new ArgumentNullException("ClientRatingViewModel");
@@ -205,8 +204,7 @@ namespace LorneTix.Passenger.ViewModels
             // a payment method is picked later.
             if (mode == NavigationMode.New)
             {
-                var clientRatingViewModel = parameters.GetValue<ClientRatingViewModel>("ClientRatingViewModel");
-                Model = clientRatingViewModel;
+                Model = parameters.GetValue<ClientRatingViewModel>("ClientRatingViewModel");
                 if (Model == null)
                 {
                     throw new ArgumentNullException("ClientRatingViewModel");

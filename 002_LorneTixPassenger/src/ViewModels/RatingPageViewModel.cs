@@ -82,10 +82,9 @@ namespace LorneTix.Passenger.ViewModels
 		{
 			base.OnNavigatedTo(parameters);
 
-			var model = parameters.GetValue<ClientRatingViewModel>(nameof(ClientRatingViewModel));
 			// Model is assigned before the null check. UpdateTripImageSource returns early on
 			// null, so the exception below is the first failure.
-			Model = model;
+			Model = parameters.GetValue<ClientRatingViewModel>(nameof(ClientRatingViewModel));
 			if (Model == null)
 			{
 				throw new ArgumentNullException(nameof(ClientRatingViewModel));

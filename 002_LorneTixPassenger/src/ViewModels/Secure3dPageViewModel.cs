@@ -67,9 +67,7 @@ namespace LorneTix.Passenger.ViewModels
         {
             base.OnNavigatedTo(parameters);
 
-            var mode = parameters.GetNavigationMode();
-            var model = parameters.GetValue<ClientRatingViewModel>(nameof(ClientRatingViewModel));
-            Model = model;
+            Model = parameters.GetValue<ClientRatingViewModel>(nameof(ClientRatingViewModel));
 
             // The web view has nothing to load without a return address, so both the model and its
             // ReturnUrl are required.

@@ -122,7 +122,6 @@ namespace LorneTix.Passenger.ViewModels
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
             base.OnNavigatedFrom(parameters);
-            var navigationMode = parameters.GetNavigationMode();
             // The countdown stops while the page is left, and starts again on the way back.
             _subscription?.Dispose();
             _subscription = null;

@@ -182,9 +182,7 @@ namespace LorneTix.Passenger.ViewModels
             try
             {
                 // With no country selected, a null region is passed to the parser.
-                var result = IsValidNumber(SelectedCountry?.IsoCode, numberToCheck);
-
-                return result;
+                return IsValidNumber(SelectedCountry?.IsoCode, numberToCheck);
             }
             catch
             {
