@@ -235,7 +235,7 @@ namespace LorneTix.Passenger.ViewModels
                             && !string.IsNullOrWhiteSpace(_accountModel.RequestId)
                             && !_accountModel.CanSendCode(DateTimeOffset.UtcNow, AccountModel.MinSendCodeDelay);
             
-            if (legitCode == false)
+            if (!legitCode)
             {
                 try
                 {

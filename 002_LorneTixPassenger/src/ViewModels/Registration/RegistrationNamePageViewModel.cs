@@ -133,7 +133,7 @@ namespace LorneTix.Passenger.ViewModels.Registration
                 !IsBusy                &&
                 NameNotEmptyRule.Check(Name)    &&
                 SurnameNotEmptyRule.Check(Surname) &&
-                (!IsFinalStep | IsAccepted);
+                (!IsFinalStep || IsAccepted);
         }
 
         private async Task ProceedAsync()
