@@ -61,7 +61,7 @@ namespace LorneTix.Passenger.ViewModels
         private bool _isForBookLater = false;
         private Position _dropoffPosition;
         private AssignedBookingData _assignedBookingData;
-        private string _asssignedBookingCategoryImage;
+        private string _assignedBookingCategoryImage;
         private bool _isToggleMapTypeButtonVisible;
         private bool _isObnozaFoodVisible = false;
         private bool _isFoodHistoryVisible = false;
@@ -194,8 +194,8 @@ namespace LorneTix.Passenger.ViewModels
 
         public string AssignedBookingCategoryImage
         {
-            get { return _asssignedBookingCategoryImage; }
-            set { SetProperty(ref _asssignedBookingCategoryImage, value); }
+            get { return _assignedBookingCategoryImage; }
+            set { SetProperty(ref _assignedBookingCategoryImage, value); }
         }
 
         public PaymentMethodViewModel PaymentMethod
@@ -1301,7 +1301,7 @@ namespace LorneTix.Passenger.ViewModels
                     });
                 });
         }
-        private async Task UpdateLastKnownLocation(long? bookingId, bool AppLaunch)
+        private async Task UpdateLastKnownLocation(long? bookingId, bool appLaunch)
         {
             try
             {
@@ -1323,7 +1323,7 @@ namespace LorneTix.Passenger.ViewModels
                     BookingId = bookingId,
                     Position = userPosition,
                     Timestamp = DateTime.UtcNow,
-                    AppLaunch = AppLaunch
+                    AppLaunch = appLaunch
                 });
             }
             catch (Exception exception)
@@ -1543,10 +1543,10 @@ namespace LorneTix.Passenger.ViewModels
         private async Task InformClientForCategoryPromotion(long categoryId, Func<Task> onAcceptCallback, Func<Task> onDeclineCallback)
         {
             var categoryModel = await PassengerService.GetCarServiceFamily(categoryId);
-            decimal estiamtedPrice = AssignedBookingData.EstimatedPrice.GetValueOrDefault();
+            decimal estimatedPrice = AssignedBookingData.EstimatedPrice.GetValueOrDefault();
             // The price is rounded to whole euros. Math.Round on decimal rounds halves to even, so
             // 12.5 shows as 12 and 13.5 as 14. A missing estimate shows as 0.
-            var estimatedPriceStr = $" ~ €{Math.Round(estiamtedPrice, 0):F0}";
+            var estimatedPriceStr = $" ~ €{Math.Round(estimatedPrice, 0):F0}";
             // The popup cannot be dismissed by tapping outside, so the rider has to accept or
             // decline.
             var popupPage = new ConfirmCategorySwapPopup()

@@ -21,7 +21,7 @@ namespace LorneTix.Passenger.ViewModels
         private string _estimatedTimeOfArrival;
         private string _paymentMethod;
         private string _paymentMethodImage;
-        private bool _isExpaneded = true;
+        private bool _isExpanded = true;
         private bool _isOnChangeDropoff;
 
         public static OnTripMainPageState Instance { get; private set; }
@@ -67,10 +67,10 @@ namespace LorneTix.Passenger.ViewModels
         /// <summary>
         /// Whether the arrival time and payment rows are shown.
         /// </summary>
-        public bool IsExpaneded
+        public bool IsExpanded
         {
-            get => _isExpaneded;
-            set => SetProperty(ref _isExpaneded, value);
+            get => _isExpanded;
+            set => SetProperty(ref _isExpanded, value);
         }
 
         public bool IsOnChangeDropoff
@@ -179,7 +179,7 @@ namespace LorneTix.Passenger.ViewModels
                 });
             });
 
-            ExpandCollapseCommand = new DelegateCommand(() => IsExpaneded = !IsExpaneded);
+            ExpandCollapseCommand = new DelegateCommand(() => IsExpanded = !IsExpanded);
 
             MenuCommand = new DelegateCommand(() => Model.OpenMenuCommand.Execute());
 
