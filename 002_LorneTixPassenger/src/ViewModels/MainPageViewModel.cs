@@ -528,12 +528,12 @@ namespace LorneTix.Passenger.ViewModels
                     var location = await GeolocationServiceHelper.GetSafeLastKnownLocationAsync();
                     if (location != null)
                     {
-                        var address = (await Geocoding.GetPlacemarksAsync(location))?.FirstOrDefault();
-                        var strAddress = address?.Thoroughfare + (address?.SubThoroughfare != null ? " " + address.SubThoroughfare : "") + ", " + address?.Locality + ", " + address?.CountryName;
+                        var placemark = (await Geocoding.GetPlacemarksAsync(location))?.FirstOrDefault();
+                        var address = placemark?.Thoroughfare + (placemark?.SubThoroughfare != null ? " " + placemark.SubThoroughfare : "") + ", " + placemark?.Locality + ", " + placemark?.CountryName;
 
                         var data = new TorrizoLocationViewModel()
                         {
-                            Address = strAddress,
+                            Address = address,
                             Geography = new LatLng()
                             {
                                 Lat = location.Latitude,
@@ -1682,9 +1682,9 @@ namespace LorneTix.Passenger.ViewModels
             var polyline = new Polyline();
 
             var decodedPolyline = GoogleMapsHelpers.DecodeWithoutTimestamps(route.Routes[0].OverviewPolyline.Points);
-            foreach (var t in decodedPolyline)
+            foreach (var point in decodedPolyline)
             {
-                polyline.Positions.Add(new Position(t.Lat, t.Lng));
+                polyline.Positions.Add(new Position(point.Lat, point.Lng));
             }
 
             polyline.IsClickable = false;
@@ -1817,9 +1817,9 @@ namespace LorneTix.Passenger.ViewModels
                         Tag = "THE_DRIVER"
                     };
 
-                    foreach (var t in points)
+                    foreach (var position in points)
                     {
-                        driverPolyline.Positions.Add(t);
+                        driverPolyline.Positions.Add(position);
                     }
 
                     // The pickup pin is only added when missing, but the polyline is added each
@@ -1857,9 +1857,9 @@ namespace LorneTix.Passenger.ViewModels
                             driverPolyline.Positions.RemoveAt(0);
                         }
 
-                        foreach (var t in points)
+                        foreach (var position in points)
                         {
-                            driverPolyline.Positions.Add(t);
+                            driverPolyline.Positions.Add(position);
                         }
                     });
                 }
@@ -1911,9 +1911,9 @@ namespace LorneTix.Passenger.ViewModels
                         Tag = "THE_DRIVER"
                     };
 
-                    foreach (var t in points)
+                    foreach (var position in points)
                     {
-                        driverPolyline.Positions.Add(t);
+                        driverPolyline.Positions.Add(position);
                     }
 
                     mainThreadActions.Add(() => Map.Polylines.Add(driverPolyline));
@@ -1923,11 +1923,11 @@ namespace LorneTix.Passenger.ViewModels
                 {
                     // During the trip the pickup pin is hidden, and the dropoff pin is created or
                     // updated with the ETA.
-                    var driverPinToDropoff = Map.Pins.SingleOrDefault(x => x.Label == "TRIP_PICKUP_PIN" && x.IsVisible == true);
+                    var pickupPin = Map.Pins.SingleOrDefault(x => x.Label == "TRIP_PICKUP_PIN" && x.IsVisible == true);
 
-                    if (driverPinToDropoff != null)
+                    if (pickupPin != null)
                     {
-                        driverPinToDropoff.IsVisible = false;
+                        pickupPin.IsVisible = false;
                     }
 
                     var dropoffPin = Map.Pins.SingleOrDefault(x => x.Label == "TRIP_DROPOFF_PIN");
@@ -1949,9 +1949,9 @@ namespace LorneTix.Passenger.ViewModels
                         driverPolyline.Positions.RemoveAt(0);
                     }
 
-                    foreach (var t in points)
+                    foreach (var position in points)
                     {
-                        driverPolyline.Positions.Add(t);
+                        driverPolyline.Positions.Add(position);
                     }
                 });
             }
@@ -2659,7 +2659,7 @@ namespace LorneTix.Passenger.ViewModels
 
             // Only the list that holds the tapped item shows as busy. An unknown RefreshParentName
             // still toggles the favourite, with no busy indicator.
-            Action<bool> isBusy = null;
+            Action<bool> setBusy = null;
             var refreshTasks = new List<Func<Task>>
             {
                 () => RefreshFavoriteLocationsAsync(false)
@@ -2668,23 +2668,23 @@ namespace LorneTix.Passenger.ViewModels
             switch (addressLink.RefreshParentName)
             {
                 case nameof(RefreshRecentLocationsAsync):
-                    isBusy = x => IsRecentLocationsBusy = x;
+                    setBusy = x => IsRecentLocationsBusy = x;
                     break;
                 case nameof(RefreshFavoriteLocationsAsync):
-                    isBusy = x => IsFavoriteLocationsBusy = x;
+                    setBusy = x => IsFavoriteLocationsBusy = x;
                     // A change made from the favourites list also refreshes the recent and
                     // point-of-interest lists, because their star marks come from favourites.
                     refreshTasks.Add(RefreshRecentLocationsAsync);
                     refreshTasks.Add(RefreshPointsOfInterestAsync);
                     break;
                 case nameof(RefreshPointsOfInterestAsync):
-                    isBusy = x => IsPointsOfInterestBusy = x;
+                    setBusy = x => IsPointsOfInterestBusy = x;
                     break;
             }
 
             try
             {
-                isBusy?.Invoke(true);
+                setBusy?.Invoke(true);
 
                 // An id of 0 means not yet a favourite. The local id is updated right after the
                 // server call, so the item reflects the change before the lists reload.
@@ -2714,7 +2714,7 @@ namespace LorneTix.Passenger.ViewModels
             }
             finally
             {
-                isBusy?.Invoke(false);
+                setBusy?.Invoke(false);
             }
         }
     }
