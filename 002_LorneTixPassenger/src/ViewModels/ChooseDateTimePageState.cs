@@ -195,7 +195,7 @@ namespace LorneTix.Passenger.ViewModels
 
         private DateTime RoundUp(DateTime dateTime)
         {
-            var steps = Math.Ceiling((dateTime.TimeOfDay.TotalMinutes) / _step);
+            var steps = Math.Ceiling(dateTime.TimeOfDay.TotalMinutes / _step);
             return dateTime.Date.AddMinutes(steps * _step);
         }
     }

@@ -1392,7 +1392,7 @@ namespace LorneTix.Passenger.ViewModels
                         }
 
                         // A booking id of 0, or no assigned booking, is reported as no booking.
-                        await UpdateLastKnownLocation(AssignedBookingData?.DriverBookingId == 0 ? null : (long?)AssignedBookingData?.DriverBookingId,true);
+                        await UpdateLastKnownLocation(AssignedBookingData?.DriverBookingId == 0 ? null : AssignedBookingData?.DriverBookingId,true);
                     }
                     catch (Exception exception)
                     {
@@ -1513,8 +1513,8 @@ namespace LorneTix.Passenger.ViewModels
                 AssignedBookingData = bookingData;
                 // Any client status other than "OnRide" resumes in the driver-found state.
                 IMainPageState stateToGo = clientStatus.Status != "OnRide" ?
-                    (IMainPageState)DriverFoundMainPageState.Instance :
-                    (IMainPageState)OnTripMainPageState.Instance;
+                    DriverFoundMainPageState.Instance :
+                    OnTripMainPageState.Instance;
 
                 await GoToState(stateToGo);
 
@@ -1923,7 +1923,7 @@ namespace LorneTix.Passenger.ViewModels
                 {
                     // During the trip the pickup pin is hidden, and the dropoff pin is created or
                     // updated with the ETA.
-                    var pickupPin = Map.Pins.SingleOrDefault(x => x.Label == "TRIP_PICKUP_PIN" && x.IsVisible == true);
+                    var pickupPin = Map.Pins.SingleOrDefault(x => x.Label == "TRIP_PICKUP_PIN" && x.IsVisible);
 
                     if (pickupPin != null)
                     {
@@ -2334,7 +2334,6 @@ namespace LorneTix.Passenger.ViewModels
         {
             if (_refreshingDrivers) 
             {
-                await Task.CompletedTask;
                 return; 
             }
 
@@ -2356,7 +2355,7 @@ namespace LorneTix.Passenger.ViewModels
 
                 // The search centre is chosen in order: the requested pickup, then the assigned
                 // booking's pickup, then the device's last known location.
-                var geography = (BookingRequest?.PickupLocationViewModel)?.Geography ?? (AssignedBookingData?.PickupLocation)?.Geography ?? new LatLng()
+                var geography = BookingRequest?.PickupLocationViewModel?.Geography ?? AssignedBookingData?.PickupLocation?.Geography ?? new LatLng()
                 {
                     Lat = lastKnownLocation.Latitude,
                     Lng = lastKnownLocation.Longitude
@@ -2367,7 +2366,7 @@ namespace LorneTix.Passenger.ViewModels
                 // ToDictionary throws on a duplicate DriverId. The outer catch then logs the error
                 // and this whole refresh is skipped.
                 var drivers = (await ApiServices.FindNearestTorrizoDriverPositions(geography)).ToDictionary(x => x.DriverId, x => x);
-                var driverPins = Map.Pins.Where(x => (x.Tag as PinContext)?.Type == PinType.Driver).Select(x => x).ToList();
+                var driverPins = Map.Pins.Where(x => (x.Tag as PinContext)?.Type == PinType.Driver).ToList();
                 // The lookup is built from the driver pins as they stood before this pass. A
                 // driver counts as new only when no pin was already showing him, so a driver who
                 // keeps his pin is moved, never duplicated.
