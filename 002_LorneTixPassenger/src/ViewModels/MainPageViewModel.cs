@@ -1710,9 +1710,9 @@ namespace LorneTix.Passenger.ViewModels
 
                 var booking = await ApiServices.GetTorrizoBookingStatus(AssignedBookingData.DriverBookingId);
 
-                // Statuses outside 0 to 40 leave the map untouched; the flag is still cleared by
-                // the finally block.
-                if ((int)booking.TorrizoBookingStatus > 40 || (int)booking.TorrizoBookingStatus < 0)
+                // Statuses outside Created to OnRide leave the map untouched; the flag is still
+                // cleared by the finally block.
+                if (booking.TorrizoBookingStatus > TorrizoBookingStatus.OnRide || booking.TorrizoBookingStatus < TorrizoBookingStatus.Created)
                 {
                     return;
                 }
