@@ -64,7 +64,7 @@ namespace LorneTix.Passenger.Views
             Resources.Add("POITemplate", poiTemplate);
             var emptyListTemplate = CreateNoDataTemplate();
             Resources.Add("EmptyListTemplate", emptyListTemplate);
-            var errorListTemplate = new DataTemplate(new dj { parentValues = new object[] { this } }.LoadDataTemplate);
+            var errorListTemplate = new DataTemplate(new ErrorListTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate);
             Resources.Add("ErrorListTemplate", errorListTemplate);
 
             Resources.Add("CurrencyConverter", new CurrencyConverter());
@@ -382,7 +382,7 @@ namespace LorneTix.Passenger.Views
             });
         }
 
-        private sealed partial class dj {
+        private sealed partial class ErrorListTemplateLoader {
             internal object[] parentValues;
 
 
@@ -394,25 +394,25 @@ namespace LorneTix.Passenger.Views
                 StackLayout layout = new StackLayout();
                 layout.Orientation = StackOrientation.Vertical;
 
-                Label w0 = new Label();
-                w0.Text = "We are sorry, but an error has occured";
-                w0.HorizontalOptions = LayoutOptions.Center;
+                Label errorLabel = new Label();
+                errorLabel.Text = "We are sorry, but an error has occured";
+                errorLabel.HorizontalOptions = LayoutOptions.Center;
                 // The cast throws if the resource stored under this key is not a Color; the font
                 // casts below likewise need strings.
-                w0.TextColor = (Color)FindResource("BlackColor");
-                w0.FontFamily = (string)FindResource("Roboto-Regular");
-                w0.FontSize = 14;
-                layout.Children.Add(w0);
+                errorLabel.TextColor = (Color)FindResource("BlackColor");
+                errorLabel.FontFamily = (string)FindResource("Roboto-Regular");
+                errorLabel.FontSize = 14;
+                layout.Children.Add(errorLabel);
 
-                Label w1 = new Label();
-                w1.Text = "please pull to refresh";
-                w1.HorizontalOptions = LayoutOptions.Center;
+                Label refreshHintLabel = new Label();
+                refreshHintLabel.Text = "please pull to refresh";
+                refreshHintLabel.HorizontalOptions = LayoutOptions.Center;
                 // Equal channels at full alpha give an opaque grey that does not follow shared
                 // styles.
-                w1.TextColor = new Color(0.6196078658103943D, 0.6196078658103943D, 0.6196078658103943D, 1D);
-                w1.FontFamily = (string)FindResource("Roboto-Light");
-                w1.FontSize = 12;
-                layout.Children.Add(w1);
+                refreshHintLabel.TextColor = new Color(0.6196078658103943D, 0.6196078658103943D, 0.6196078658103943D, 1D);
+                refreshHintLabel.FontFamily = (string)FindResource("Roboto-Light");
+                refreshHintLabel.FontSize = 12;
+                layout.Children.Add(refreshHintLabel);
 
                 cell.View = layout;
                 return cell;
