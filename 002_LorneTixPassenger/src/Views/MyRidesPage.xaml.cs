@@ -34,7 +34,7 @@ namespace LorneTix.Passenger.Views
         readonly double _density = 1.0;
         double _tripImageHeight;
 
-        SKColor _boderColor;
+        SKColor _borderColor;
 
         MyRidesPageViewModel ViewModel =>
             (MyRidesPageViewModel)BindingContext;
@@ -50,15 +50,15 @@ namespace LorneTix.Passenger.Views
                 // The stored value is "width;height;density", parsed with the invariant culture so
                 // that "2.75" reads the same in every locale. If there are fewer than three parts,
                 // the indexing throws here.
-                var hwd = deviceDisplay.Split(';');
+                var displayValues = deviceDisplay.Split(';');
 
-                _width = double.Parse(hwd[0], CultureInfo.InvariantCulture);
-                _height = double.Parse(hwd[1], CultureInfo.InvariantCulture);
-                _density = double.Parse(hwd[2], CultureInfo.InvariantCulture);
+                _width = double.Parse(displayValues[0], CultureInfo.InvariantCulture);
+                _height = double.Parse(displayValues[1], CultureInfo.InvariantCulture);
+                _density = double.Parse(displayValues[2], CultureInfo.InvariantCulture);
             }
 
             _tripImageHeight = (double)Resources["TripImageHeight"];
-            _boderColor = ((Xamarin.Forms.Color)Resources["BorderColor"]).ToSKColor();
+            _borderColor = ((Xamarin.Forms.Color)Resources["BorderColor"]).ToSKColor();
 
             // Image size depends on the grid's laid-out width, which is known only after layout.
             CompletedRidesGridCtrl.LayoutChanged += OnGridLayoutChanged;
@@ -92,7 +92,7 @@ namespace LorneTix.Passenger.Views
 
             using (SKPaint borderPaint = new SKPaint
             {
-                Color = _boderColor,
+                Color = _borderColor,
                 IsAntialias = true,
                 Style = SKPaintStyle.Stroke,
                 StrokeWidth = (float)ToPixels(1, xKoefficient)
@@ -146,7 +146,7 @@ namespace LorneTix.Passenger.Views
             this.CompletedRidesGridCtrl = CompletedRidesGridCtrl;
             this.CompletedRidesListViewCtrl = CompletedRidesListViewCtrl;
             this.UpcomingRidesGridCtrl = UpcomingRidesGridCtrl;
-            Prism.Mvvm.ViewModelLocator.SetAutowireViewModel(this, (bool)true);
+            Prism.Mvvm.ViewModelLocator.SetAutowireViewModel(this, true);
             this.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, new global::Xamarin.Forms.Color(0.9490196108818054, 0.9490196108818054, 0.9490196108818054, 1.0));
             this.SetValue(global::Xamarin.Forms.NavigationPage.HasNavigationBarProperty, false);
             this.Resources.Add("TopRowHeight", 34.0);
