@@ -202,14 +202,14 @@ namespace LorneTix.Passenger.Controls
                         }
 
                         // update the selected index
-                        var selectedIndex = SelectedIndex;
+                        var targetIndex = SelectedIndex;
                         // A positive diff means the finger moves right, which brings the previous
                         // item towards the centre. A zero diff takes the else branch.
                         if (diff > 0)
                         {
-                            if (--selectedIndex >= 0 && selectedIndex < _entries.Count)
+                            if (--targetIndex >= 0 && targetIndex < _entries.Count)
                             {
-                                var entry = _entries[selectedIndex];
+                                var entry = _entries[targetIndex];
                                 var center = _x + (entry.Left + entry.Right) * 0.5f;
                                 var gaussian = GetGaussianScale(center, CanvasSize.Width * 0.5f, 0.4f, 0.6f, 180);
                                 // The gaussian exceeds 0.42 only when the neighbour's centre is
@@ -221,23 +221,23 @@ namespace LorneTix.Passenger.Controls
                                     // Invalidate, and the next paint would snap _x to the selected
                                     // item, cancelling the drag.
                                     _internalChange = true;
-                                    SelectedIndex = selectedIndex;
+                                    SelectedIndex = targetIndex;
                                     _internalChange = false;
                                 }
                             }
                         }
                         else
                         {
-                            if (++selectedIndex < _entries.Count)
+                            if (++targetIndex < _entries.Count)
                             {
-                                var entry = _entries[selectedIndex];
+                                var entry = _entries[targetIndex];
                                 var center = _x + (entry.Left + entry.Right) * 0.5f;
                                 var gaussian = GetGaussianScale(center, CanvasSize.Width * 0.5f, 0.4f, 0.6f, 180);
 
                                 if (gaussian > 0.42f)
                                 {
                                     _internalChange = true;
-                                    SelectedIndex = selectedIndex;
+                                    SelectedIndex = targetIndex;
                                     _internalChange = false;
                                 }
                             }
@@ -273,7 +273,7 @@ namespace LorneTix.Passenger.Controls
                                 InvalidateSurface();
                             },
                             _x,
-                            (double)(CanvasSize.Width * 0.5f - x));
+                            CanvasSize.Width * 0.5f - x);
 
                         // this push us the animation to center
                         animation.Commit(this, "anim", 33, 250, Easing.Linear, null, null);
@@ -308,9 +308,7 @@ namespace LorneTix.Passenger.Controls
             // Returns e^(-d²/(2·spread²))·scaleFactor + minScaleOffset, where d is the distance
             // from the centre. The peak is scaleFactor + minScaleOffset.
             var variance = 2 * Math.Pow(spreadFactor, 2);
-            var value = (float)Math.Pow(Math.E, -Math.Pow((double)(centerX - recyclerCenterX), 2) / variance) * scaleFactor + minScaleOffset;
-
-            return value;
+            return (float)Math.Pow(Math.E, -Math.Pow(centerX - recyclerCenterX, 2) / variance) * scaleFactor + minScaleOffset;
         }
 
         private int GetPreviousIndex()
