@@ -22,7 +22,7 @@ namespace LorneTix.Passenger.Controls
         int _rY = 15;
 
         double _halfBackEnvelopHeight = 22.5;
-        Thickness _letterMarging = new Thickness(9, 0);
+        Thickness _letterMargin = new Thickness(9, 0);
 
         public VehicleCategoryConfirmationPopup()
         {
@@ -40,14 +40,14 @@ namespace LorneTix.Passenger.Controls
         }
         void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            var dpScale = (sender as SKCanvasView);
+            var canvasView = sender as SKCanvasView;
 
             var info = args.Info;
 
             // Pixels per device-independent unit, used for every size below. A 780 px canvas in a
             // 260-wide view gives 3.
-            var xscale = info.Width / dpScale.Width;
-            var yscale = info.Height / dpScale.Height;
+            var xscale = info.Width / canvasView.Width;
+            var yscale = info.Height / canvasView.Height;
 
             var halfBackEnvelopHeight = ToPixels(_halfBackEnvelopHeight, yscale);
 
@@ -71,21 +71,21 @@ namespace LorneTix.Passenger.Controls
                 svg.Load(stream);
             }
 
-            using var backgroundPain = new SKPaint
+            using var backgroundPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = Color.FromHex("FFCFCFCF").ToSKColor(),
                 IsAntialias = true
             };
 
-            using var backEnvelopPain = new SKPaint
+            using var backEnvelopPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = Color.White.ToSKColor(),
                 IsAntialias = true
             };
 
-            using var frontEnvelopPain = new SKPaint
+            using var frontEnvelopPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = Color.FromHex("FF47B7DF").ToSKColor(),
@@ -95,17 +95,17 @@ namespace LorneTix.Passenger.Controls
 
             // The upper half of this grey oval shows as a flap past the blue card's 9-unit side
             // margins. The white path drawn later covers its lower half.
-            canvas.DrawOval(new SKRect(0, yCenter - halfBackEnvelopHeight, info.Width, yCenter + halfBackEnvelopHeight), backgroundPain);
+            canvas.DrawOval(new SKRect(0, yCenter - halfBackEnvelopHeight, info.Width, yCenter + halfBackEnvelopHeight), backgroundPaint);
 
             var rect = new SKRect
             {
-                Left = ToPixels(_letterMarging.Left, xscale),
+                Left = ToPixels(_letterMargin.Left, xscale),
                 Top = 0,
-                Right = info.Width - ToPixels(_letterMarging.Right, xscale),
+                Right = info.Width - ToPixels(_letterMargin.Right, xscale),
                 Bottom = info.Height
             };
 
-            canvas.DrawRoundRect(new SKRoundRect(rect, ToPixels(_rX, xscale), ToPixels(_rY, yscale)), frontEnvelopPain);
+            canvas.DrawRoundRect(new SKRoundRect(rect, ToPixels(_rX, xscale), ToPixels(_rY, yscale)), frontEnvelopPaint);
 
 
             using var backEnvelopPath = new SKPath();
@@ -127,7 +127,7 @@ namespace LorneTix.Passenger.Controls
 
 
             // Drawn after the blue card so the panel covers the card's lower part.
-            canvas.DrawPath(backEnvelopPath, backEnvelopPain);
+            canvas.DrawPath(backEnvelopPath, backEnvelopPaint);
 
 
 
