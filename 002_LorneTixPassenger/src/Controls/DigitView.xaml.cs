@@ -34,12 +34,12 @@ namespace LorneTix.Passenger.Controls
         /// </summary>
         private static void HandleIsValidChangingDelegate(BindableObject bindable, object oldValue, object newValue)
         {
-            DigitView validationEntry = (DigitView)bindable;
+            DigitView digitView = (DigitView)bindable;
             bool newIsValid = (bool)newValue;
-            validationEntry._digits.ForEach(x => x.IsValid = newIsValid);
+            digitView._digits.ForEach(x => x.IsValid = newIsValid);
             // Frames copy the first box's IsValidBorderColor, read only after every box has been
             // given the new flag above.
-            validationEntry._frames.ForEach(x => x.BorderColor = validationEntry._digits[0].IsValidBorderColor);
+            digitView._frames.ForEach(x => x.BorderColor = digitView._digits[0].IsValidBorderColor);
         }
         public static BindableProperty HasChangesProperty =
          BindableProperty.Create("HasChanges", typeof(bool), typeof(DigitView), false);
@@ -53,7 +53,7 @@ namespace LorneTix.Passenger.Controls
 
         private static void HandleColorChangingDelegate(BindableObject bindable, object oldValue, object newValue)
         {
-            var validationEntry = (DigitView)bindable;
+            var digitView = (DigitView)bindable;
             var newColor = (Color)newValue;
         }
         public Color BorderErrorColor
@@ -83,23 +83,23 @@ namespace LorneTix.Passenger.Controls
 
         private void OnTextChanged(object sender, TextChangedEventArgs args)
         {
-            var digitView = (sender as ExtendedEntry);
-            if (digitView == null)
+            var digitEntry = sender as ExtendedEntry;
+            if (digitEntry == null)
                 return;
 
             // The code here only ever sets HasChanges to true.
             if (!string.IsNullOrEmpty(args.NewTextValue))
                 HasChanges = true;
 
-            var currentIndex = this._digits.IndexOf(digitView);
+            var currentIndex = this._digits.IndexOf(digitEntry);
 
-            var digitText = digitView.Text ?? string.Empty;
+            var digitText = digitEntry.Text ?? string.Empty;
             if (digitText.Length >= 1)
             {
                 // A box holding more than one character keeps only the last one, e.g. "37" becomes
                 // "7". Assigning Text raises TextChanged again on the same box.
                 if (digitText.Length > 1)
-                    digitView.Text = digitText.Substring(digitText.Length - 1, 1);
+                    digitEntry.Text = digitText.Substring(digitText.Length - 1, 1);
 
                 // The last box keeps focus after its digit is typed.
                 if (currentIndex < this._digits.Count - 1)
