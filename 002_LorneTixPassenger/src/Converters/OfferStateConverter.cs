@@ -7,7 +7,7 @@ namespace LorneTix.Passenger.Converters
 {
     /// <summary>
     /// Turns an offer order into a short label, looking at the ride status only when the order has
-    /// reached Offered.
+    /// reached Dispatched.
     /// </summary>
     public class OfferStateConverter : IValueConverter
     {
@@ -16,15 +16,14 @@ namespace LorneTix.Passenger.Converters
             if (!(value is OfferOrderViewModel item))
                 return "Unknown";
 
-            // Statuses ordered before Offered show their own enum name, which relies on the enum's
+            // Statuses ordered before Dispatched show their own enum name, which relies on the enum's
             // numeric order.
-            if ((int)item.OrderStatus < (int)OfferOrderStatus.Dispatched)
+            if (item.OrderStatus < OfferOrderStatus.Dispatched)
                 return item.OrderStatus.ToString();
             if (item.OrderStatus != OfferOrderStatus.Dispatched)
                 return "Unknown";
 
-            var rideStatus = item.RideStatus;
-            switch (rideStatus)
+            switch (item.RideStatus)
             {
                 // An empty ride status counts as in progress, like the early ride stages.
                 case "":
