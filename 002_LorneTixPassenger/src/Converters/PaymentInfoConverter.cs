@@ -9,10 +9,10 @@ namespace LorneTix.Passenger.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Any value that fails to parse is labelled "CASH", as are Cash and Other; a null
+            // Any value that fails to parse is labelled "CASH", as are Cash and Unknown; a null
             // value throws here.
-            var successCash = Enum.TryParse(value.ToString(), out PaymentMethodExtended paymentEnum);
-            return !successCash || paymentEnum == PaymentMethodExtended.Cash ||
+            var parsed = Enum.TryParse(value.ToString(), out PaymentMethodExtended paymentEnum);
+            return !parsed || paymentEnum == PaymentMethodExtended.Cash ||
                    paymentEnum == PaymentMethodExtended.Unknown
                 ? "CASH"
                 : "PAID";

@@ -10,10 +10,10 @@ namespace LorneTix.Passenger.Converters
             BindableObject container)
         {
             // The cast throws for any item that is not a PaymentMethodViewModel.
-            var newItem = (PaymentMethodViewModel) item;
+            var paymentMethod = (PaymentMethodViewModel) item;
             // Type matching is exact and case-sensitive; anything else, including null, gets the
             // cash template.
-            switch (newItem.Type)
+            switch (paymentMethod.Type)
             {
                 case "CreditCard":
                 {
