@@ -27,12 +27,12 @@ namespace LorneTix.Passenger.Views.Popups
         
         readonly ChatPopupViewModel _viewModel;
 
-        public ChatPopup(long bookingId, IMessagingService messagingService, string driverPhoto, string clientPhoto, string driverName, System.Action onCloase)
+        public ChatPopup(long bookingId, IMessagingService messagingService, string driverPhoto, string clientPhoto, string driverName, System.Action onClosed)
         {
             InitializeComponent();
 
             BindingContext =
-                _viewModel = new ChatPopupViewModel(bookingId, messagingService, driverPhoto, clientPhoto, driverName, onCloase);
+                _viewModel = new ChatPopupViewModel(bookingId, messagingService, driverPhoto, clientPhoto, driverName, onClosed);
             _viewModel.Messages.CollectionChanged += (sender, e) =>
             {
                 // Skips the scroll when the list is empty, such as after a clear.
