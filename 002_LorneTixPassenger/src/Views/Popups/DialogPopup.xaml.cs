@@ -52,14 +52,14 @@ namespace LorneTix.Passenger.Views.Popups
             return Show(icon, title, null, buttonText, okAction);
         }
 
-        public static async Task Show(string icon, string title, string subTitle, string buttonText, Action okCommand = null)
+        public static async Task Show(string icon, string title, string subTitle, string buttonText, Action okAction = null)
         {
             var page = new DialogPopup(
                 icon,
                 title,
                 subTitle,
                 buttonText,
-                okCommand)
+                okAction)
             {
                 CloseWhenBackgroundIsClicked = false
             };
@@ -77,7 +77,7 @@ namespace LorneTix.Passenger.Views.Popups
             TitleCtrl.Text = titleText;
             // A null, empty or whitespace-only subtitle hides the label, so it takes no space in
             // the layout.
-            SubTitleCtrl.IsVisible = string.IsNullOrWhiteSpace(subtitleText) == false;
+            SubTitleCtrl.IsVisible = !string.IsNullOrWhiteSpace(subtitleText);
             SubTitleCtrl.Text = subtitleText;
             ButtonCtrl.Text = buttonText;
             _okAction = okAction;
