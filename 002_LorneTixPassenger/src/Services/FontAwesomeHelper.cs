@@ -8,7 +8,7 @@ namespace LorneTix.Passenger.Services
     {
         public const string iOSSolid = "Font Awesome 5 Free";
 
-        public const string iOBrands = "Font Awesome 5 Brands";
+        public const string iOSBrands = "Font Awesome 5 Brands";
 
         /// <summary>
         /// On Android the family is given as "file#font name" so the bundled font file is found.
@@ -65,7 +65,7 @@ namespace LorneTix.Passenger.Services
                         case "Android":
                             return AndroidBrands;
                         default:
-                            return iOBrands;
+                            return iOSBrands;
                     }
                 default:
                     switch (platform)
