@@ -47,7 +47,7 @@ namespace LorneTix.Passenger.Views
             _backgroundColor = ((Color)Resources["BackgroundColor"]).ToSKColor();
             // ShadowHeight is also the receipt's top and bottom margin in the XAML, so the text
             // stays clear of the shaded bands.
-            _shadowHeight = (double)(OnPlatform<double>)Resources["ShadowHeight"];
+            _shadowHeight = (OnPlatform<double>)Resources["ShadowHeight"];
         }
 
         /// <summary>
