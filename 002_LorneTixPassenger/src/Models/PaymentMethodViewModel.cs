@@ -112,11 +112,11 @@ namespace LorneTix.Passenger.Models
         /// its details are present. A "CreditCard" without CardInfo or a "PayPal" without
         /// PayPalInfo keeps the defaults.
         /// </summary>
-        public static PaymentMethodViewModel CreateFromServiceModel(Rensaria.Services.Abstractions.Models.PaymentMethodViewModel x)
+        public static PaymentMethodViewModel CreateFromServiceModel(Rensaria.Services.Abstractions.Models.PaymentMethodViewModel serviceModel)
         {
             var paymentMethodModel = new PaymentMethodViewModel
             {
-                Type = x.Type,
+                Type = serviceModel.Type,
                 Name = "????",
                 Image = "creditcard.png",
                 Icon = "\uf09d",
@@ -131,17 +131,17 @@ namespace LorneTix.Passenger.Models
                 paymentMethodModel.FontFamily = LorneTix.Passenger.Services.FontAwesomeHelper.GetFontFamily("Solid", Xamarin.Forms.Device.RuntimePlatform);
                 paymentMethodModel.Icon = "\uf0d6";
             }
-            else if (paymentMethodModel.Type == "CreditCard" && x.CardInfo != null)
+            else if (paymentMethodModel.Type == "CreditCard" && serviceModel.CardInfo != null)
             {
                 // A new CardViewModel is built, so later IsDefault changes here do not touch the
                 // service object.
                 paymentMethodModel.CardInfo = new CardViewModel
                 {
-                    Id = x.CardInfo.Id,
-                    Brand = x.CardInfo.Brand,
-                    Funding = x.CardInfo.Funding,
-                    IsDefault = x.CardInfo.IsDefault,
-                    Last4 = x.CardInfo.Last4
+                    Id = serviceModel.CardInfo.Id,
+                    Brand = serviceModel.CardInfo.Brand,
+                    Funding = serviceModel.CardInfo.Funding,
+                    IsDefault = serviceModel.CardInfo.IsDefault,
+                    Last4 = serviceModel.CardInfo.Last4
                 };
 
                 // For example, Last4 "4242" gives the name "**** 4242".
@@ -150,9 +150,9 @@ namespace LorneTix.Passenger.Models
                 paymentMethodModel.FontFamily = LorneTix.Passenger.Services.FontAwesomeHelper.GetFontFamily("Brands", Xamarin.Forms.Device.RuntimePlatform);
                 SetIconAndFontForBrand(paymentMethodModel, paymentMethodModel.CardInfo.Brand);
             }
-            else if (paymentMethodModel.Type == "PayPal" && x.PayPalInfo != null)
+            else if (paymentMethodModel.Type == "PayPal" && serviceModel.PayPalInfo != null)
             {
-                paymentMethodModel.Name = x.PayPalInfo.Account;
+                paymentMethodModel.Name = serviceModel.PayPalInfo.Account;
                 paymentMethodModel.Image = "paypal.png";
                 paymentMethodModel.FontFamily = LorneTix.Passenger.Services.FontAwesomeHelper.GetFontFamily("Brands", Xamarin.Forms.Device.RuntimePlatform);
                 paymentMethodModel.Icon = "\uf1f4";
