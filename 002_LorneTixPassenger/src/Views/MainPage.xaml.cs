@@ -263,9 +263,9 @@ namespace LorneTix.Passenger.Views
 			});
 			parentAnimation.Add(0, 1, animation);
 			_isRunning = true;
-			parentAnimation.Commit(this, "scannerAnimation", 66, 1000, finished: (v, b) =>
+			parentAnimation.Commit(this, "scannerAnimation", 66, 1000, finished: (v, cancelled) =>
 			{
-				CanvasViewCtrl.IsVisible = b;
+				CanvasViewCtrl.IsVisible = cancelled;
 			});
 		}
 	}
