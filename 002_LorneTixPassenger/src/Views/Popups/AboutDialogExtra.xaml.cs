@@ -33,7 +33,7 @@ namespace LorneTix.Passenger.Views.Popups
             _okAction = okAction;
             _onCallUsAction = onCallUsAction;
             // The image is fixed; only the message and button text vary per call.
-            ImageCtrl.Source = ImageSource.FromFile($"dlg_about.png");
+            ImageCtrl.Source = ImageSource.FromFile("dlg_about.png");
             HtmlWebViewSource htmlSource = new HtmlWebViewSource();
             htmlSource.Html = message;
             webView.Source = htmlSource;
