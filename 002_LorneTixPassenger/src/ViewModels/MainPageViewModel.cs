@@ -97,7 +97,7 @@ namespace LorneTix.Passenger.ViewModels
             get
             {
                 // The top margin adds the page's top inset, so an inset of 20 gives 56.
-                return new Thickness(0.0, 36.0 + PageInsents.Top, 16.0, 0.0);
+                return new Thickness(0.0, 36.0 + PageInsets.Top, 16.0, 0.0);
             }
         }
 

@@ -47,7 +47,7 @@ namespace LorneTix.Passenger.Views
 
             // Reads the iOS safe-area insets here rather than in the constructor, once the page is
             // appearing, and stores them for other screens.
-            ViewModelBase.PageInsents = On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
+            ViewModelBase.PageInsets = On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
         }
     }
 }

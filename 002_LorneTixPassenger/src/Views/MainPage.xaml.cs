@@ -112,7 +112,7 @@ namespace LorneTix.Passenger.Views
 		{
 			base.OnAppearing();
 
-			ViewModelBase.PageInsents = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(base.On<iOS>());
+			ViewModelBase.PageInsets = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(base.On<iOS>());
 			Inset = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(base.On<iOS>());
 			// The bottom margin keeps the overlays clear of the iOS bottom safe area.
 			OuterGridCtrl.Margin = new Thickness(0, 0, 0, Inset.Bottom);
@@ -136,7 +136,7 @@ namespace LorneTix.Passenger.Views
 
 			MapCtrl.Padding = new Thickness(0, ctx.HeaderHeight, 0, ctx.FooterHeight);
 			// This places the bottom of the box at the bottom edge of the content row.
-			GoogleHidderCtrl.Margin = new Thickness(0, ctx.HeaderHeight + ctx.ContentHeight - GoogleHidderCtrl.HeightRequest, 0, 0);
+			GoogleHiderCtrl.Margin = new Thickness(0, ctx.HeaderHeight + ctx.ContentHeight - GoogleHiderCtrl.HeightRequest, 0, 0);
 
 			// The content row is zero before the first real layout pass, and less than zero once
 			// the where-to panel's height is taken from it. The view model is told only once real
@@ -205,7 +205,7 @@ namespace LorneTix.Passenger.Views
 			MainThread.BeginInvokeOnMainThread(() =>
 			{
 				MapCtrl.Padding = new Thickness(0, ctx.HeaderHeight, 0, ctx.FooterHeight);
-				GoogleHidderCtrl.Margin = new Thickness(0, ctx.HeaderHeight + ctx.ContentHeight - GoogleHidderCtrl.HeightRequest, 0, 0);
+				GoogleHiderCtrl.Margin = new Thickness(0, ctx.HeaderHeight + ctx.ContentHeight - GoogleHiderCtrl.HeightRequest, 0, 0);
 				_viewModel.QuickLinksHeight = quickLinksHeight;
 				IsShown = full;
 			});

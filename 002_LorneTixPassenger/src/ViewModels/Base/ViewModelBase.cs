@@ -26,7 +26,7 @@ namespace LorneTix.Passenger.ViewModels.Base
         /// <summary>
         /// Safe-area insets of the device, read once by the first page that appears.
         /// </summary>
-        public static Thickness PageInsents { get; set; }
+        public static Thickness PageInsets { get; set; }
 
         public INavigationService NavigationService { get; }
 
@@ -46,9 +46,9 @@ namespace LorneTix.Passenger.ViewModels.Base
             set => SetProperty(ref _title, value);
         }
 
-        public Thickness PageMargin => new Thickness(0, PageInsents.Top, 0, PageInsents.Bottom);
+        public Thickness PageMargin => new Thickness(0, PageInsets.Top, 0, PageInsets.Bottom);
 
-        public Thickness MenuPadding => new Thickness(0, PageInsents.Top, 0, 0);
+        public Thickness MenuPadding => new Thickness(0, PageInsets.Top, 0, 0);
 
         protected ViewModelBase(INavigationService navigationService, IPageDialogService pageDialogService, ISettingsService settingsService)
         {
