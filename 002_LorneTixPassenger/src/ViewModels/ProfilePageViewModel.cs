@@ -360,21 +360,8 @@ namespace LorneTix.Passenger.ViewModels
             }
             else if (IsInEditMode)
             {
-                if (IsDirty)
-                {
-                    var proceed = await PageDialogService.DisplayAlertAsync("Profile", "Changes will be lost. Do you want to continue ?",
-                        "Yes", "No");
-
-                    if (!proceed)
-                    {
-                        return;
-                    }
-                }
-
-                // The discard was confirmed above, so edit mode is left without asking again.
-                IsInEditMode = false;
-                RefreshProfileCommand.Execute(true);
-                RaisePropertyChanged(nameof(IsImageVisible));
+                // Leaving edit mode asks once, in the toggle, before dropping unsaved changes.
+                ToggleEditCommand.Execute();
             }
             else
             {
